@@ -1,0 +1,9 @@
+namespace BefuddledBearsSettings
+{
+    public class SettingsItemSFX
+    {
+        public string Name;
+        public float Pitch;
+        public float Volume;
+    }
+}

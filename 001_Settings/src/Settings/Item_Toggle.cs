@@ -1,0 +1,8 @@
+namespace BefuddledBearsSettings
+{
+    public class SettingsItemToggle
+    {
+        public int Aura;
+        public float[] ResourceMin = null;
+    }
+}

@@ -1,0 +1,7 @@
+namespace Dalvaria.Savefiles {
+	public enum SaveFileProgress {
+		Ready,
+		SeekingDevice,
+		SeekingContainer,
+	}
+}

@@ -1,0 +1,7 @@
+namespace Dalvaria.Savefiles
+{
+	public interface IDefaultFileCreator<SettingsType>
+	{
+		SettingsType CreateDefaultFile();
+	}
+}

@@ -1,0 +1,4 @@
+namespace BefuddledBears.Common
+{
+    enum CHandleSpriteSliderType { NudgeLeft, NudgeRight, SeekCursor }
+}

@@ -1,0 +1,7 @@
+using Dalvaria.Sprites;
+using Microsoft.Xna.Framework;
+
+namespace BefuddledBears.Options
+{
+    enum OptionButtonType { PlayerData, GlobalData, Credits }
+}

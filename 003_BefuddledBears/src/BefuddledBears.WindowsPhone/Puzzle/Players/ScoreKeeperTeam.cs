@@ -1,0 +1,8 @@
+namespace BefuddledBears.Puzzle.Players
+{
+    struct ScoreKeeperTeam
+    {
+        public int ItemsUsed;
+        public float Score;
+    }
+}

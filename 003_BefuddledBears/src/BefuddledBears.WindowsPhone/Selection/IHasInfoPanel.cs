@@ -1,0 +1,7 @@
+namespace BefuddledBears.Selection
+{
+    public interface IHasInfoPanel
+    {
+        int InfoPanelParse { get; }
+    }
+}

@@ -1,0 +1,4 @@
+namespace BefuddledBears.Selection
+{
+    public enum PopupState { Info, Hidden }
+}

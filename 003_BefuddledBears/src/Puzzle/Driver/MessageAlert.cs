@@ -1,0 +1,55 @@
+using Dalvaria;
+using Dalvaria.Utils;
+
+using Microsoft.Xna.Framework;
+
+
+namespace BefuddledBears.Puzzle.Driver
+{
+    class MessageAlert: IUpdateEachFrame
+    {
+        private ScenePuzzle scene;
+        public MessageAlert(ScenePuzzle scene)
+        {
+            this.scene = scene;
+
+            this.scene.Driver.Updatable.Add(this);
+        }
+
+        private double timeRemaining;
+
+        public void Show(int parseID, double time)
+        {
+            if (scene.State == ScenePuzzleState.Play)
+            {
+                Vector2 pardim = scene.HUD.DescWindow.WindowFitDimensions(parseID);
+                Vector2 screenMid = scene.ScreenDimensions.SpriteScreenDimensions / 2;
+                Vector2 pos = new Vector2(screenMid.X - pardim.X / 2, scene.ScreenDimensions.ImageableRect.Position.Y);
+
+                scene.HUD.DescWindow.Place(pos, pardim);
+                scene.HUD.DescWindow.SetParse(parseID);
+                scene.HUD.DescWindow.Visible = true;
+
+                scene.InteractiveMessage = false;
+                active = true;
+                timeRemaining = time;
+            }
+        }
+
+        bool active = false;
+
+        public void Update(GameTime gameTime)
+        {
+            if (active)
+            {
+                timeRemaining -= gameTime.ElapsedGameTime.TotalSeconds;
+                if (timeRemaining <= 0)
+                {
+                    scene.HUD.DescWindow.Visible = false;
+                    scene.InteractiveMessage = false;
+                    active = false;
+                }
+            }
+        }
+    }
+}

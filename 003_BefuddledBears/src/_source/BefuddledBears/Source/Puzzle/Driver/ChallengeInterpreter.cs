@@ -1,0 +1,462 @@
+using System;
+using System.Linq;
+using Dalvaria.Utils;
+using BefuddledBearsSettings;
+using BefuddledBears.Puzzle.Stage;
+using BefuddledBears.Puzzle.Players;
+
+namespace BefuddledBears.Puzzle.Driver
+{
+    public class ChallengeInterpreter
+    {
+        internal static int FindMapID(DataSettingsManager data, int ruleID, int[] choices)
+        {
+            // find rule
+            var rset = data.ChallengeRuleSettings[ruleID];
+
+            var mapID = 0;
+
+            EnumerateOptions(data, rset, choices, (oset, choice) =>
+            {
+                if (oset.Type == SettingsChallengeOptionType.Level)
+                {
+                    mapID = DriverManager.DoubleToInt(choice.Data[0]);
+                }
+            });
+
+            return mapID;
+        }
+
+        internal static void Interpret(DataSettingsManager data, int ruleID, int[] choices, StageCreator creator)
+        {
+            // find rule
+            var rset = data.ChallengeRuleSettings[ruleID];
+
+            // depending on type of challenge...
+            var type = rset.Rule;
+
+            // if infinite mode, just needs some driver settings from its option
+            if (type == SettingsChallengeType.InfiniteMode)
+            {
+                EnumerateOptions(data, rset, choices, (oset, choice) =>
+                {
+                    if (oset.Type == SettingsChallengeOptionType.InfiniteBonus)
+                    {
+                        DriverSettingsReader.Read(data.DriverSettings[DriverManager.DoubleToInt(choice.Data[0])], creator);
+                    }
+                });
+            }
+            else
+            {
+                // challenge stuff
+                var usesScore = false;
+                var usesTime = false;
+
+                switch (type)
+                {
+                    case SettingsChallengeType.TargetScore:
+                        {
+                            // first find the necessary score to win
+                            var score = 0;
+
+                            EnumerateOptions(data, rset, choices, (oset, choice) =>
+                              {
+                                  if (oset.Type == SettingsChallengeOptionType.ScoreGoal)
+                                  {
+                                      score = DriverManager.DoubleToInt(choice.Data[0]);
+                                  }
+                              });
+
+                            // create target score mode stuff
+                            creator.CreateCondition(StageCreator.ConditionType.Score, true, score);
+                        }
+                        break;
+                    case SettingsChallengeType.TargetUse:
+                        {
+                            // first find the necessary uses to win
+                            var use = 0;
+
+                            EnumerateOptions(data, rset, choices, (oset, choice) =>
+                              {
+                                  if (oset.Type == SettingsChallengeOptionType.UseGoal)
+                                  {
+                                      use = DriverManager.DoubleToInt(choice.Data[0]);
+                                  }
+                              });
+
+                            // create target item use mode stuff
+                            creator.CreateCondition(StageCreator.ConditionType.ItemUse, true, use);
+
+                            usesScore = true;
+                        }
+                        break;
+                    case SettingsChallengeType.TimeLimit:
+                        {
+                            // first find the time limit
+                            var time = 0;
+
+                            EnumerateOptions(data, rset, choices, (oset, choice) =>
+                              {
+                                  if (oset.Type == SettingsChallengeOptionType.TimeGoal)
+                                  {
+                                      time = DriverManager.DoubleToInt(choice.Data[0]);
+                                  }
+                              });
+
+                            // create target time mode stuff
+                            creator.CreateCondition(StageCreator.ConditionType.Time, true, time);
+
+                            usesScore = true;
+                        }
+                        break;
+                    case SettingsChallengeType.DestroyAll:
+                        usesScore = true;
+                        usesTime = true;
+                        break;
+                }
+
+
+                // how many targets
+                var targCount = 0;
+                var targMaxStrength = 0;
+                var maintainanceSpawner = false;
+                var attractorType = 0;
+
+                EnumerateOptions(data, rset, choices, (oset, choice) =>
+                {
+                    if (oset.Type == SettingsChallengeOptionType.TargetCount)
+                    {
+                        targCount = DriverManager.DoubleToInt(choice.Data[0]);
+                    }
+                });
+
+
+                // create target clear mode stuff
+                creator.CreateCondition(StageCreator.ConditionType.BallCount, type == SettingsChallengeType.DestroyAll, targCount);
+
+                // do the score/time counters as necessary
+                if (usesScore)
+                {
+                    creator.CreateScoreCounter();
+                }
+                if (usesTime)
+                {
+                    creator.CreateTimeCounter();
+                }
+
+                // = create attractor/spawners
+                creator.CreateSpawnManager();
+
+                // settings
+                var maxMin = new RangeInt(1, 1);
+                var startMin = new RangeInt(0, 0);
+
+                var spawnMethodR = 1;
+                var spawnMethodY = 1;
+                var spawnMethodB = 1;
+                var spawnMethodW = 1;
+
+                EnumerateOptions(data, rset, choices, (oset, choice) =>
+                {
+                    // behavioral pace
+                    if (oset.Type == SettingsChallengeOptionType.SpawnerSpeed)
+                    {
+                        if (DriverManager.DoubleToBool(choice.Data[0]))
+                        {
+                            // random spawner methods
+                            spawnMethodR = 1 + creator.Random(5);
+                            spawnMethodY = 1 + creator.Random(5);
+                            spawnMethodB = 1 + creator.Random(5);
+                            spawnMethodW = 1 + creator.Random(3);
+                        }
+                        else
+                        {
+                            // specific
+                            spawnMethodR = DriverManager.DoubleToInt(choice.Data[1]);
+                            spawnMethodY = DriverManager.DoubleToInt(choice.Data[2]);
+                            spawnMethodB = DriverManager.DoubleToInt(choice.Data[3]);
+                            spawnMethodW = DriverManager.DoubleToInt(choice.Data[4]);
+                        }
+                    }
+
+                    // color makeup
+                    if (oset.Type == SettingsChallengeOptionType.TargetColors)
+                    {
+                        switch (DriverManager.DoubleToInt(choice.Data[0]))
+                        {
+                            case 0:
+                                {
+                                    var use = DriverManager.DoubleToInt(choice.Data[1]);
+                                    targMaxStrength = use;
+                                    maxMin = new RangeInt(use, use);
+                                    startMin = new RangeInt(0, 0);
+                                }
+                                break;
+                            case 1:
+                                {
+                                    var use = DriverManager.DoubleToInt(choice.Data[1]);
+                                    targMaxStrength = use;
+                                    maxMin = new RangeInt(use, use);
+                                    startMin = new RangeInt(0, use - 1);
+                                }
+                                break;
+                            case 2:
+                                {
+                                    var use = 1 + (creator.Random(4) * 2);
+                                    targMaxStrength = use;
+                                    maxMin = new RangeInt(use, use);
+                                    startMin = new RangeInt(0, 0);
+                                }
+                                break;
+                        }
+                    }
+
+                    // spawn pacing
+                    if (oset.Type == SettingsChallengeOptionType.SpawnerPacing)
+                    {
+                        switch (DriverManager.DoubleToInt(choice.Data[0]))
+                        {
+                            case 0:
+                                creator.SetSpawnTypePeriodic(choice.Data[1]);
+                                break;
+                            case 1:
+                                creator.SetSpawnTypeWindow(choice.Data[1], choice.Data[2]);
+                                break;
+                            case 2:
+                                // waves
+                                {
+                                    var count = (int)(targCount * choice.Data[2]);
+                                    var per = (double)choice.Data[1];
+
+                                    creator.SetSpawnTypeWaves(per, true, Math.Min(0.33f, per / count), count,
+                                      new[] { SpawnerWaves.WaveTypes.Radial });
+                                } break;
+                            case 3:
+                                // maintenance spawner
+                                creator.SetSpawnTypeMaintain(targCount, 0.33f);
+                                maintainanceSpawner = true;
+                                break;
+                            case 4:
+                                // increasing tension
+                                creator.SetSpawnTypeIncreasing(choice.Data[1], choice.Data[2], DriverManager.DoubleToInt(choice.Data[3]), choice.Data[4]);
+                                break;
+                        }
+                    }
+                });
+
+                creator.SetSpawnTargets(spawnMethodR, spawnMethodY, spawnMethodB, spawnMethodW, maxMin, startMin);
+                // attractor type
+                attractorType = 0;
+                EnumerateOptions(data, rset, choices, (oset, choice) =>
+                {
+                    if (oset.Type == SettingsChallengeOptionType.AttractorType)
+                    {
+                        switch (DriverManager.DoubleToInt(choice.Data[0]))
+                        {
+                            case 0:
+                                attractorType = 0;
+                                creator.CreateAttractorSingle(BallColor.Wild, (float)choice.Data[1]);
+                                break;
+                            case 1:
+                                attractorType = 0;
+                                {
+                                    var speed = (float)choice.Data[1];
+                                    creator.CreateAttractorSingle(BallColor.Wild, speed);
+                                    creator.CreateAttractorPowerAlternator(choice.Data[2], speed);
+                                }
+                                break;
+                            case 2:
+                                attractorType = 1;
+                                creator.CreateTripleAttractors((float)choice.Data[1], 6f, -1f / 12f, 10d);
+                                break;
+                            case 3:
+                                attractorType = 2;
+                                break;
+                        }
+                    }
+                });
+
+                // spawn the necessary seed targets
+
+                creator.SetSpawnCharacteristics(0.5f, attractorType == 1 ? 0.5f : 8.5f, true);
+
+                // only do the duplicate seeding if this isn't a maintenance spawner
+                if (!maintainanceSpawner)
+                {
+                    if (attractorType != 1)
+                    {
+                        var hexes = 0;
+                        var tcount = targCount - 6;
+
+                        if (attractorType == 2)
+                        {
+                            tcount -= 1;
+                        }
+
+                        hexes = 0;
+
+                        while (true)
+                        {
+                            tcount -= 6 * (hexes + 1);
+                            if (tcount <= 0 || hexes >= 4)
+                            {
+                                break;
+                            }
+                            hexes++;
+                        }
+
+                        if (hexes > 0)
+                        {
+                            creator.SpawnTargetsHex(hexes, attractorType == 2);
+                        }
+                    }
+                    else
+                    {
+                        // spawn manyyy hexes
+                        creator.SpawnTargetsManyHexes(1, false, 3, 6f, -1f / 12f);
+                    }
+                }
+
+                // = add extra things
+                EnumerateOptions(data, rset, choices, (oset, choice) =>
+                {
+                    switch (oset.Type)
+                    {
+                        case SettingsChallengeOptionType.SpawnerExtra:
+                            {
+                                switch (DriverManager.DoubleToInt(choice.Data[0]))
+                                {
+                                    case 1:
+                                        creator.CreatePeriodicBonus((float)choice.Data[1], DriverManager.DoubleToInt(choice.Data[2]),
+                                          DriverManager.DoubleToInt(choice.Data[3]), false);
+                                        break;
+                                    case 2:
+                                        creator.CreateColorBonus((float)choice.Data[1], DriverManager.DoubleToInt(choice.Data[2]), false, false);
+                                        break;
+                                    case 3:
+                                        creator.SetBonusModificationMethod(0f, PointGainMethod.Damage);
+                                        creator.SetBonusModificationMethod(0f, PointGainMethod.Transform);
+                                        break;
+                                    case 4:
+                                        creator.SetBonusModificationColor(-1, BallColor.Red);
+                                        break;
+                                    case 5:
+                                        creator.CreateScoreGrantByHealth(DriverManager.DoubleToBool(choice.Data[1]) ?
+                                          GrantScoreHealth.HealthType.Transform :
+                                          GrantScoreHealth.HealthType.Empty,
+                                          DriverManager.DoubleToInt(choice.Data[2]), (float)choice.Data[3]);
+                                        break;
+                                    case 6:
+                                        creator.CreateTargetHealthChanger(DriverManager.DoubleToInt(choice.Data[1]),
+                                          -DriverManager.DoubleToInt(choice.Data[2]));
+                                        break;
+                                }
+                            }
+                            break;
+                        case SettingsChallengeOptionType.ScoreResets:
+                            {
+                                if ((double)choice.Data[0] > 0)
+                                {
+                                    creator.CreateScoreResetter(DriverManager.DoubleToInt(choice.Data[0]));
+                                }
+                            }
+                            break;
+                        case SettingsChallengeOptionType.PowerupType:
+                            {
+                                // chances depend on the strongest target color
+                                int[] chanceOrder;
+                                int[] lowOrder;
+                                if (targMaxStrength <= 2)
+                                {
+                                    chanceOrder = LootManager.SpawnAverage1High;
+                                    lowOrder = LootManager.SpawnAverage1Low;
+                                }
+                                else if (targMaxStrength <= 4)
+                                {
+                                    chanceOrder = LootManager.SpawnAverage3High;
+                                    lowOrder = LootManager.SpawnAverage3Low;
+                                }
+                                else
+                                {
+                                    chanceOrder = LootManager.SpawnAverage5High;
+                                    lowOrder = LootManager.SpawnAverage5Low;
+                                }
+
+                                // the actual loot table setup
+                                var even = DriverManager.DoubleToBool(choice.Data[0]);
+                                for (var i = 0; i < 5; i++)
+                                {
+                                    // even split between all options?
+                                    var typ = 0;
+                                    if (even)
+                                    {
+                                        if (LootManager.LootOrdering[i] == DriverBallReserved.SilencePower)
+                                        {
+                                            typ = 2;
+                                        }
+                                        else
+                                        {
+                                            typ = creator.Random(3) == 0 ? 1 : 0;
+                                        }
+                                    }
+                                    else
+                                    {
+                                        // specific: get from the data
+                                        typ = DriverManager.DoubleToInt(choice.Data[i + 1]);
+                                    }
+
+                                    // apply
+                                    if (typ > 0)
+                                    {
+                                        creator.SetLootDropPercentages(LootManager.LootOrdering[i], typ == 1 ? lowOrder : chanceOrder);
+                                    }
+                                }
+                            }
+                            break;
+                        case SettingsChallengeOptionType.ActivePowers:
+                            {
+                                int entHex, entLine, rotchance, rotspeed;
+
+                                // random?
+                                if (DriverManager.DoubleToBool(choice.Data[0]))
+                                {
+                                    entHex = creator.Random(7);
+                                    entLine = -(1 + creator.Random(10)) * 10;
+                                    rotchance = creator.Random(13);
+                                    rotspeed = -(1 + creator.Random(10)) * 10;
+                                }
+                                else
+                                {
+                                    entHex = DriverManager.DoubleToInt(choice.Data[1]);
+                                    entLine = DriverManager.DoubleToInt(choice.Data[2]);
+                                    rotchance = DriverManager.DoubleToInt(choice.Data[3]);
+                                    rotspeed = DriverManager.DoubleToInt(choice.Data[4]);
+                                }
+
+                                if (entHex > 0)
+                                {
+                                    creator.CreateLasers(entHex, entLine, (float)Math.PI / 16);
+                                }
+                                if (rotchance > 0)
+                                {
+                                    creator.CreateDodgeBalls(rotchance, rotspeed, 3.33333f, true);
+                                }
+                            }
+                            break;
+                    }
+                });
+            }
+        }
+
+        private static void EnumerateOptions(DataSettingsManager data, SettingsChallengeRule rset, int[] choices, OptionsEnumerator callback)
+        {
+            for (var i = 0; i < rset.Options.Length; i++)
+            {
+                var oset = data.ChallengeOptionSettings[rset.Options[i]];
+                callback(oset, oset.Items[choices[i]]);
+            }
+        }
+
+        private delegate void OptionsEnumerator(SettingsChallengeOption oset, SettingsChallengeOptionItem choice);
+    }
+}
