@@ -5,6 +5,7 @@ namespace BefuddledBearsSettings
     [Flags]
     public enum SettingsAuraSpecial
     {
+        None =                  0x0000,
         FreeUse =               0x0001,
         NextIsCrit =            0x0002,
         ScoreGuard =            0x0004,

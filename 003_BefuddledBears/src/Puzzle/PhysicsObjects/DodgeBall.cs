@@ -180,7 +180,7 @@ namespace BefuddledBears.Puzzle.PhysicsObjects
 
             if (playerCollision >= 0)
             {
-                if (Scene.InputEnabled && !Scene.Players[playerCollision].Frozen && (HitPlayerScore > 0 || !Scene.Players[playerCollision].HasSpecial(BefuddledBearsSettings.SettingsAuraSpecial.AntBallProof)))
+                if (Scene.InputEnabled && !Scene.Players[playerCollision].Frozen && (HitPlayerScore > 0 || !Scene.Players[playerCollision].HasSpecial(BefuddledBearsSettings.SettingsAuraSpecial.ScoreGuard)))
                 {
                     Scene.Players.GainScoreAndDisplay(playerCollision, -1, HitPlayerScore);
                 }

@@ -285,7 +285,7 @@ namespace BefuddledBears.Puzzle.Players
 
         internal void CheckForRemoves(Microsoft.Xna.Framework.GameTime gameTime)
         {
-            bool drainZero = (Specials & SettingsAuraSpecial.ZeroAuraDrain) == SettingsAuraSpecial.ZeroAuraDrain;
+            bool drainZero = (Specials & SettingsAuraSpecial.NoDrain) == SettingsAuraSpecial.NoDrain;
             for (int i = order.Count - 1; i >= 0; i--)
             {
                 Aura aura = byID[order[i]];

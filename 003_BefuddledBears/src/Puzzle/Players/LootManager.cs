@@ -176,7 +176,7 @@ namespace BefuddledBears.Puzzle.Players
         {
             if (score < 0)
             {
-                if (scene.Players[pindex].HasSpecial(SettingsAuraSpecial.DirectiveCollector))
+                if (scene.Players[pindex].HasSpecial(SettingsAuraSpecial.ScoreGuard))
                 {
                     score = 0;
                 }

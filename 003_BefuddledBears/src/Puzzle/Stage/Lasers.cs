@@ -80,7 +80,7 @@ namespace BefuddledBears.Puzzle.Stage {
 				if (scene.InputEnabled) {
 					for (int i = 0; i < scene.Stage.PlayerBodies.Length; i++) {
 						PlayerBody player = scene.Stage.PlayerBodies[i];
-						if (player != null && gracePeriods[i] <= 0 && !scene.Players[i].Frozen && !scene.Players[i].HasSpecial(SettingsAuraSpecial.LasersPlus)) {
+						if (player != null && gracePeriods[i] <= 0 && !scene.Players[i].Frozen && !scene.Players[i].HasSpecial(SettingsAuraSpecial.ScoreGuard)) {
 							float angle = player.PositionAngle;
 							for (int j = 0; j < rotations.Length; j++) {
 								float rangle = angle - (rotations[j] - HitRadius);
@@ -90,7 +90,7 @@ namespace BefuddledBears.Puzzle.Stage {
 									rangle += MathHelper.TwoPi;
 								}
 								if (rangle >= 0 && rangle <= HitRadius * 2) {
-									if (HitScore <= 0 && scene.Players[i].HasSpecial(SettingsAuraSpecial.LasersPlus)) break;
+									if (HitScore <= 0 && scene.Players[i].HasSpecial(SettingsAuraSpecial.ScoreGuard)) break;
 									scene.Players.GainScoreAndDisplay(i, -1, HitScore);
 									scene.Stage.Animator.Play("ProjBlasts1", "laserhit", 1, 0.33f, player.WorldPosition, -rotations[j]);
 									scene.SFXBank.Play(SFX_Hit, audioPitch: 0.25f);

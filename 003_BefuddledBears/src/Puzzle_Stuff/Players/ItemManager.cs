@@ -102,7 +102,7 @@ namespace BefuddledBears.Puzzle.Players
             int itemID = player.ItemIDs[itemSlot];
             var itemSet = scene.DataManager.ItemSettings[itemID];
             if (!ignoreCD && player.ItemCooldowns[itemSlot].Active) return false;
-            if (!player.HasSpecial(SettingsAuraSpecial.NoResources))
+            if (!player.HasSpecial(SettingsAuraSpecial.FreeUse))
             {
                 for (int r = 0; r < 3; r++)
                 {
@@ -118,13 +118,13 @@ namespace BefuddledBears.Puzzle.Players
             }
             switch (itemSet.TargetingType)
             {
-                case SettingsItemTargetingType.InstantNoTarget:
+                case SettingsItemTargetingType.Auto:
                     return true;
                 case SettingsItemTargetingType.Projectile:
                     return player.TargetAngleValid;
                 case SettingsItemTargetingType.RayCast:
                     return (player.TargetAngleValid && player.AimingAt != null);
-                case SettingsItemTargetingType.FindBall:
+                case SettingsItemTargetingType.MostDamaged:
                     return scene.Stage.BallScoringCollection.Count > 0;
             }
             return true; // should never hit this line
@@ -133,12 +133,12 @@ namespace BefuddledBears.Puzzle.Players
         public CriticalMode DetermineCritical(int pindex, bool canCrit, bool consumeAuras)
         {
             var player = scene.Players[pindex];
-            if (canCrit && !player.HasSpecial(SettingsAuraSpecial.NeverCritical))
+            if (canCrit && !player.HasSpecial(SettingsAuraSpecial.NoCrits))
             {
                 bool crit = false;
-                if (consumeAuras && player.HasSpecial(SettingsAuraSpecial.AlwaysCrit))
+                if (consumeAuras && player.HasSpecial(SettingsAuraSpecial.NextIsCrit))
                 {
-                    player.Auras.RemoveBySpecial(SettingsAuraSpecial.AlwaysCrit | SettingsAuraSpecial.AlwaysCritTemporary);
+                    player.Auras.RemoveBySpecial(SettingsAuraSpecial.NextIsCrit | SettingsAuraSpecial.OneUse);
                     crit = true;
                 }
                 else
@@ -183,8 +183,8 @@ namespace BefuddledBears.Puzzle.Players
             var itemSet = scene.DataManager.ItemSettings[itemID];
             CriticalMode critted = DetermineCritical(pindex, itemSet.CanCritical, true);
             bool isCritical = (critted == CriticalMode.Critical);
-            if (player.HasSpecial(SettingsAuraSpecial.ItemSkipCooldown) ||
-                (isCritical && (itemSet.CriticalEffect & SettingsItemCriticalEffect.NoCooldown) == SettingsItemCriticalEffect.NoCooldown))
+            if (player.HasSpecial(SettingsAuraSpecial.MinimumCooldown) ||
+                (isCritical && (itemSet.CriticalEffect & SettingsItemCritEffect.NoCooldown) == SettingsItemCritEffect.NoCooldown))
             {
                 player.ItemCooldowns[player.ActiveItemSlot].Set(0.1f);
             }
@@ -192,7 +192,7 @@ namespace BefuddledBears.Puzzle.Players
             {
                 player.ItemCooldowns[player.ActiveItemSlot].Set(itemSet.CooldownSeconds);
             }
-            if (!player.HasSpecial(SettingsAuraSpecial.NoResources))
+            if (!player.HasSpecial(SettingsAuraSpecial.FreeUse))
             {
                 for (int r = 0; r < 3; r++)
                 {
@@ -202,7 +202,7 @@ namespace BefuddledBears.Puzzle.Players
             }
             else
             {
-                player.Auras.RemoveBySpecial(SettingsAuraSpecial.NoResources | SettingsAuraSpecial.NoResourcesTemporary);
+                player.Auras.RemoveBySpecial(SettingsAuraSpecial.FreeUse | SettingsAuraSpecial.OneUse);
             }
             for (int r = 0; r < 3; r++)
             {
@@ -244,10 +244,10 @@ namespace BefuddledBears.Puzzle.Players
                     case SettingsItemTargetingType.RayCast:
                         ExecuteRayCast(pindex, curslot, critted, itemSet);
                         break;
-                    case SettingsItemTargetingType.FindBall:
+                    case SettingsItemTargetingType.MostDamaged:
                         ExecuteFindMostDamaged(pindex, curslot, critted, itemSet);
                         break;
-                    case SettingsItemTargetingType.InstantNoTarget:
+                    case SettingsItemTargetingType.Auto:
                         AddItemEffect(new ItemEffectWaiting(itemSet.BallEffect, curslot, pindex, critted, Vector2.Zero, 0.0f, BallColor.Wild));
                         break;
                 }
@@ -267,7 +267,7 @@ namespace BefuddledBears.Puzzle.Players
                 float rot = 0.0f;
                 switch (anim.Rotation)
                 {
-                    case SettingsBallEffectAnimationRot.Aligned: rot = hitRot; break;
+                    case SettingsBallEffectAnimationRot.Match: rot = hitRot; break;
                     case SettingsBallEffectAnimationRot.Random: rot = (float)scene.Random.NextDouble() * MathHelper.TwoPi; break;
                 }
                 scene.Stage.Animator.Play(anim.Sheet, anim.Frame, anim.Length, anim.Period, anim.Centered ? PuzzleStage.WorldCenter : hitPos, rot);
@@ -360,7 +360,7 @@ namespace BefuddledBears.Puzzle.Players
             var pset = set.Projectile;
            
             float fireAngle = body.ArmRotation;
-            if (scene.Players[pindex].HasSpecial(SettingsAuraSpecial.FireFromOppositeSide))
+            if (scene.Players[pindex].HasSpecial(SettingsAuraSpecial.ReachAround))
             {
                 Vector2 fromPos;
                 float fromAngle;
@@ -369,15 +369,15 @@ namespace BefuddledBears.Puzzle.Players
                 {
                     fireAngle = fromAngle;
                     position = DalvariaMath.RotationVectorAround(fromAngle, 1.0f, ref fromPos);
-                    scene.Players[pindex].Auras.RemoveBySpecial(SettingsAuraSpecial.FireFromOppositeSide | SettingsAuraSpecial.FireOppositeTemporary);
+                    scene.Players[pindex].Auras.RemoveBySpecial(SettingsAuraSpecial.ReachAround | SettingsAuraSpecial.OneUse);
                 }
             }
             int fiverCount = 0;
-            if ((pset.Flags & SettingsItemProjectileFlags.FireArcFiver) == SettingsItemProjectileFlags.FireArcFiver)
+            if ((pset.Flags & SettingsItemProjectileFlags.Shoot3) == SettingsItemProjectileFlags.Shoot3)
             {
                 fiverCount = 1;
             }
-            else if ((pset.Flags & SettingsItemProjectileFlags.FireArcSpread) == SettingsItemProjectileFlags.FireArcSpread)
+            else if ((pset.Flags & SettingsItemProjectileFlags.Shoot5) == SettingsItemProjectileFlags.Shoot5)
             {
                 fiverCount = 2;
             }
@@ -408,7 +408,7 @@ namespace BefuddledBears.Puzzle.Players
             proj.Radius = pset.Radius;
             proj.SetAnimation(pset.AnimSheet, pset.AnimFrame, pset.AnimLength, pset.AnimPeriod);
             proj.SpriteOffset = pset.AnimOffset;
-            proj.DestroyAfterHit = ((pset.Flags & SettingsItemProjectileFlags.NoDestroy) != SettingsItemProjectileFlags.NoDestroy);
+            proj.DestroyAfterHit = ((pset.Flags & SettingsItemProjectileFlags.Bouncy) != SettingsItemProjectileFlags.Bouncy);
             proj.Heavy = ((pset.Flags & SettingsItemProjectileFlags.Heavy) == SettingsItemProjectileFlags.Heavy);
             proj.HighInertia = ((pset.Flags & SettingsItemProjectileFlags.HighInertia) == SettingsItemProjectileFlags.HighInertia);
             proj.Lifetime = pset.Lifetime;
@@ -424,7 +424,7 @@ namespace BefuddledBears.Puzzle.Players
             if (!ballEffectSet.RequireSource || iew.Source != null)
             {
                 GatherAffected(iew.Source, iew.MatchColor, iew.HitPosition, iew.HitAngle, ballEffectSet, scoringList);
-                if(ballEffectSet.GatheringType != SettingsItemBallGatheringType.AllInStage) scene.RecordsKeeper.RecordChain(iew.PlayerIndex, scoringList.Count);
+                if(ballEffectSet.GatheringType != SettingsItemBallGatheringType.All) scene.RecordsKeeper.RecordChain(iew.PlayerIndex, scoringList.Count);
 
                 // Ball effects
                 Scorer.Reset();
@@ -433,12 +433,12 @@ namespace BefuddledBears.Puzzle.Players
                 Scorer.Critical = (iew.Critical == CriticalMode.Critical);
                 switch (ballEffectSet.EffectType)
                 {
-                    case SettingsItemBallEffectType.DamageBalls: ItemEffectDamage(iew.PlayerIndex, ballEffectSet); break;
-                    case SettingsItemBallEffectType.SetBallColor: ItemEffectSetColor(iew.PlayerIndex, ballEffectSet, iew.MatchColor); break;
-                    case SettingsItemBallEffectType.SetBallDamage: ItemEffectSetDamage(iew.PlayerIndex, ballEffectSet, iew.Source); break;
-                    case SettingsItemBallEffectType.MakeExplosion: ItemEffectExplosion(iew.PlayerIndex, ballEffectSet, iew.HitAngle, iew.Critical == CriticalMode.Critical); break;
-                    case SettingsItemBallEffectType.TransformBall: ItemEffectTransform(iew.PlayerIndex, iew.FromSlot, ballEffectSet, iew.Source, iew.Critical == CriticalMode.Critical); break;
-                    case SettingsItemBallEffectType.ScoreEffectOnly: ItemEffectPlainScore(iew.PlayerIndex, ballEffectSet); break;
+                    case SettingsItemBallEffectType.Damage: ItemEffectDamage(iew.PlayerIndex, ballEffectSet); break;
+                    case SettingsItemBallEffectType.ColorSet: ItemEffectSetColor(iew.PlayerIndex, ballEffectSet, iew.MatchColor); break;
+                    case SettingsItemBallEffectType.DamageSet: ItemEffectSetDamage(iew.PlayerIndex, ballEffectSet, iew.Source); break;
+                    case SettingsItemBallEffectType.Explosion: ItemEffectExplosion(iew.PlayerIndex, ballEffectSet, iew.HitAngle, iew.Critical == CriticalMode.Critical); break;
+                    case SettingsItemBallEffectType.Transform: ItemEffectTransform(iew.PlayerIndex, iew.FromSlot, ballEffectSet, iew.Source, iew.Critical == CriticalMode.Critical); break;
+                    case SettingsItemBallEffectType.PlainScore: ItemEffectPlainScore(iew.PlayerIndex, ballEffectSet); break;
                     case SettingsItemBallEffectType.BizarreLoot: ItemEffectBizarreLoot(iew.PlayerIndex, ballEffectSet); break;
                 }
                 StandardScoring(iew.Critical == CriticalMode.NormalAddMeter, iew.FromSlot);
@@ -508,9 +508,9 @@ namespace BefuddledBears.Puzzle.Players
             bool random = false;
             switch (args.Mode)
             {
-                case SettingsBallEffectArgsColorSetType.SameColor: setTo = matchColor; break;
+                case SettingsBallEffectArgsColorSetType.Match: setTo = matchColor; break;
                 case SettingsBallEffectArgsColorSetType.Wild: setTo = BallColor.Wild; break;
-                case SettingsBallEffectArgsColorSetType.RandomColor: random = true; break;
+                case SettingsBallEffectArgsColorSetType.Randomize: random = true; break;
             }
             Scorer.ChainNumber = 0;
             foreach (var ball in scoringList)
@@ -535,7 +535,7 @@ namespace BefuddledBears.Puzzle.Players
         {
             var args = (SettingsBallEffectArgsDamageSet)effect.EffectArgs;
             int setTo = -1;
-            if (args.Mode == SettingsBallEffectArgsDamageSetType.Irreparable)
+            if (args.Mode == SettingsBallEffectArgsDamageSetType.Crumbled)
             {
                 setTo = int.MaxValue;
             }
@@ -585,7 +585,7 @@ namespace BefuddledBears.Puzzle.Players
             PhysicsObjects.BallUserMade ball;
             switch (earg.Type)
             {
-                case SettingsBallEffectArgsTransformType.Attraction:
+                case SettingsBallEffectArgsTransformType.Attractor:
                     {
                         var arg = (SettingsBallEffectArgsTransformAttr)earg;
                         var magnet = BallMagnet.Retrieve(scene);
@@ -654,16 +654,16 @@ namespace BefuddledBears.Puzzle.Players
         {
             switch (effect.GatheringType)
             {
-                case SettingsItemBallGatheringType.Cross: ChainingLogic.FigureChainedBalls(source, (int)effect.GatheringArg, 1.6770833f, list); break;
-                case SettingsItemBallGatheringType.JustTheOne:
+                case SettingsItemBallGatheringType.Chained: ChainingLogic.FigureChainedBalls(source, (int)effect.GatheringArg, 1.6770833f, list); break;
+                case SettingsItemBallGatheringType.Hit:
                     {
                         if (source is BallScoring) list.Add((BallScoring)source);
                     }
                     break;
-                case SettingsItemBallGatheringType.AllInStage: list.AddRange(scene.Stage.BallScoringCollection); break;
-                case SettingsItemBallGatheringType.AroundImpact: CatchAreaLogic.FindInCircle(scene, hitPos, effect.GatheringArg * 0.7986111f, BallColor.Wild, list); break;
-                case SettingsItemBallGatheringType.ColorAroundImpact: CatchAreaLogic.FindInCircle(scene, hitPos, effect.GatheringArg * 0.7986111f, matchColor, list); break;
-                case SettingsItemBallGatheringType.AlongSpokes: CatchSpokeLogic.FindAlongSpokes(scene, hitPos, hitAngle, (int)effect.GatheringArg, matchColor, list); break;
+                case SettingsItemBallGatheringType.All: list.AddRange(scene.Stage.BallScoringCollection); break;
+                case SettingsItemBallGatheringType.RadiusWild: CatchAreaLogic.FindInCircle(scene, hitPos, effect.GatheringArg * 0.7986111f, BallColor.Wild, list); break;
+                case SettingsItemBallGatheringType.Radius: CatchAreaLogic.FindInCircle(scene, hitPos, effect.GatheringArg * 0.7986111f, matchColor, list); break;
+                case SettingsItemBallGatheringType.Spokes: CatchSpokeLogic.FindAlongSpokes(scene, hitPos, hitAngle, (int)effect.GatheringArg, matchColor, list); break;
             }
         }
     }

@@ -151,7 +151,7 @@ namespace BefuddledBears.Puzzle.PhysicsObjects {
       PlayerInfo pinfo = Scene.Players[PlayerIndex];
       if (pinfo.StatsChange) {
         RefreshMovementSpeed();
-        bool shouldBeArmored = pinfo.HasSpecial(BefuddledBearsSettings.SettingsAuraSpecial.ArmorType);
+        bool shouldBeArmored = pinfo.HasSpecial(BefuddledBearsSettings.SettingsAuraSpecial.TouchDestroy);
         if (shouldBeArmored != armorActive) {
           armorActive = shouldBeArmored;
           if (armorActive)

@@ -112,7 +112,7 @@ namespace BefuddledBears.Puzzle.Players
             this.MovementSpeed = ((float)(Math.PI * 2)) / StatValue(4, 3f, -1f);
             this.SpecialFlags = Auras.Specials;
             // could simplify but have separate cooldown ticks to track stuff for GUI icons
-            bool quick = HasSpecial(BefuddledBearsSettings.SettingsAuraSpecial.QuickCooldown);
+            bool quick = HasSpecial(BefuddledBearsSettings.SettingsAuraSpecial.FastCooldowns);
             foreach (Cooldown timer in this.ItemCooldowns)
             {
                 timer.Quickened = quick;
@@ -122,14 +122,14 @@ namespace BefuddledBears.Puzzle.Players
 
         public void AttemptSetActiveItemSlot(int slot)
         {
-            if (!HasSpecial(BefuddledBearsSettings.SettingsAuraSpecial.NoActiveItem))
+            if (!HasSpecial(BefuddledBearsSettings.SettingsAuraSpecial.LockActiveItem))
             {
                 this.ActiveItemSlot = slot;
                 // set these flags appropriately; don't want dictionary lookups in InputManager, so precalc this stuff
                 var targeting = data.ItemSettings[ItemIDs[slot]].TargetingType;
-                this.ActiveItemAiming = (targeting == BefuddledBearsSettings.SettingsItemTargetingType.Player ||
-                    targeting == BefuddledBearsSettings.SettingsItemTargetingType.AimingMarker);
-                this.ActiveItemMarker = (targeting == BefuddledBearsSettings.SettingsItemTargetingType.AimingMarker);
+                this.ActiveItemAiming = (targeting == BefuddledBearsSettings.SettingsItemTargetingType.Projectile ||
+                    targeting == BefuddledBearsSettings.SettingsItemTargetingType.RayCast);
+                this.ActiveItemMarker = (targeting == BefuddledBearsSettings.SettingsItemTargetingType.RayCast);
             }
         }
 

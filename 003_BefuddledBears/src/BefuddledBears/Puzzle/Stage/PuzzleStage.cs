@@ -94,15 +94,15 @@ namespace BefuddledBears.Puzzle.Stage {
             State = new StageState(scene);
 
             ControllerAttractor = new Controllers.ControllerAttractor(scene) {
-                FollowTag = SettingsAuraSpecial.BallFollowPlayer,
-                ReverseForceTag = SettingsAuraSpecial.BallFieldReverse,
-                ZeroForceTag = SettingsAuraSpecial.BallFieldBlock,
+                FollowTag = SettingsAuraSpecial.TargetMagnet,
+                ReverseForceTag = SettingsAuraSpecial.RevForce,
+                ZeroForceTag = SettingsAuraSpecial.ZeroForce,
                 FollowPower = 40f
             };
             physicsWorld.AddController(ControllerAttractor);
 
             ControllerLoot = new Controllers.ControllerAttractor(scene) {
-                FollowTag = SettingsAuraSpecial.LootFollow,
+                FollowTag = SettingsAuraSpecial.LootMagnet,
                 ReverseForceTag = SettingsAuraSpecial.None,
                 ZeroForceTag = SettingsAuraSpecial.None,
                 FollowPower = 80f

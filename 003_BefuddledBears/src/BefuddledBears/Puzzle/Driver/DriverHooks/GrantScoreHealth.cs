@@ -81,7 +81,7 @@ namespace BefuddledBears.Puzzle.Driver {
           if (scene.PlayerManager.IsPlayerActive((PlayerIndex)i) && !scene.Players[i].Frozen) {
 
             // Players can become immune to zero point gains.
-            if (scoreGain > 0 || !scene.Players[i].HasSpecial(SettingsAuraSpecial.Mocha)) {
+            if (scoreGain > 0 || !scene.Players[i].HasSpecial(SettingsAuraSpecial.ScoreGuard)) {
               scene.Players.GainScoreAndDisplay(i, -1, scoreGain * scoreProportion[i]);
             }
           }

@@ -72,7 +72,7 @@ namespace BefuddledBears.Puzzle.Players
                     score *= scene.Players[CurrentPlayer].Auras.ColorBonuses[BallColorTools.ColorIndex[hit.Color]];
                 }
             }
-            if (score < 0 && CurrentPlayer >= 0 && scene.Players[CurrentPlayer].HasSpecial(SettingsAuraSpecial.RedLucyMatch))
+            if (score < 0 && CurrentPlayer >= 0 && scene.Players[CurrentPlayer].HasSpecial(SettingsAuraSpecial.ScoreGuard))
             {
                 score = 0;
             }
