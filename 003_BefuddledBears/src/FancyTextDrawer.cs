@@ -98,16 +98,16 @@ namespace BefuddledBears.Common
 				switch (item.Type)
 				{
 					//case parse
-					case SettingsFancyTextItemType.Parse:
+					case SettingsFancyTextItemType.NewLine:
 					//Case fontsize
-					case SettingsFancyTextItemType.FontSize:
+					case SettingsFancyTextItemType.LineHeightFont:
 					//Case reset
-					case SettingsFancyTextItemType.Reset:
+					case SettingsFancyTextItemType.LineHeightVar:
 					//Case justify
 					case SettingsFancyTextItemType.Justify:
 
 						//Check if there is a line waiting to be parsed
-						if (item.Type == SettingsFancyTextItemType.Parse)
+						if (item.Type == SettingsFancyTextItemType.NewLine)
 						{
 							//Parse is next in line
 							waitingForParse = true;
@@ -127,7 +127,7 @@ namespace BefuddledBears.Common
 						}
 
 						//Check if this is a parse
-						if (item.Type == SettingsFancyTextItemType.Parse)
+						if (item.Type == SettingsFancyTextItemType.NewLine)
 						{
 							//Update the cumulative line height with the current item's line height
 							cumLineHeight += memory.LineHeight;
@@ -139,12 +139,12 @@ namespace BefuddledBears.Common
 						//Done
 						break;
 					//Case string
-					case SettingsFancyTextItemType.String:
+					case SettingsFancyTextItemType.Text:
 						//Parse is waiting to after this item is read in
 						waitingForParse = true;
 						break;
 					//Case icon
-					case SettingsFancyTextItemType.Icon:
+					case SettingsFancyTextItemType.Sprite:
 						//Parse is waiting to after this item is read in
 						waitingForParse = true;
 						break;
@@ -153,11 +153,11 @@ namespace BefuddledBears.Common
 						//Parse is not waiting to after this item is read in
 						break;
 					//Case spritesheet
-					case SettingsFancyTextItemType.SpriteSheet:
+					case SettingsFancyTextItemType.Sheet:
 						//Parse is not waiting to after this item is read in
 						break;
 					//Case color
-					case SettingsFancyTextItemType.Color:
+					case SettingsFancyTextItemType.TextColor:
 						//Parse is not waiting to after this item is read in
 						break;
 					//Default
@@ -202,7 +202,7 @@ namespace BefuddledBears.Common
 				switch(item.Type)
 				{
 					//The item is a string
-					case SettingsFancyTextItemType.String:
+					case SettingsFancyTextItemType.Text:
 						//cast to a string
 						string str = (item as SettingsFancyTextItemString).String;
 
@@ -231,7 +231,7 @@ namespace BefuddledBears.Common
 						break;
 
 					//The item is an icon
-					case SettingsFancyTextItemType.Icon:
+					case SettingsFancyTextItemType.Sprite:
 						//String is the icon name
 						Rectangle iconSrcRect = parent.Sheets[memory.Sheet].SourceRectangle((item as SettingsFancyTextItemString).String);
 
@@ -265,7 +265,7 @@ namespace BefuddledBears.Common
 						break;
 					
 					//SpriteSheet
-					case SettingsFancyTextItemType.SpriteSheet:
+					case SettingsFancyTextItemType.Sheet:
 						//Cast the item to the int type and read it in, this is the active sheet
 						memory.Sheet = (item as SettingsFancyTextItemInt).Number;
 
@@ -273,7 +273,7 @@ namespace BefuddledBears.Common
 						break;
 
 					//Color
-					case SettingsFancyTextItemType.Color:
+					case SettingsFancyTextItemType.TextColor:
 						//Cast the item to the color type and read it in, this is the active color
 						memory.Color = (item as SettingsFancyTextItemColor).Color;
 
@@ -289,7 +289,7 @@ namespace BefuddledBears.Common
 						break;
 
 					//FontSize
-					case SettingsFancyTextItemType.FontSize:
+					case SettingsFancyTextItemType.LineHeightFont:
 						//Cast the item to the int type and read in the line spacing of that font
 						memory.LineHeight = parent.Fonts[(item as SettingsFancyTextItemInt).Number].LineSpacing;
 						useLineHeight = false;
@@ -298,7 +298,7 @@ namespace BefuddledBears.Common
 						break;
 
 					//Case reset
-					case SettingsFancyTextItemType.Reset:
+					case SettingsFancyTextItemType.LineHeightVar:
 						//Line height is to be overriden
 						useLineHeight = true;
 						//Exit

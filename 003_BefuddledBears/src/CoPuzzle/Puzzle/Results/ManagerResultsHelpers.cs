@@ -172,11 +172,11 @@ namespace BefuddledBears.Puzzle.Results
         {
             switch (set.OpenType)
             {
-                case SettingsUnlockItem.Bear:
+                case SettingsUnlockItem.Character:
                     return !profiles[pindex].UnlockedChars.Contains(set.OpenID[0]);
                 case SettingsUnlockItem.Item:
                     return !profiles[pindex].UnlockedItems.Contains(set.OpenID[0]);
-                case SettingsUnlockItem.StoryStage:
+                case SettingsUnlockItem.Story:
                     return (profiles[pindex].UnlockedActs[set.OpenID[0]] & (1 << set.OpenID[1])) == 0;
                 case SettingsUnlockItem.ChallengeKey:
                     return !profiles[pindex].UnlockedChallengeKeys.Contains(set.OpenID[0]);
@@ -190,13 +190,13 @@ namespace BefuddledBears.Puzzle.Results
         {
             switch (set.OpenType)
             {
-                case SettingsUnlockItem.Bear:
+                case SettingsUnlockItem.Character:
                     profiles[pindex].UnlockedChars.Add(set.OpenID[0]);
                     break;
                 case SettingsUnlockItem.Item:
                     profiles[pindex].UnlockedItems.Add(set.OpenID[0]);
                     break;
-                case SettingsUnlockItem.StoryStage:
+                case SettingsUnlockItem.Story:
                     profiles[pindex].UnlockedActs[set.OpenID[0]] |= (1 << set.OpenID[1]);
                     break;
                 case SettingsUnlockItem.ChallengeKey:
@@ -209,21 +209,21 @@ namespace BefuddledBears.Puzzle.Results
         {
             switch (set.ConditionType)
             {
-                case SettingsUnlockCondition.Always:
-                case SettingsUnlockCondition.HighScore:
-                case SettingsUnlockCondition.NoItem:
-                case SettingsUnlockCondition.FullComplete:
+                case SettingsUnlockCondition.Complete:
+                case SettingsUnlockCondition.Score:
+                case SettingsUnlockCondition.ItemUse:
+                case SettingsUnlockCondition.TargetDestroys:
                     return IsStage(set.ConditionData);
 
-                case SettingsUnlockCondition.NoDeath:
+                case SettingsUnlockCondition.MaxTargetCount:
                     return IsStage(set.ConditionData)
                         && scene.RecordsKeeper.MaxBallCount <= set.ConditionData[3];
 
-                case SettingsUnlockCondition.SpeedRun:
+                case SettingsUnlockCondition.LongTime:
                     return IsStage(set.ConditionData)
                         && scene.RecordsKeeper.PlayTime.TotalSeconds >= set.ConditionData[3];
 
-                case SettingsUnlockCondition.UnderTime:
+                case SettingsUnlockCondition.ShortTime:
                     return IsStage(set.ConditionData)
                         && scene.RecordsKeeper.PlayTime.TotalSeconds <= set.ConditionData[3];
 
@@ -237,7 +237,7 @@ namespace BefuddledBears.Puzzle.Results
             switch (set.ConditionType)
             {
                 // Full unlock conditions
-                case SettingsUnlockCondition.All: // Needs to be done on each character
+                case SettingsUnlockCondition.AllBonuses: // Needs to be done on each character
                     for (int i = 0; i < set.ConditionData.Length; i++)
                     {
                         if ((profiles[pindex].UnlockedActs[set.ConditionData[i]] & AllBonusMask) != AllBonusMask)
@@ -247,22 +247,22 @@ namespace BefuddledBears.Puzzle.Results
                     }
                     return true;
 
-                case SettingsUnlockCondition.GenderSwap:
+                case SettingsUnlockCondition.CounterBonus:
                     return profiles[pindex].Counters[1] >= set.ConditionData[0];
 
-                case SettingsUnlockCondition.Challenge:
+                case SettingsUnlockCondition.CounterChallenge:
                     return profiles[pindex].Counters[2] >= set.ConditionData[0];
 
-                case SettingsUnlockCondition.NStages:
+                case SettingsUnlockCondition.CounterGames:
                     return profiles[pindex].Counters[0] >= set.ConditionData[0];
 
-                case SettingsUnlockCondition.Multiplayer:
+                case SettingsUnlockCondition.CounterMultiplayer:
                     return profiles[pindex].Counters[3] >= set.ConditionData[0];
 
-                case SettingsUnlockCondition.NoItem:
+                case SettingsUnlockCondition.ItemUse:
                     return scene.RecordsKeeper.Players[pindex].ItemsUsed <= set.ConditionData[3];
 
-                case SettingsUnlockCondition.NChallengeKeys:
+                case SettingsUnlockCondition.Keys:
                     for (int i = 0; i < set.ConditionData.Length; i++)
                     {
                         if (!profiles[pindex].UnlockedChallengeKeys.Contains(set.ConditionData[i]))
@@ -272,23 +272,23 @@ namespace BefuddledBears.Puzzle.Results
                     }
                     return true;
 
-                case SettingsUnlockCondition.NBalls:
+                case SettingsUnlockCondition.LifetimeDestroys:
                     return profiles[pindex].Counters[4] >= set.ConditionData[0];
 
-                case SettingsUnlockCondition.NItems:
+                case SettingsUnlockCondition.LifetimeItemUses:
                     return profiles[pindex].Counters[7] >= set.ConditionData[0];
 
-                case SettingsUnlockCondition.NPowerups:
+                case SettingsUnlockCondition.LifetimePowerups:
                     return profiles[pindex].Counters[5] >= set.ConditionData[0];
 
-                case SettingsUnlockCondition.NScore:
+                case SettingsUnlockCondition.LifetimeScore:
                     return profiles[pindex].Counters[6] >= set.ConditionData[0];
                 
                 // Appear/conditional actions
-                case SettingsUnlockCondition.HighScore:
+                case SettingsUnlockCondition.Score:
                     return scene.RecordsKeeper.Players[pindex].Score >= set.ConditionData[3];
 
-                case SettingsUnlockCondition.FullComplete:
+                case SettingsUnlockCondition.TargetDestroys:
                     return scene.RecordsKeeper.Players[pindex].BallsDestroyed >= set.ConditionData[3];
 
                 default:
@@ -325,12 +325,12 @@ namespace BefuddledBears.Puzzle.Results
                 ChoicesChallenge cc = scene.Choices.ChallengeChoices;
                 SettingsChallengeRule rc = scene.DataManager.ChallengeRuleSettings[cc.RuleID];
 
-                if (rc.Rule == SettingsChallengeType.Stage)
+                if (rc.Rule == SettingsChallengeType.Preset)
                 {
                     StageType = 1;
                     for (int i = 0; i < rc.Options.Length; i++)
                     {
-                        if (scene.DataManager.ChallengeOptionSettings[rc.Options[i]].Type == SettingsChallengeOptionType.ChooseStage)
+                        if (scene.DataManager.ChallengeOptionSettings[rc.Options[i]].Type == SettingsChallengeOptionType.Driver)
                         {
                             StageID1 = cc.OptionItemIDs[i];
                         }

@@ -12,28 +12,28 @@ namespace BefuddledBears.Selection
     {
         private static int[] RuleOrdering =
         {
-            (int)SettingsChallengeType.Standard,
-            (int)SettingsChallengeType.ForeverElectric,
-            (int)SettingsChallengeType.Deflective,
-            (int)SettingsChallengeType.Separate,
-            (int)SettingsChallengeType.JustForFun
+            (int)SettingsChallengeType.ScoreLimit,
+            (int)SettingsChallengeType.TimedScore,
+            (int)SettingsChallengeType.Survival,
+            (int)SettingsChallengeType.ItemLimit,
+            (int)SettingsChallengeType.Preset
         };
         private static SettingsChallengeOptionType[] OptionOrdering =
         {
-            SettingsChallengeOptionType.BallBuoyancy,
-            SettingsChallengeOptionType.LucyTouch,
-            SettingsChallengeOptionType.ValakTouch,
-            SettingsChallengeOptionType.ShootSpeed,
-            SettingsChallengeOptionType.MaxPower,
-            SettingsChallengeOptionType.BarRefractoryPeriod,
-            SettingsChallengeOptionType.PowersPerRound,
-            SettingsChallengeOptionType.FireThreshold,
-            SettingsChallengeOptionType.FireRefractoryPeriod,
-            SettingsChallengeOptionType.CriticalRefractoryPeriod,
-            SettingsChallengeOptionType.TransformRefractoryPeriod,
-            SettingsChallengeOptionType.MultiplierUpgrades,
-            SettingsChallengeOptionType.RGBTransforms,
-            SettingsChallengeOptionType.ComboRoundEnd
+            SettingsChallengeOptionType.Map,
+            SettingsChallengeOptionType.ScoreLimit,
+            SettingsChallengeOptionType.TimeLimit,
+            SettingsChallengeOptionType.ItemLimit,
+            SettingsChallengeOptionType.TargetLimit,
+            SettingsChallengeOptionType.TargetColors,
+            SettingsChallengeOptionType.TargetStrength,
+            SettingsChallengeOptionType.Gimmick,
+            SettingsChallengeOptionType.ScoreReset,
+            SettingsChallengeOptionType.Loot,
+            SettingsChallengeOptionType.Spawning,
+            SettingsChallengeOptionType.Hazards,
+            SettingsChallengeOptionType.Attractor,
+            SettingsChallengeOptionType.Driver
         };
 
         private static ItemComparer Comparer = new ItemComparer();
@@ -110,7 +110,7 @@ namespace BefuddledBears.Selection
             {
                 SettingsChallengeRule rsettings = Scene.DataManager.ChallengeRuleSettings[ri];
                 Scene.LoadParse(rsettings.InfoDesc);
-                Rule r = null;
+                Rule r = new Rule(ri, rsettings.Options.Length);
                 for (int i = 0; i < RuleOrdering.Length; i++)
                 {
                     if (ri == RuleOrdering[i])
@@ -200,7 +200,7 @@ namespace BefuddledBears.Selection
         {
             for (int optSIndex = 0; optSIndex < rules[ruleID].OptionOrdering.Length; optSIndex++)
             {
-                int thisOptID = OptionIDFromRuleSprIndex(selectedRuleID, optSIndex);
+                int thisOptID = OptionIDFromRuleSprIndex(ruleID, optSIndex);
                 if (optionID == thisOptID)
                 {
                     return optSIndex;
@@ -271,11 +271,11 @@ namespace BefuddledBears.Selection
             }
             if (!foundOption)
             {
-                SelectOption(0);
+                SelectOption(r.OptionOrdering.Length > 0 ? OptionIDFromRuleSprIndex(ruleID, 0) : 0);
             }
             RefreshSelectedRule();
 
-            if (Scene.DataManager.ChallengeRuleSettings[ruleID].Rule == SettingsChallengeType.JustForFun)
+            if (Scene.DataManager.ChallengeRuleSettings[ruleID].Rule == SettingsChallengeType.Preset)
             {
                 sprites.SetTeamsAvailable(false);
                 for (int i = 0; i < Scene.PlayerManager.MaxPlayers; i++)
@@ -429,7 +429,7 @@ namespace BefuddledBears.Selection
 
         public override void HandleTriggeredInput(Microsoft.Xna.Framework.PlayerIndex playerIndex, SceneCharSelectButton button, Vector2 cursorPosition, CursorHandle cursorOver)
         {
-            if (button == SceneCharSelectButton.Interact)
+            if (button == SceneCharSelectButton.Forward)
             {
                 if (cursorOver is ChandleChallengeButton)
                 {

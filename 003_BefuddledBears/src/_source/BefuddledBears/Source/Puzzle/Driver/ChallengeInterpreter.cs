@@ -18,7 +18,7 @@ namespace BefuddledBears.Puzzle.Driver
 
             EnumerateOptions(data, rset, choices, (oset, choice) =>
             {
-                if (oset.Type == SettingsChallengeOptionType.Level)
+                if (oset.Type == SettingsChallengeOptionType.Map)
                 {
                     mapID = DriverManager.DoubleToInt(choice.Data[0]);
                 }
@@ -36,11 +36,11 @@ namespace BefuddledBears.Puzzle.Driver
             var type = rset.Rule;
 
             // if infinite mode, just needs some driver settings from its option
-            if (type == SettingsChallengeType.InfiniteMode)
+            if (type == SettingsChallengeType.Preset)
             {
                 EnumerateOptions(data, rset, choices, (oset, choice) =>
                 {
-                    if (oset.Type == SettingsChallengeOptionType.InfiniteBonus)
+                    if (oset.Type == SettingsChallengeOptionType.Driver)
                     {
                         DriverSettingsReader.Read(data.DriverSettings[DriverManager.DoubleToInt(choice.Data[0])], creator);
                     }
@@ -54,14 +54,14 @@ namespace BefuddledBears.Puzzle.Driver
 
                 switch (type)
                 {
-                    case SettingsChallengeType.TargetScore:
+                    case SettingsChallengeType.ScoreLimit:
                         {
                             // first find the necessary score to win
                             var score = 0;
 
                             EnumerateOptions(data, rset, choices, (oset, choice) =>
                               {
-                                  if (oset.Type == SettingsChallengeOptionType.ScoreGoal)
+                                  if (oset.Type == SettingsChallengeOptionType.ScoreLimit)
                                   {
                                       score = DriverManager.DoubleToInt(choice.Data[0]);
                                   }
@@ -71,14 +71,14 @@ namespace BefuddledBears.Puzzle.Driver
                             creator.CreateCondition(StageCreator.ConditionType.Score, true, score);
                         }
                         break;
-                    case SettingsChallengeType.TargetUse:
+                    case SettingsChallengeType.ItemLimit:
                         {
                             // first find the necessary uses to win
                             var use = 0;
 
                             EnumerateOptions(data, rset, choices, (oset, choice) =>
                               {
-                                  if (oset.Type == SettingsChallengeOptionType.UseGoal)
+                                  if (oset.Type == SettingsChallengeOptionType.ItemLimit)
                                   {
                                       use = DriverManager.DoubleToInt(choice.Data[0]);
                                   }
@@ -90,14 +90,14 @@ namespace BefuddledBears.Puzzle.Driver
                             usesScore = true;
                         }
                         break;
-                    case SettingsChallengeType.TimeLimit:
+                    case SettingsChallengeType.TimedScore:
                         {
                             // first find the time limit
                             var time = 0;
 
                             EnumerateOptions(data, rset, choices, (oset, choice) =>
                               {
-                                  if (oset.Type == SettingsChallengeOptionType.TimeGoal)
+                                  if (oset.Type == SettingsChallengeOptionType.TimeLimit)
                                   {
                                       time = DriverManager.DoubleToInt(choice.Data[0]);
                                   }
@@ -109,7 +109,7 @@ namespace BefuddledBears.Puzzle.Driver
                             usesScore = true;
                         }
                         break;
-                    case SettingsChallengeType.DestroyAll:
+                    case SettingsChallengeType.Survival:
                         usesScore = true;
                         usesTime = true;
                         break;
@@ -124,7 +124,7 @@ namespace BefuddledBears.Puzzle.Driver
 
                 EnumerateOptions(data, rset, choices, (oset, choice) =>
                 {
-                    if (oset.Type == SettingsChallengeOptionType.TargetCount)
+                    if (oset.Type == SettingsChallengeOptionType.TargetLimit)
                     {
                         targCount = DriverManager.DoubleToInt(choice.Data[0]);
                     }
@@ -132,7 +132,7 @@ namespace BefuddledBears.Puzzle.Driver
 
 
                 // create target clear mode stuff
-                creator.CreateCondition(StageCreator.ConditionType.BallCount, type == SettingsChallengeType.DestroyAll, targCount);
+                creator.CreateCondition(StageCreator.ConditionType.BallCount, type == SettingsChallengeType.Survival, targCount);
 
                 // do the score/time counters as necessary
                 if (usesScore)
@@ -159,7 +159,7 @@ namespace BefuddledBears.Puzzle.Driver
                 EnumerateOptions(data, rset, choices, (oset, choice) =>
                 {
                     // behavioral pace
-                    if (oset.Type == SettingsChallengeOptionType.SpawnerSpeed)
+                    if (oset.Type == SettingsChallengeOptionType.TargetColors)
                     {
                         if (DriverManager.DoubleToBool(choice.Data[0]))
                         {
@@ -180,7 +180,7 @@ namespace BefuddledBears.Puzzle.Driver
                     }
 
                     // color makeup
-                    if (oset.Type == SettingsChallengeOptionType.TargetColors)
+                    if (oset.Type == SettingsChallengeOptionType.TargetStrength)
                     {
                         switch (DriverManager.DoubleToInt(choice.Data[0]))
                         {
@@ -212,7 +212,7 @@ namespace BefuddledBears.Puzzle.Driver
                     }
 
                     // spawn pacing
-                    if (oset.Type == SettingsChallengeOptionType.SpawnerPacing)
+                    if (oset.Type == SettingsChallengeOptionType.Spawning)
                     {
                         switch (DriverManager.DoubleToInt(choice.Data[0]))
                         {
@@ -249,7 +249,7 @@ namespace BefuddledBears.Puzzle.Driver
                 attractorType = 0;
                 EnumerateOptions(data, rset, choices, (oset, choice) =>
                 {
-                    if (oset.Type == SettingsChallengeOptionType.AttractorType)
+                    if (oset.Type == SettingsChallengeOptionType.Attractor)
                     {
                         switch (DriverManager.DoubleToInt(choice.Data[0]))
                         {
@@ -322,7 +322,7 @@ namespace BefuddledBears.Puzzle.Driver
                 {
                     switch (oset.Type)
                     {
-                        case SettingsChallengeOptionType.SpawnerExtra:
+                        case SettingsChallengeOptionType.Gimmick:
                             {
                                 switch (DriverManager.DoubleToInt(choice.Data[0]))
                                 {
@@ -353,7 +353,7 @@ namespace BefuddledBears.Puzzle.Driver
                                 }
                             }
                             break;
-                        case SettingsChallengeOptionType.ScoreResets:
+                        case SettingsChallengeOptionType.ScoreReset:
                             {
                                 if ((double)choice.Data[0] > 0)
                                 {
@@ -361,7 +361,7 @@ namespace BefuddledBears.Puzzle.Driver
                                 }
                             }
                             break;
-                        case SettingsChallengeOptionType.PowerupType:
+                        case SettingsChallengeOptionType.Loot:
                             {
                                 // chances depend on the strongest target color
                                 int[] chanceOrder;
@@ -413,7 +413,7 @@ namespace BefuddledBears.Puzzle.Driver
                                 }
                             }
                             break;
-                        case SettingsChallengeOptionType.ActivePowers:
+                        case SettingsChallengeOptionType.Hazards:
                             {
                                 int entHex, entLine, rotchance, rotspeed;
 
