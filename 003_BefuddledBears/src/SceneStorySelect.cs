@@ -635,7 +635,7 @@ namespace BefuddledBears.StorySelect
 			SettingsStoryAct currentAct = DataManager.StorySettings[story].Acts[act];
 
 			//Check the act type
-			if (currentAct.ActType != SettingsStoryActType.Selection)
+			if (currentAct.ActType != SettingsStoryActType.Epilogue)
 			{
 				//Cache the player options
 				ChoicesPlayer player = Choices.PlayerChoices[activePlayer];
@@ -684,21 +684,21 @@ namespace BefuddledBears.StorySelect
 			switch (currentAct.ActType)
 			{
 				//Comic
-				case SettingsStoryActType.Comic:
+				case SettingsStoryActType.Act:
 					//Load the comic scene, but surround it in a splash screen
 					LoadScene(new SceneComicSplash(new SceneCharSelect(Choices),
 						currentAct.ComicTexture, currentAct.ComicDesc));
 					break;
 
 				//Selection
-				case SettingsStoryActType.Selection:
+				case SettingsStoryActType.Epilogue:
 					//Load the story select scene, but surround it in a splash screen
 					LoadScene(new SceneComicSplash(new SceneStorySelect(Choices),
 						currentAct.ComicTexture, currentAct.ComicDesc));
 					break;
 
 				//Character Select
-				case SettingsStoryActType.CharacterSelect:
+				case SettingsStoryActType.Bonus:
 					//Load the character selection
 					LoadScene(new SceneCharSelect(Choices));
 					break;

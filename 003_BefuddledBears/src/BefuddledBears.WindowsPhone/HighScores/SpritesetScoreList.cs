@@ -138,14 +138,14 @@ namespace BefuddledBears.HighScores
             PositionableHelper.SnapOrigin(ssli.CompDate, PositionablePoint.LeftMiddle);
             switch (this.HighScoreType)
             {
-                case BefuddledBearsSettings.SettingsHighScoreType.Best_Game_Total:
-                case BefuddledBearsSettings.SettingsHighScoreType.Number_Items_Used:
+                case BefuddledBearsSettings.SettingsHighScoreType.Score:
+                case BefuddledBearsSettings.SettingsHighScoreType.ItemUse:
                     ssli.CompScore.NTStringBuilder.Clear();
                     ssli.CompScore.NTStringBuilder.AppendNumber(score);
                     break;
 
-                case BefuddledBearsSettings.SettingsHighScoreType.Fastest_Level_1_Hit_60:
-                case BefuddledBearsSettings.SettingsHighScoreType.Fastest_Level_3_Hit_60:
+                case BefuddledBearsSettings.SettingsHighScoreType.Time:
+                case BefuddledBearsSettings.SettingsHighScoreType.Survival:
                     int seconds = score % 60;
                     int minutes = score / 60;
                     ssli.CompScore.NTStringBuilder.Clear();

@@ -47,10 +47,10 @@ namespace BefuddledBears.Selection
 					case SettingsHighScoreType.Time:
 						spriteset.MatchObjective(ndex, "time", "Meet the objectives as fast as possible");
 						break;
-					case SettingsHighScoreType.Marathon:
+					case SettingsHighScoreType.Survival:
 						spriteset.MatchObjective(ndex, "marathon", "Survive for as long as possible");
 						break;
-					case SettingsHighScoreType.ItemUsed:
+					case SettingsHighScoreType.ItemUse:
 						spriteset.MatchObjective(ndex, "itemuse", "Use as few items as possible");
 						break;
 					default:

@@ -79,11 +79,11 @@ namespace BefuddledBears.Puzzle.Results
                         case SettingsHighScoreType.Score:
                             InsertHighScoresScore(ref date, ranker);
                             break;
-                        case SettingsHighScoreType.PlayTime:
-                        case SettingsHighScoreType.FastTime:
+                        case SettingsHighScoreType.Survival:
+                        case SettingsHighScoreType.Time:
                             InsertHighScoresPlayTime(ref date, ranker);
                             break;
-                        case SettingsHighScoreType.ItemUses:
+                        case SettingsHighScoreType.ItemUse:
                             InsertHighScoresItemUse(ref date, ranker);
                             break;
                     }

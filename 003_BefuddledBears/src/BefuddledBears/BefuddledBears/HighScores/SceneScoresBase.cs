@@ -78,8 +78,8 @@ namespace BefuddledBears.HighScores
             {
                 default: throw new ArgumentException();
                 case BefuddledBearsSettings.SettingsHighScoreType.Score: return "score";
-                case BefuddledBearsSettings.SettingsHighScoreType.Marathon: return "marathon";
-                case BefuddledBearsSettings.SettingsHighScoreType.Speedrun: return "time";
+                case BefuddledBearsSettings.SettingsHighScoreType.Survival: return "marathon";
+                case BefuddledBearsSettings.SettingsHighScoreType.Time: return "time";
                 case BefuddledBearsSettings.SettingsHighScoreType.ItemUse: return "itemuse";
             }
         }

@@ -151,18 +151,18 @@ namespace BefuddledBears.Puzzle.Driver
 			IObjDisplayManager[] displays = null;
 			switch (scene.DataManager.HighScoreSettings[id].Type)
 			{
-				case BefuddledBearsSettings.SettingsHighScoreType.SCORE:
+				case BefuddledBearsSettings.SettingsHighScoreType.Score:
 					displays = new IObjDisplayManager[scene.Players.ActiveTeams.Count];
 					for (int i = 0; i < displays.Length; i++)
 					{ displays[i] = new ObjDisplayScore(scene, false, scene.Players.ActiveTeams[i], teamObjColors[i]); }
 					break;
-				case BefuddledBearsSettings.SettingsHighScoreType.ITEMUSE:
+				case BefuddledBearsSettings.SettingsHighScoreType.ItemUse:
 					displays = new IObjDisplayManager[scene.Players.ActiveTeams.Count];
 					for (int i = 0; i < displays.Length; i++)
 					{ displays[i] = new ObjDisplayItemUseCounter(scene, scene.Players.ActiveTeams[i], teamObjColors[i]); }
 					break;
-				case BefuddledBearsSettings.SettingsHighScoreType.FINALFIREWORKS:
-				case BefuddledBearsSettings.SettingsHighScoreType.FINALTIME:
+				case BefuddledBearsSettings.SettingsHighScoreType.Survival:
+				case BefuddledBearsSettings.SettingsHighScoreType.Time:
 					displays = new IObjDisplayManager[] { new ObjDisplayPlayTime(scene, noTeamObjColor) };
 					break;
 			}
