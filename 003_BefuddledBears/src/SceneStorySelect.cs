@@ -279,7 +279,7 @@ namespace BefuddledBears.StorySelect
 			switch (type)
 			{
 				//User activation or deactivation
-				case PlayerEvent.Activation:
+				case PlayerEvent.PlayerActivity:
 					//Check if the player was activated or deactivated
 					if (PlayerManager.IsPlayerActive(pindex))
 					{
@@ -294,7 +294,7 @@ namespace BefuddledBears.StorySelect
 					break;
 
 				//Multisignin
-				case PlayerEvent.Multisignin:
+				case PlayerEvent.PlayerSignIn:
 					//Check if this player is waiting on the sign in
 					if (multiSignInWaiting == (int)pindex)
 					{

@@ -64,7 +64,7 @@ namespace BefuddledBears.Selection
                 s.Comp.HighlitIndex = s.Comp.NormalIndex + 1;
                 s.Chandle = new CHandleSpritesetTransition(cman, left);
                 s.Chandle.Highlightable = s.Comp;
-                s.Chandle.Direction = left ? CursorBoundaryDirection.Boundary : CursorBoundaryDirection.Bullseye;
+                s.Chandle.Direction = left ? CursorBoundaryDirection.Left : CursorBoundaryDirection.Right;
                 s.Chandle.CursorOrder = corder;
                 sprites[i] = s;
             }

@@ -121,19 +121,19 @@ namespace BefuddledBears.Common
                 SaveFileNotes notes = SaveFile.Notes;
                 SaveFile.Notes = SaveFileNotes.Blank;
 
-                if (TestNote(notes, SaveFileNotes.Saved))
+                if (TestNote(notes, SaveFileNotes.SaveSuccess))
                 {
                     Fire(GlobalSettingsEvent.Save);
                 }
-                if (TestNote(notes, SaveFileNotes.NoSave))
+                if (TestNote(notes, SaveFileNotes.SavingDisabled))
                 {
                     Fire(GlobalSettingsEvent.DisableSaving);
                 }
-                if (TestNote(notes, SaveFileNotes.UsingDefault))
+                if (TestNote(notes, SaveFileNotes.SwitchedToDefault))
                 {
                     Fire(GlobalSettingsEvent.UsingDefault);
                 }
-                if (TestNote(notes, SaveFileNotes.Loaded))
+                if (TestNote(notes, SaveFileNotes.Updated))
                 {
                     Fire(GlobalSettingsEvent.Update);
                 }

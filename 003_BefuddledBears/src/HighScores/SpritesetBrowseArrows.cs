@@ -83,7 +83,7 @@ namespace BefuddledBears.HighScores {
                     break;
                 case (BrowseArrowType.Exit):
                 default:
-                    dir = CursorBoundaryDirection.Up;
+                    dir = CursorBoundaryDirection.Top;
                     index = 4;
                     break;
             }

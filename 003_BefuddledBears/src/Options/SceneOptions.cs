@@ -115,7 +115,7 @@ namespace BefuddledBears.Options {
 		}
 
 		public void HandlePlayerEvent(PlayerEvent type, PlayerIndex pindex) {
-			if (type == PlayerEvent.SignedIn) RefreshPlayerSignedIn(pindex);
+			if (type == PlayerEvent.PlayerSignIn) RefreshPlayerSignedIn(pindex);
 		}
 
 		void RefreshPlayerSignedIn(PlayerIndex pindex) {

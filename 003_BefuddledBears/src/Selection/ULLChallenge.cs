@@ -77,7 +77,7 @@ namespace BefuddledBears.Selection
 
         public void HandlePlayerEvent(PlayerEvent type, PlayerIndex pindex)
         {
-            if (type == PlayerEvent.ProfileChange)
+            if (type == PlayerEvent.SettingsUpdate)
             {
                 needsUpdating = true;
             }

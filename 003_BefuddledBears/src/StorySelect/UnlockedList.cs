@@ -50,7 +50,7 @@ namespace BefuddledBears.StorySelect {
 
 
 		public void HandlePlayerEvent(PlayerEvent type, Microsoft.Xna.Framework.PlayerIndex pindex) {
-			if (type == PlayerEvent.Activated) needsRefresh = true;
+			if (type == PlayerEvent.PlayerActivity) needsRefresh = true;
 		}
 
 		public void Refresh() {

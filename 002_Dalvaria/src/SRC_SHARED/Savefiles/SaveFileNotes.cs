@@ -8,6 +8,7 @@ namespace Dalvaria.Savefiles
 	[Flags]
 	public enum SaveFileNotes
 	{
+		Blank				= 0,
 		Updated				= 1 << 0,	// read or write news
 		SaveSuccess			= 1 << 1,	// write success
 		SwitchedToDefault	= 1 << 2,	// no save

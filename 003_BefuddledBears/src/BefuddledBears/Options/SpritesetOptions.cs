@@ -247,7 +247,7 @@ namespace BefuddledBears.Options {
         CursorOrder = corder,
         Active = false,
         Highlightable = CompArrow,
-        Direction = CursorBoundaryDirection.Escape
+        Direction = CursorBoundaryDirection.Top
       };//corder
     }//ctor
   }//SpriteOptionExit

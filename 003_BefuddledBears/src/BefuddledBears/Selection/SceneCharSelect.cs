@@ -400,7 +400,7 @@ namespace BefuddledBears.Selection
 		{
 			switch (type)
 			{
-				case PlayerEvent.SigninStateChange:
+				case PlayerEvent.PlayerActivity:
 					if (PlayerManager.IsPlayerActive(pindex))
 					{
 						HandlePlayerActivation(pindex);
@@ -609,7 +609,7 @@ namespace BefuddledBears.Selection
 					}
 					break;
 				case SceneCharSelectButton.Info:
-					if (popupManager.PopupState == PopupState.HiddenIfParse)
+					if (popupManager.PopupState == PopupState.Info)
 					{
 						popupManager.HideAll();
 						AudioManager.SFXChoose.Play();

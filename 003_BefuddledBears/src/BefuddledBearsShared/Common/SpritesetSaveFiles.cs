@@ -92,16 +92,16 @@ namespace BefuddledBears.Common
         {
             switch (type)
             {
-                case PlayerEvent.CreateSave: 
+                case PlayerEvent.SettingsSave: 
                     saved[(int)pindex] = true;
                     break;
-                case PlayerEvent.SaveDisabled:
+                case PlayerEvent.DisableSaves:
                     saveDisabled[(int)pindex] = true;
                     break;
-                case PlayerEvent.DefaultUsed:
+                case PlayerEvent.UseDefaultSettings:
                     useDefault[(int)pindex] = true;
                     break;
-                case PlayerEvent.Update:
+                case PlayerEvent.SettingsUpdate:
                     if (playerManager.IsPlayerActive(pindex))
                         updated[(int)pindex] = true;
                     break;

@@ -155,7 +155,7 @@ namespace BefuddledBears.Selection {
         }
         
         public override void HandleTriggeredInput(PlayerIndex playerIndex, SceneCharSelectButton button, Vector2 cursorPos, CursorHandle cursorOver) {
-            if(cursorOver is SpritesetChars.CursorHandlePortrait && button == SceneCharSelectButton.CharacterSelect) {
+            if(cursorOver is SpritesetChars.CursorHandlePortrait && button == SceneCharSelectButton.Forward) {
                 if(AttemptSelectCharacter(playerIndex, ((SpritesetChars.CursorHandlePortrait)cursorOver).CharID)) {
                     Scene.AudioManager.SFXChoose.Play();
                 } else {

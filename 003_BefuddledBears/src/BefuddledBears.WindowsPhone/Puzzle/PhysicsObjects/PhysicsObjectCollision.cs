@@ -5,6 +5,7 @@ namespace BefuddledBears.Puzzle.PhysicsObjects
     [FlagsAttribute]
     public enum PhysicsObjectCollision
     {
+        None = 0,
         PlayerOne = 1,
         PlayerTwo = 2,
         PlayerThree = 4,

@@ -73,7 +73,7 @@ namespace BefuddledBears.Common
         {
             switch (type)
             {
-                case GlobalSettingsEvent.Updated:
+                case GlobalSettingsEvent.Update:
                     this.HandleSettingsUpdated();
                     break;
             }

@@ -171,7 +171,7 @@ namespace BefuddledBears.HighScores
         {
             switch (type)
             {
-                case PlayerEvent.SignInChanged:
+                case PlayerEvent.PlayerSignIn:
                     this.HandlePlayerSignChange(pindex);
                     break;
             }

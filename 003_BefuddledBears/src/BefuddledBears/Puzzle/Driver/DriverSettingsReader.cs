@@ -172,7 +172,7 @@ namespace BefuddledBears.Puzzle.Driver {
                         }
                         case 4: { // Score By Health
                             creator.CreateScoreGrantByHealth(DriverManager.DoubleToInt(arr[0]) == 0 ?
-                                GrantScoreHealth.HealthType.Above : GrantScoreHealth.HealthType.Below,
+                                GrantScoreHealth.HealthType.Undamaged : GrantScoreHealth.HealthType.Crumbled,
                                 DriverManager.DoubleToInt(arr[1]), (float)(arr[2]));
                             break;
                         }

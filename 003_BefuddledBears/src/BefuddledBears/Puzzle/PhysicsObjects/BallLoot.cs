@@ -72,15 +72,15 @@ namespace BefuddledBears.Puzzle.PhysicsObjects {
         }
         Fixture.CollidesWith = (Category)(
           playerMask
-          | PhysicsObjectCollision.Walls
-          | PhysicsObjectCollision.Triggers);
+          | PhysicsObjectCollision.Bounds
+          | PhysicsObjectCollision.BallLoot);
       }
     }
 
     public override void Activate() {
       base.Activate();
 
-      Fixture.CollisionCategories = (Category)PhysicsObjectCollision.Triggers;
+      Fixture.CollisionCategories = (Category)PhysicsObjectCollision.BallLoot;
       RefreshCollisions();
 
       this.Stage.ControllerLoot.AttractedSet.Add(this);

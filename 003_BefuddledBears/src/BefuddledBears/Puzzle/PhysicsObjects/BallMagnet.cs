@@ -31,7 +31,7 @@ namespace BefuddledBears.Puzzle.PhysicsObjects {
     public override void Activate() {
       base.Activate();
 
-      Fixture.CollisionCategories = (Category)PhysicsObjectCollision.Magnet;
+      Fixture.CollisionCategories = (Category)PhysicsObjectCollision.BallSpecial;
 
       this.Stage.ControllerAttractor.AttractorSet.Add(this);
     }

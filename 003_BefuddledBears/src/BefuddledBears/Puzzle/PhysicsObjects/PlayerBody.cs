@@ -88,7 +88,7 @@ namespace BefuddledBears.Puzzle.PhysicsObjects {
         Body.BodyType = BodyType.Dynamic;
         mainFixture = FixtureFactory.AttachCircle(BodyRadius, 1f, Body);
         mainFixture.CollisionCategories = NumberCat[PlayerIndex];
-        mainFixture.CollidesWith = PhysicsObjectCollision.Wall | PhysicsObjectCollision.LootPile;
+        mainFixture.CollidesWith = (Category)(PhysicsObjectCollision.Bounds | PhysicsObjectCollision.BallLoot);
         mainFixture.OnCollision = cachedHandleCollision;
       }//if Body == null
       Body.Rotation = armRotation;

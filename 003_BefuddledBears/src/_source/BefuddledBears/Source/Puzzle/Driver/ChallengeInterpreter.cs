@@ -342,8 +342,8 @@ namespace BefuddledBears.Puzzle.Driver
                                         break;
                                     case 5:
                                         creator.CreateScoreGrantByHealth(DriverManager.DoubleToBool(choice.Data[1]) ?
-                                          GrantScoreHealth.HealthType.Transform :
-                                          GrantScoreHealth.HealthType.Empty,
+                                          GrantScoreHealth.HealthType.Undamaged :
+                                          GrantScoreHealth.HealthType.Crumbled,
                                           DriverManager.DoubleToInt(choice.Data[2]), (float)choice.Data[3]);
                                         break;
                                     case 6:
