@@ -32,12 +32,12 @@ namespace BefuddledBears.Puzzle.Input
                     if (input.IsMenuForwardTriggered())
                     {
                         Scene.ResultsManager.ProcessInputForward(
-                            Scene.Cursors.CursorManager.GetCursorOverTop(i));
+                            Scene.Cursors.CursorManager.GetCursorOverTop(i) as CursorHandle);
                     }
                     else if (input.IsMenuBackwardTriggered())
                     {
                         Scene.ResultsManager.ProcessInputBackward(
-                            Scene.Cursors.CursorManager.GetCursorOverTop(i));
+                            Scene.Cursors.CursorManager.GetCursorOverTop(i) as CursorHandle);
                     }
                 }
             }

@@ -82,7 +82,7 @@ namespace Dalvaria.Sprites
             vec = new Vector2(dim.X * scale, dim.Y * scale);
         }
 
-        public static Vector2 ScreenDimensions(IPositionable sprite)
+        public static Vector2 ScreenDimensions(this IPositionable sprite)
         {
             Vector2 vec;
             ScreenDimensions(sprite, out vec);
@@ -102,7 +102,7 @@ namespace Dalvaria.Sprites
             vec = new Vector2(pos.X + off.X, pos.Y + off.Y);
         }
 
-        public static Vector2 ScreenPoint(IPositionable sprite, PositionablePoint point)
+        public static Vector2 ScreenPoint(this IPositionable sprite, PositionablePoint point)
         {
             Vector2 vec;
             ScreenPoint(sprite, point, out vec);
@@ -112,7 +112,7 @@ namespace Dalvaria.Sprites
 
         // more setting the point (offset)
         #region Anchor
-        public static void Anchor(IPositionable spr, PositionablePoint point, Vector2 off)
+        public static void Anchor(this IPositionable spr, PositionablePoint point, Vector2 off)
         {
             Vector2 screen = ScreenPoint(spr, point);
             Vector2 pos = spr.Position;
@@ -131,12 +131,12 @@ namespace Dalvaria.Sprites
             PositionableHelper.Anchor(spr, point, new Vector2(off.X + screen_point.X, off.Y + screen_point.Y));
         }
 
-        public static void Anchor(IPositionable spr, PositionablePoint point, IPositionable relSprite, PositionablePoint relPoint)
+        public static void Anchor(this IPositionable spr, PositionablePoint point, IPositionable relSprite, PositionablePoint relPoint)
         {
             Anchor(spr, point, relSprite, relPoint, Vector2.Zero);
         }
 
-        public static void Anchor(IPositionable spr, PositionablePoint point, IPositionable relSprite, PositionablePoint relPoint, Vector2 off)
+        public static void Anchor(this IPositionable spr, PositionablePoint point, IPositionable relSprite, PositionablePoint relPoint, Vector2 off)
         {
             Vector2 sprite_point = ScreenPoint(relSprite, relPoint);
             PositionableHelper.Anchor(spr, point, new Vector2(off.X + sprite_point.X, off.Y + sprite_point.Y));
@@ -161,7 +161,7 @@ namespace Dalvaria.Sprites
             SnapOrigin(spr, PositionablePoint.Center);
         }
 
-        public static void SnapOrigin(IPositionable spr, PositionablePoint p)
+        public static void SnapOrigin(this IPositionable spr, PositionablePoint p)
         {
             Vector2 off;
             GetAnchorOffset(p, spr.Dimensions, out off);

@@ -72,6 +72,17 @@ namespace Dalvaria.States {
 			TransitionCommon( interval ); 
 		}
 		
+		/// <summary>
+		/// Fades out the screen as the sprites draw it now (call before changing scene).
+		/// </summary>
+		public void TransitionScreen( float interval, GameTime time ) {
+			TransitionScreen( interval, time, sprites.Draw );
+		}
+		
+		public void TransitionScreen( GameTime time ) {
+			TransitionScreen( 1f, time );
+		}
+		
 		public void End() {
 			if( active ) active = false;
 		}

@@ -50,7 +50,7 @@ namespace BefuddledBears.Puzzle.Driver {
 			waves[onWave].Spawn(scene);
 			if (scene.State == ScenePuzzleState.Play) {
 				scene.Stage.Animator.Play("ProjBlasts1", "bomb", 1, 0.33f, PuzzleStage.WorldCenter, 0f);
-				scene.SFXBank.Play(PuzzleStage.SFX_Spawn);
+				scene.SFXBank.Play(PuzzleStage.SFX_Spawn, 1, 0);
 			}
 			complete = onWave + 1 == waves.Length;
 		}

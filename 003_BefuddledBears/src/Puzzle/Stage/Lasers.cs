@@ -93,7 +93,7 @@ namespace BefuddledBears.Puzzle.Stage {
 									if (HitScore <= 0 && scene.Players[i].HasSpecial(SettingsAuraSpecial.LasersPlus)) break;
 									scene.Players.GainScoreAndDisplay(i, -1, HitScore);
 									scene.Stage.Animator.Play("ProjBlasts1", "laserhit", 1, 0.33f, player.WorldPosition, -rotations[j]);
-									scene.SFXBank.Play(SFX_Hit, audioPitch: 0.25f);
+									scene.SFXBank.Play(SFX_Hit, 1f, 0f, 0.25f, 0f);
 									gracePeriods[i] = 1;
 									break;
 								}
@@ -112,11 +112,11 @@ namespace BefuddledBears.Puzzle.Stage {
 			Rectangle sourceRect = sheet.SourceRectangle(2 + animFrame);
 			Vector2 origin = new Vector2(0, sourceRect.Height / 2);
 			for (int i = 0; i < rotations.Length; i++) {
-				SpriteManager.DrawVectorTexture(sheet.Texture, ref spos, ref sourceRect, ref tint, -rotations[i], ref origin);
+				SpriteManager.DrawVectorTexture(sheet.Texture, ref spos, ref sourceRect, ref tint, -rotations[i], ref origin, 1f);
 			}
 			sourceRect = sheet.SourceRectangle(0 + animFrame);
 			origin = new Vector2(sourceRect.Width / 2, sourceRect.Height / 2);
-			SpriteManager.DrawVectorTexture(sheet.Texture, ref spos, ref sourceRect, ref tint, -rotations[0], ref origin);
+			SpriteManager.DrawVectorTexture(sheet.Texture, ref spos, ref sourceRect, ref tint, -rotations[0], ref origin, 1f);
 		}
     }
 

@@ -244,7 +244,7 @@ namespace BefuddledBears.HighScores
                             this.cursors.UpdateLoop();
                             if (handler.IsMenuForwardTriggered())
                             {
-                                Dalvaria.Cursor.CursorHandle cHandle = this.cursors.CursorManager.GetCursorOverTop(i);
+                                Dalvaria.Cursor.CursorHandle cHandle = this.cursors.CursorManager.GetCursorOverTop(i) as Dalvaria.Cursor.CursorHandle;
                                 if (cHandle is CHandleBrowseArrow)
                                 {
                                     switch (((CHandleBrowseArrow)cHandle).Type)

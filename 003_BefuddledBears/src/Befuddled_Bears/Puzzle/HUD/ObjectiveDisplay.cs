@@ -108,13 +108,13 @@ namespace BefuddledBears.Puzzle.HUD
 
             PositionableHelper.Anchor(CompIcon, PositionablePoint.CenterCenter,
                 CompBG, bgLeft ? PositionablePoint.CenterLeft : PositionablePoint.CenterRight,
-                PositionableHelper.ReflectVector(IconOffset, !bgLeft));
+                PositionableHelper.ReflectVector(IconOffset, !bgLeft, false));
 
             PositionablePoint strOriginAnchor = bgLeft ? PositionablePoint.CenterRight :
                 PositionablePoint.CenterLeft;
             PositionablePoint strCenterAnchor = bgLeft ? PositionablePoint.TopRight :
                 PositionablePoint.TopLeft;
-            Vector2 reflectedStringOffset = PositionableHelper.ReflectVector(StringOffset, !bgLeft);
+            Vector2 reflectedStringOffset = PositionableHelper.ReflectVector(StringOffset, !bgLeft, false);
 
             float strWidth = StringSpace / CompStrings.Length;
             reflectedStringOffset.Y += strWidth / 2; // first line starts lower

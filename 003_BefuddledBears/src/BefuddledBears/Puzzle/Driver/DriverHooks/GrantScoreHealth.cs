@@ -86,7 +86,7 @@ namespace BefuddledBears.Puzzle.Driver {
             }
           }
         }
-        scene.SFXBank.Play(DriverManager.SFX_Event);
+        scene.SFXBank.Play(DriverManager.SFX_Event, 1, 0);
       }
 
       if (timer.CheckWrite()) {
