@@ -4,30 +4,6 @@ using Microsoft.Xna.Framework;
 
 namespace BefuddledBears.Puzzle.Players
 {
-    struct ScoreKeeperPlayer
-    {
-        public bool IsWin;
-        public float Score;
-        public float TotalScore;
-        public int ItemsUsed;
-        public int Criticals;
-        public int ScoreGains;
-        public int ScoreLost;
-        public int BallsDestroyed;
-        public int LootGathered;
-        public float LargestScore;
-        public int LargestChain;
-        public int PowerupsGained;
-        public float[] ResourcesUsed;
-        public int[] SlotsUsed;
-        public float[] SlotScore;
-    }
-    struct ScoreKeeperTeam
-    {
-        public float Score;
-        public int ItemsUsed;
-    }
-
     class RecordsKeeper
     {
         private ScenePuzzle scene;

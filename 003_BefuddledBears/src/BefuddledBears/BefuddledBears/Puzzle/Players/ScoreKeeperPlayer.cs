@@ -2,6 +2,7 @@ namespace BefuddledBears.Puzzle.Players
 {
     struct ScoreKeeperPlayer
     {
+        public bool IsWin;
         public float Score; // used to determine if item done
         public int ItemsUsed; // number of items used
         public int BallsDestroyed; // number of balls this player destroyed
