@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework;
 using Dalvaria.Cursor;
 using BefuddledBears.Common;
 using SpriteSheetRuntime;
+using BefuddledBearsSettings;
 
 namespace BefuddledBears.StorySelect
 {

@@ -110,7 +110,7 @@ namespace BefuddledBears.Puzzle.Startup
         private void ShowObjective()
         {
             int si = splashSequence.TextureIndex;
-            ObjectiveDisplayManager oM = scene.HUD.ObjectiveDisplays;
+            ObjectiveManager oM = scene.HUD.ObjectiveDisplays;
             foreach (ObjectiveDisplay oD in oM.Displays)
             {
                 oD.Visible = oD.Visible || oD.StartupVisibleSplash == si;

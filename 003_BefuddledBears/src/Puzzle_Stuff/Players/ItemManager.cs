@@ -487,7 +487,7 @@ namespace BefuddledBears.Puzzle.Players
                                 Scorer.Tally(addPoints, ball, PointGainMethod.Damage);
                             }
                         }
-                        scene.LootManager.TrySpawn(ball);
+                        scene.LootManager.TrySpawn(ball, 1f);
                         scene.RecordsKeeper.RecordBallDestroyed(pindex);
                     }
                     else

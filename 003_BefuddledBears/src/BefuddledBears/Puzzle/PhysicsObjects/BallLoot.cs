@@ -85,7 +85,7 @@ namespace BefuddledBears.Puzzle.PhysicsObjects {
 
       this.Stage.ControllerLoot.AttractedSet.Add(this);
       this.Stage.UpdateEachFrame.Add(this);
-      this.Stage.BallSpriteSets[(int)BallDrawPlane.Standard].Add(this);
+      this.Stage.BallSpriteSets[1].Add(this);
 
       Scene.LootManager.LootCollection.Add(this);
 
@@ -95,7 +95,7 @@ namespace BefuddledBears.Puzzle.PhysicsObjects {
       base.Deactivate();
 
       this.Stage.ControllerLoot.AttractedSet.Remove(this);
-      this.Stage.BallSpriteSets[(int)BallDrawPlane.Standard].Remove(this);
+      this.Stage.BallSpriteSets[1].Remove(this);
       this.Stage.UpdateEachFrame.Remove(this);
 
       Scene.LootManager.LootCollection.Remove(this);
@@ -107,7 +107,7 @@ namespace BefuddledBears.Puzzle.PhysicsObjects {
       Remaining -= (float)gameTime.ElapsedGameTime.TotalSeconds;
       if (Remaining <= 0) {
         Scene.ChangeManager.Deactivate.Add(this);
-        Scene.Stage.Animator.Play("TargetAnims", "destroyloot", (int)RenderPlane.Standard, 0.333f, WorldPosition, (float)Scene.Random.NextDouble() * MathHelper.TwoPi);
+        Scene.Stage.Animator.Play("TargetAnims", "destroyloot", 1, 0.333f, WorldPosition, (float)Scene.Random.NextDouble() * MathHelper.TwoPi);
       }
     }
 

@@ -87,8 +87,8 @@ namespace BefuddledBears.Puzzle.PhysicsObjects {
         Body = new Body(Stage.Physics);
         Body.BodyType = BodyType.Dynamic;
         mainFixture = FixtureFactory.AttachCircle(BodyRadius, 1f, Body);
-        mainFixture.CollisionCategories = NumberCat[PlayerIndex];
-        mainFixture.CollidesWith = PhysicsObjectCollision.Wall | PhysicsObjectCollision.LootPile;
+        mainFixture.CollisionCategories = (Category)NumberCat[PlayerIndex];
+        mainFixture.CollidesWith = (Category)(PhysicsObjectCollision.Wall | PhysicsObjectCollision.LootPile);
         mainFixture.OnCollision = cachedHandleCollision;
       }//if Body == null
       Body.Rotation = armRotation;

@@ -19,7 +19,7 @@ namespace BefuddledBears.Puzzle.Stage
 
         public PuzzleBounds(World pworld)
         {
-            var points = PolygonTools.CreateEllipse(PuzzleStage.WorldRadius, PuzzleStage.WorldRadius, 32);
+            var points = PolygonTools.CreateEllipse(PuzzleStage.WorldBoundsRadius, PuzzleStage.WorldBoundsRadius, 32);
             var pos = PuzzleStage.WorldCenter;
 
             var shape = new LoopShape(points);
@@ -27,7 +27,7 @@ namespace BefuddledBears.Puzzle.Stage
             body = BodyFactory.CreateBody(pworld, pos);
             body.UserData = this;
             body.CreateFixture(shape);
-            body.FixtureList[0].CollisionCategories = StageController.CategoryBounds;
+            body.FixtureList[0].CollisionCategories = (Category)PhysicsObjectCollision.Bounds;
             body.FixtureList[0].CollidesWith = Category.All;
 
             // Compute world points

@@ -390,7 +390,7 @@ namespace BefuddledBears.Puzzle.Driver
                                     var typ = 0;
                                     if (even)
                                     {
-                                        if (LootManager.LootOrdering[i] == DriverBallReserved.SilencePower)
+                                        if (LootManager.LootOrdering[i] == LootType.Munitions)
                                         {
                                             typ = 2;
                                         }
