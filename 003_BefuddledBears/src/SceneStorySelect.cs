@@ -7,15 +7,10 @@ using Dalvaria;
 using Dalvaria.States;
 using Dalvaria.Sprites;
 using Dalvaria.Utils;
-using Dalvaria.Input;
-using Dalvaria.Graphics;
-using Dalvaria.Lighting;
 using Dalvaria.Savefiles;
 using Dalvaria.Cursor;
 using BefuddledBears.Common;
-using BefuddledBears.Loading;
 using BefuddledBearsSettings;
-using BefuddledBears.Minigame;
 using BefuddledBears.Selection;
 
 namespace BefuddledBears.StorySelect

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Dalvaria.Cursor;
 using Dalvaria.Sprites;
-using Dalvaria.Input;
 using Dalvaria.States;
 using Dalvaria.Savefiles;
 using Microsoft.Xna.Framework.Input;

@@ -1,5 +1,4 @@
 using BefuddledBears.Common;
-using Dalvaria.Input;
 using Dalvaria.Sprites;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
@@ -7,7 +6,6 @@ using Dalvaria.States;
 using Dalvaria.Audio;
 using BefuddledBearsSettings;
 using Microsoft.Xna.Framework.GamerServices;
-using Dalvaria.Sprites.Background;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace BefuddledBears.StorySelect

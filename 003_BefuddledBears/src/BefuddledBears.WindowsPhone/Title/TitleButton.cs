@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework.Graphics;
 
 using Dalvaria;
 using Dalvaria.Sprites;
-using Dalvaria.Tweeners;
 
 using BefuddledBears.Common;
 

@@ -3,7 +3,6 @@ using SpriteSheetRuntime;
 using Microsoft.Xna.Framework;
 using Dalvaria.Sprites;
 using Dalvaria.Cursor;
-using Dalvaria.Geometry;
 
 namespace BefuddledBears.Common {
   public class SpriteSlider : IResizable, IPositionable {

@@ -9,7 +9,6 @@ using Dalvaria.Sprites;
 using Dalvaria.Savefiles;
 using Dalvaria.Cursor;
 
-using BefuddledBears.Cursor;
 using BefuddledBears.Common;
 using BefuddledBears.StorySelect;
 using BefuddledBears.Puzzle;

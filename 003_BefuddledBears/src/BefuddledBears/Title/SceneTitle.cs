@@ -14,7 +14,6 @@ using BefuddledBears.HighScores;
 using BefuddledBears.Options;
 using BefuddledBears.Selection;
 
-using BefuddledBears.Cursor;
 
 namespace BefuddledBears.Title
 {

@@ -1,16 +1,12 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Audio;
-using Dalvaria.Particles;
-using Dalvaria.Particles.Emitter;
-using Dalvaria.Particles.Module;
 using Dalvaria.Sprites;
 using Dalvaria.Savefiles;
 using Dalvaria.Utils;
 using BefuddledBears.Puzzle.Controllers;
 using BefuddledBears.Puzzle.PhysicsObjects;
 using BefuddledBears.Puzzle.Stage;
-using BefuddledBears.Puzzle.Sprites.Ball;
 using BefuddledBearsSettings;
 
 namespace BefuddledBears.Puzzle.Driver {

@@ -4,13 +4,9 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Dalvaria.Utils;
-using BefuddledBears.Puzzle.Choosers;
 using BefuddledBears.Puzzle.PhysicsObjects;
-using BefuddledBears.Puzzle.Items;
 using BefuddledBears.Puzzle.HUD;
-using BefuddledBears.Puzzle.Extensions.Risky;
 using BefuddledBears.Common;
-using BefuddledBears.Puzzle.Extensions.Score;
 using BefuddledBears.Puzzle.Stage;
 using BefuddledBearsSettings;
 

@@ -1,6 +1,5 @@
 using Dalvaria.Audio;
 using Dalvaria.Cursor;
-using Dalvaria.Rec;
 using Dalvaria.Sprites;
 using Dalvaria.Utils;
 using BefuddledBears.Puzzle.Players;

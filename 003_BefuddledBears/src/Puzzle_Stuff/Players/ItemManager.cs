@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework;
 using Dalvaria.Utils;
 using BefuddledBears.Puzzle.PhysicsObjects;
 using BefuddledBears.Puzzle.Controllers;
-using BefuddledBears.Puzzle.Players.OptionalEffects;
 using BefuddledBears.Puzzle.Stage;
 using BefuddledBears.Puzzle.HUD;
 using BefuddledBearsSettings;

@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Dalvaria.Core;
 using Dalvaria.Utils;
-using Dalvaria.Logic;
 using Dalvaria.Sprites;
 using Dalvaria.Cursor;
-using Dalvaria.Geometry;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;

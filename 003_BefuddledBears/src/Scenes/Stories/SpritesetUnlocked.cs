@@ -1,9 +1,6 @@
 using System;
-using Dalvaria.Core;
 using Dalvaria.Utils;
-using Dalvaria.Logic;
 using Dalvaria.Sprites;
-using Dalvaria.Geometry;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;

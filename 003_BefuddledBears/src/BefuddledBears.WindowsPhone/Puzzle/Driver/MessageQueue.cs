@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Dalvaria;
 using Dalvaria.Sprites;
-using Dalvaria.Primitives;
 using BefuddledBears.Puzzle.Stage;
 using BefuddledBears.Puzzle.Players;
 

@@ -1,7 +1,5 @@
 using Dalvaria.Sprites;
 using Dalvaria.Utils;
-using BefuddledBears.Puzzle.Dynamics;
-using BefuddledBears.Puzzle.Objects;
 using BefuddledBears.Puzzle.Players;
 using BefuddledBears.Puzzle.Stage;
 using BefuddledBearsSettings;

@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using BefuddledBears.Puzzle.Host;
 using Dalvaria.Utils;
 using Dalvaria.Sprites;
 using BefuddledBears.Common;

@@ -1,12 +1,9 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Dalvaria;
-using Dalvaria.Component;
-using Dalvaria.Physics;
 using BefuddledBears.Common;
 using BefuddledBears.Puzzle.Stage;
 using BefuddledBears.Puzzle.PhysicsObjects;
-using Dalvaria.Physics.Collision1D;
 
 namespace BefuddledBears.Puzzle.Input
 {

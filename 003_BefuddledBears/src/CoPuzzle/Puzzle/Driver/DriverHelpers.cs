@@ -1,9 +1,7 @@
 using Dalvaria.Audio;
-using Dalvaria.Input;
 using Dalvaria.Sprites;
 using Dalvaria.Utils;
 
-using BefuddledBears.Input;
 
 using Microsoft.Xna.Framework;
 

@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Input;
 using BefuddledBears.Puzzle.PhysicsObjects;
 using BefuddledBears.Title;
 using BefuddledBears.Common;
-using BefuddledBears.Optional;
 using Dalvaria.States;
 using Dalvaria.Sprites;
 using Dalvaria.Utils;

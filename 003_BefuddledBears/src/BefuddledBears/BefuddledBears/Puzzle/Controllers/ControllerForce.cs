@@ -1,34 +1,23 @@
 using System;
 using System.Collections.Generic;
 using FarseerPhysics;
-using FarseerPhysics.DebugViews;
 using FarseerPhysics.Dynamics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using BefuddledBears.Common;
-using BefuddledBears.Common.Settings;
-using Dalvaria.Menu;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Audio;
-using BefuddledBears.Resource;
 using Dalvaria; using System.IO;
 using Dalvaria.Sprites;
 using FarseerPhysics.Collision.Shapes;
-using BefuddledBears.Puzzle.Movement;
 using BefuddledBears.Puzzle.HUD;
 using FarseerPhysics.Controllers;
-using BefuddledBears.Puzzle.Bumpers;
 using BefuddledBears.Puzzle.PhysicsObjects;
-using BefuddledBears.Puzzle.Attacks;
-using BefuddledBears.Puzzle.Manager;
 using Dalvaria.Utils;
 using BefuddledBears.Puzzle.Stage;
-using BefuddledBears.Puzzle.Movers;
 using BefuddledBears.Puzzle.Players;
 using FarseerPhysics.Dynamics.Contacts;
-using BefuddledBears.Puzzle.Movement.Data;
-using BefuddledBears.Puzzle.Movement.MoveFilters;
 
 namespace BefuddledBears.Puzzle.Controllers
 {

@@ -1,10 +1,7 @@
-using BefuddledBears.Puzzle.Effects;
-using BefuddledBears.Puzzle.Objects;
 using Microsoft.Xna.Framework;
 using System;
 using System.Collections.Generic;
 using BefuddledBears.Puzzle.Players;
-using BefuddledBears.Puzzle.Objects.Lasers;
 using BefuddledBears.Puzzle.Stage;
 using BefuddledBears.Puzzle.PhysicsObjects;
 using Dalvaria.Utils;

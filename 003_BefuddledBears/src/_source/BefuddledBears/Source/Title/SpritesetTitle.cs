@@ -2,7 +2,6 @@ using System.Linq;
 using Dalvaria.Sprites;
 using Dalvaria.Utils;
 using Microsoft.Xna.Framework;
-using Dalvaria.Scene;
 using Microsoft.Xna.Framework.Graphics;
 using SpriteSheetRuntime;
 using Dalvaria.Cursor;
