@@ -8,7 +8,7 @@ using Microsoft.Xna.Framework.Input;
 using SpriteSheetRuntime;
 using BefuddledBears.Puzzle.Players;
 using BefuddledBearsSettings;
-using Dalvaria; using BefuddledBears.Puzzle.Attacks;
+using Dalvaria;
 
 namespace BefuddledBears.Puzzle.HUD
 {
