@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework;
 using Dalvaria.Utils;
 using BefuddledBears.Puzzle.PhysicsObjects;
 using BefuddledBears.Puzzle.Controllers;
-using BefuddledBears.Puzzle.Players.OptionalEffects;
 using BefuddledBears.Puzzle.Stage;
 using BefuddledBears.Puzzle.HUD;
 using BefuddledBearsSettings;
@@ -487,7 +486,7 @@ namespace BefuddledBears.Puzzle.Players
                                 Scorer.Tally(addPoints, ball, PointGainMethod.Damage);
                             }
                         }
-                        scene.LootManager.TrySpawn(ball);
+                        scene.LootManager.TrySpawn(ball, 1f);
                         scene.RecordsKeeper.RecordBallDestroyed(pindex);
                     }
                     else

@@ -87,7 +87,7 @@ namespace BefuddledBears.Puzzle.PhysicsObjects {
         Body = new Body(Stage.Physics);
         Body.BodyType = BodyType.Dynamic;
         mainFixture = FixtureFactory.AttachCircle(BodyRadius, 1f, Body);
-        mainFixture.CollisionCategories = NumberCat[PlayerIndex];
+        mainFixture.CollisionCategories = (Category)NumberCat[PlayerIndex];
         mainFixture.CollidesWith = (Category)(PhysicsObjectCollision.Bounds | PhysicsObjectCollision.BallLoot);
         mainFixture.OnCollision = cachedHandleCollision;
       }//if Body == null
