@@ -293,7 +293,7 @@ namespace BefuddledBears.Puzzle.Players
 
                 bool shouldRemove = aura.IsCooldownCompleted();
                 SettingsAura settings = aura.Settings;
-                if (drainZero && settings.PowerDrain != null)
+                if (!drainZero && settings.PowerDrain != null)
                 {
                     //we gotta use up some resource upkeep.
                     for (int j = 0; j < settings.PowerDrain.Length; j++)
