@@ -71,7 +71,7 @@ namespace BefuddledBears.Puzzle.Driver
             float maxScore = -1;
             int maxAt = -1;
 
-            for (int i = 0; i < 4; i++)
+            foreach (int i in scene.Players.ActiveTeams)
             {
                 if (scene.RecordsKeeper.Teams[i].Score > maxScore)
                 {
