@@ -50,7 +50,7 @@ namespace BefuddledBears.Puzzle.Controllers
 
 		public void AddPushAway(PhysicsObject source, PhysicsObject hit, float power)
 		{
-			Vector2 v = source.WorldPosition - hit.WorldPosition;
+			Vector2 v = hit.WorldPosition - source.WorldPosition;
 			v.Normalize();
 			v *= power;
 			WaitingForces.Add(new WaitingForce(hit.Body, ref v));
