@@ -88,7 +88,7 @@ namespace BefuddledBears.Puzzle.PhysicsObjects {
         Body.BodyType = BodyType.Dynamic;
         mainFixture = FixtureFactory.AttachCircle(BodyRadius, 1f, Body);
         mainFixture.CollisionCategories = (Category)NumberCat[PlayerIndex];
-        mainFixture.CollidesWith = (Category)(PhysicsObjectCollision.Bounds | PhysicsObjectCollision.BallLoot);
+        mainFixture.CollidesWith = (Category)PhysicsObjectCollision.BallLoot;
         mainFixture.OnCollision = cachedHandleCollision;
       }//if Body == null
       Body.Rotation = armRotation;
@@ -139,7 +139,7 @@ namespace BefuddledBears.Puzzle.PhysicsObjects {
         Scene.LootManager.LootTouched(PlayerIndex, loot);
         playLootSFX = true;
       }
-      return true;
+      return loot == null;
     }//HandleCollision
 
     private void SynchronizePosition() {
