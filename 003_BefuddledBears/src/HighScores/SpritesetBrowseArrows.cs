@@ -40,12 +40,12 @@ namespace BefuddledBears.HighScores {
         }
         public void Reposition(ScreenDimensions screen) {
             ResizableRect safeRect = screen.ImageableRect4_3;
-            PositionableHelper.Anchor(arrLeft.CompArrow, PositionablePoint.MidLeft,
+            PositionableHelper.Anchor(arrRight.CompArrow, PositionablePoint.MidLeft,
                 safeRect, PositionablePoint.MidRight, new Vector2(SideInset, 0));
-            PositionableHelper.Anchor(arrRight.CompArrow, PositionablePoint.MidRight,
+            PositionableHelper.Anchor(arrLeft.CompArrow, PositionablePoint.MidRight,
                 safeRect, PositionablePoint.MidLeft, new Vector2(-SideInset, 0));
-            PositionableHelper.Anchor(arrTop.CompArrow, PositionablePoint.TopCenter,
-                safeRect, PositionablePoint.BottomCenter,
+            PositionableHelper.Anchor(arrTop.CompArrow, PositionablePoint.BottomCenter,
+                safeRect, PositionablePoint.TopCenter,
                 new Vector2(0, ExitInset));
             Vector2 resolution = screen.SpriteScreenDimensions;
             Rectangle resRect = new Rectangle(0, 0, (int)resolution.X, (int)resolution.Y);

@@ -12,7 +12,7 @@ namespace BefuddledBears.HighScores
         static readonly Set<BefuddledBearsSettings.SettingsHighScoreType> AscendingTypes = new Set<BefuddledBearsSettings.SettingsHighScoreType>(
             new BefuddledBearsSettings.SettingsHighScoreType[] {
                 BefuddledBearsSettings.SettingsHighScoreType.Score,
-                BefuddledBearsSettings.SettingsHighScoreType.Time
+                BefuddledBearsSettings.SettingsHighScoreType.Survival
             }
         );
 
