@@ -23,6 +23,7 @@ namespace BefuddledBears.Tests
             Assert.All(data.CharacterSettings, (c, i) => Assert.Equal(i, c.ID));
             Assert.All(data.ItemSettings, (c, i) => Assert.Equal(i, c.ID));
             Assert.All(data.StorySettings, (c, i) => Assert.Equal(i, c.ID));
+            Assert.All(data.StorySettings, s => Assert.Equal(11, s.Acts.Length)); // each act slot story select draws leads to its own act
             Assert.All(data.FancyDescriptions, (c, i) => Assert.Equal(i, c.ID));
             // the readable pages: how to play, controls, credits
             foreach (int page in new[] { 80, 81, 82, 83, 84, 85, 86, 88, 238 })

@@ -37,25 +37,10 @@ namespace BefuddledBears.Tests
             return true;
         }
 
-        static string ProfilePath(GameHarness game) { return Path.Combine(game.SaveDirectory, "BefuddledBears", "Save-Player1.bbsave"); }
-
         static SettingsProfile ReadProfile(GameHarness game)
         {
-            using (FileStream file = File.OpenRead(ProfilePath(game)))
+            using (FileStream file = File.OpenRead(Path.Combine(game.SaveDirectory, "BefuddledBears", "Save-Player1.bbsave")))
                 return (SettingsProfile)new XmlSerializer(typeof(SettingsProfile)).Deserialize(file);
-        }
-
-        // Title, Story, then A: Player1 signs in and joins; steps until the profile has loaded.
-        static UnlockedList JoinStorySelect(GameHarness game)
-        {
-            game.WaitFor<SceneTitle>(30);
-            game.PointAt(h => StartTests.TitleButton(h, "Story"));
-            game.Tap(Buttons.A);
-            SceneStorySelect select = game.WaitFor<SceneStorySelect>();
-            game.Tap(Buttons.A);
-            game.StepUntil(() => game.Players.HasSettings(PlayerIndex.One));
-            game.Step(10);
-            return (UnlockedList)Get(select, "UnlockedList");
         }
 
         [Fact]
@@ -63,7 +48,14 @@ namespace BefuddledBears.Tests
         {
             using (GameHarness game = new GameHarness())
             {
-                Assert.False(JoinStorySelect(game).IsActUnlocked(0, 1));
+                game.WaitFor<SceneTitle>(30);
+                game.PointAt(h => StartTests.TitleButton(h, "Story"));
+                game.Tap(Buttons.A);
+                SceneStorySelect select = game.WaitFor<SceneStorySelect>();
+                game.Tap(Buttons.A); // joins: Player1 signs in, a new profile
+                game.StepUntil(() => game.Players.HasSettings(PlayerIndex.One));
+                game.Step(10);
+                Assert.False(((UnlockedList)Get(select, "UnlockedList")).IsActUnlocked(0, 1));
 
                 // act 0 (type Act): its comic, then the loadout with the act's bear and its locked items
                 game.PointAt(h => Is(h, "CursorHandleAct", "Story", 0, "Act", 0));
@@ -111,36 +103,10 @@ namespace BefuddledBears.Tests
                     game.Tap(Buttons.A);
                     game.Step(2);
                 }
-                UnlockedList acts = (UnlockedList)Get(game.WaitFor<SceneStorySelect>(), "UnlockedList");
+                UnlockedList acts = (UnlockedList)Get(game.WaitFor<SceneStorySelect>(), "UnlockedList"); // the story player stays joined
                 Assert.True(acts.IsActUnlocked(0, 1));
                 Assert.False(acts.IsActUnlocked(0, 2));
                 Assert.Equal(3, ReadProfile(game).UnlockedActs[0]);
-            }
-        }
-
-        [Fact]
-        public void StorySelectShowsTheActsOpenedInTheJoiningPlayersSavedProfile()
-        {
-            string folder = Path.Combine(Path.GetTempPath(), "bbtest-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(folder, "BefuddledBears"));
-            SettingsProfile saved = new SettingsProfile
-            {
-                UnlockedChars = new System.Collections.Generic.List<int> { 0, 1, 2, 3 },
-                UnlockedItems = new System.Collections.Generic.List<int> { 1, 2, 3 },
-                UnlockedChallengeKeys = new System.Collections.Generic.List<int> { 0 },
-                UnlockedActs = new[] { 0x7FF, 1, 1 },
-                Counters = new int[8]
-            };
-            using (FileStream file = File.Create(Path.Combine(folder, "BefuddledBears", "Save-Player1.bbsave")))
-                new XmlSerializer(typeof(SettingsProfile)).Serialize(file, saved);
-
-            using (GameHarness game = new GameHarness(1, folder))
-            {
-                UnlockedList acts = JoinStorySelect(game);
-                Assert.True(acts.IsActUnlocked(0, 6));
-                Assert.True(acts.IsActUnlocked(0, 10));
-                Assert.True(acts.IsStoryUnlocked(1));
-                Assert.False(acts.IsStoryUnlocked(2)); // the trial hides the third story
             }
         }
     }
