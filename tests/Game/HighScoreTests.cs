@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using BefuddledBears.Common;
 using BefuddledBears.HighScores;
+using BefuddledBears.Puzzle;
 using BefuddledBears.Title;
 using BefuddledBearsSettings;
 using Microsoft.Xna.Framework;
@@ -73,6 +74,59 @@ namespace BefuddledBears.Tests
                 game.Tap(Buttons.A);
                 game.WaitFor<SceneTitle>();
                 Assert.True(StartTests.TitleButton(game.CursorManager.GetCursorOverTop(0), "HighScores"));
+            }
+        }
+
+        [Fact]
+        public void AWonStagePutsThePlayersScoreInItsTableSavesItAndShowsTheTableWithTheEntryMarked()
+        {
+            using (GameHarness game = new GameHarness())
+            {
+                game.WaitFor<SceneTitle>(30);
+                LocalProfiles.SignIn(PlayerIndex.One, "Player1", false);
+                game.Players.ActivatePlayer(PlayerIndex.One); // as the story select does when the player joins
+                game.StepUntil(() => game.Players.HasSettings(PlayerIndex.One));
+                // story 1, act 2 as the character select starts it: survive 60 s with fewer than 35 targets; high-score table 0
+                ChoicesCollection choices = new ChoicesCollection(4) { Mode = ChoicesMode.Story };
+                choices.StoryChoices.ActIndex = 1;
+                choices.PlayerChoices[0].CharacterID = 0;
+                for (int i = 0; i < 3; i++)
+                    choices.PlayerChoices[0].Items[i] = i + 1;
+                ScenePuzzle puzzle = new ScenePuzzle(choices);
+                game.Scenes.Scene = puzzle;
+                game.Step(150);
+                for (int n = 0; Get(puzzle, "State").ToString() != "Results"; n++)
+                {
+                    Assert.True(n < 400, "the stage never ended");
+                    if (n % 8 == 0 && n < 32)
+                        game.Tap(Buttons.A); // the act's messages
+                    VirtualPads.SetStick(0, Buttons.LeftStick, new Vector2((float)Math.Cos(n * 0.7), (float)Math.Sin(n * 0.7))); // aim round and fire
+                    VirtualPads.SetTrigger(0, Buttons.RightTrigger, 1f);
+                    game.Step(3);
+                    VirtualPads.SetTrigger(0, Buttons.RightTrigger, 0f);
+                    game.Step(4);
+                }
+                object records = Get(puzzle, "RecordsKeeper");
+                Assert.True((bool)Get(records, "IsWin"));
+                int score = (int)(float)Get(((Array)Get(records, "Players")).GetValue(0), "Score");
+
+                game.Step(120);
+                game.PointAt(h => h.GetType().Name == "CHandleResultsButton" && (int)Get(h, "Button") == 1); // next
+                game.Tap(Buttons.A);
+                game.StepUntil(() => game.Scene != puzzle);
+                while (game.Scene.GetType().Name == "SceneUnlocked")
+                    game.Tap(Buttons.A);
+                OptionsTests.WaitForScene(game, "SceneScoresNew");
+
+                SettingsPlayerScoreItem entry = game.Global.Settings.Scores[0].Items.Single();
+                Assert.Equal("Player1", entry.Gamertag);
+                Assert.Equal(score, entry.Score);
+                Assert.True((bool)Get(((Array)Get(Get(game.Scene, "scoreList"), "sprtItems")).GetValue(0), "PlayerVisible")); // marked
+                game.StepUntil(() => File.Exists(Path.Combine(game.SaveDirectory, "BefuddledBears", "BefuddledBearsGlobal.bbsave")));
+                Assert.Contains("<Gamertag>Player1</Gamertag>", File.ReadAllText(Path.Combine(game.SaveDirectory, "BefuddledBears", "BefuddledBearsGlobal.bbsave")));
+
+                game.Tap(Buttons.A);
+                OptionsTests.WaitForScene(game, "SceneStorySelect");
             }
         }
 
