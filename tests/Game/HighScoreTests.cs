@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using BefuddledBears.Common;
 using BefuddledBears.HighScores;
 using BefuddledBears.Puzzle;
@@ -17,13 +16,7 @@ namespace BefuddledBears.Tests
 {
     public class HighScoreTests
     {
-        // A field or property of an internal type's object, by name.
-        static object Get(object o, string name)
-        {
-            const BindingFlags any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-            FieldInfo f = o.GetType().GetField(name, any);
-            return f != null ? f.GetValue(o) : o.GetType().GetProperty(name, any).GetValue(o);
-        }
+        static object Get(object o, string name) { return OptionsTests.Get(o, name); }
 
         // The score text on a line of a SpritesetScoreList.
         static string ScoreText(object list, int line)
@@ -78,52 +71,71 @@ namespace BefuddledBears.Tests
         }
 
         [Fact]
-        public void AWonStagePutsThePlayersScoreInItsTableSavesItAndShowsTheTableWithTheEntryMarked()
+        public void AWonStoryActPutsThePlayersScoreInItsTableSavesItAndShowsTheTableWithTheEntryMarked()
         {
-            using (GameHarness game = new GameHarness())
+            string folder = Path.Combine(Path.GetTempPath(), "bbtest-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(folder, "BefuddledBears"));
+            File.WriteAllText(Path.Combine(folder, "BefuddledBears", "Save-Player1.bbsave"),
+                "<SettingsProfile><UnlockedActs><int>3</int></UnlockedActs></SettingsProfile>"); // the first story's acts 0 and 1 open
+            using (GameHarness game = new GameHarness(1, folder))
             {
                 game.WaitFor<SceneTitle>(30);
-                LocalProfiles.SignIn(PlayerIndex.One, "Player1", false);
-                game.Players.ActivatePlayer(PlayerIndex.One); // as the story select does when the player joins
+                game.PointAt(h => StartTests.TitleButton(h, "Story"));
+                game.Tap(Buttons.A);
+                OptionsTests.WaitForScene(game, "SceneStorySelect");
+                game.Tap(Buttons.A); // Player1 signs in and joins
                 game.StepUntil(() => game.Players.HasSettings(PlayerIndex.One));
-                // story 1, act 2 as the character select starts it: survive 60 s with fewer than 35 targets; high-score table 0
-                ChoicesCollection choices = new ChoicesCollection(4) { Mode = ChoicesMode.Story };
-                choices.StoryChoices.ActIndex = 1;
-                choices.PlayerChoices[0].CharacterID = 0;
-                for (int i = 0; i < 3; i++)
-                    choices.PlayerChoices[0].Items[i] = i + 1;
-                ScenePuzzle puzzle = new ScenePuzzle(choices);
-                game.Scenes.Scene = puzzle;
-                game.Step(150);
-                for (int n = 0; Get(puzzle, "State").ToString() != "Results"; n++)
+                game.Step(10);
+
+                // act 1, Hold the Line (survive 60 s with fewer than 35 targets; high-score table 0): comic, loadout, stage
+                game.PointAt(h => OptionsTests.Handle(h, "CursorHandleAct", "Story", "0", "Act", "1"));
+                game.Tap(Buttons.A);
+                OptionsTests.WaitForScene(game, "SceneComicSplash");
+                game.Tap(Buttons.A);
+                OptionsTests.WaitForScene(game, "SceneCharSelect");
+                game.Tap(Buttons.RightShoulder); game.Step(30);
+                game.PointAt(h => OptionsTests.Handle(h, "CursorHandlePortrait", "CharID", "0")); // a bear, with its default items
+                game.Tap(Buttons.A);
+                game.Tap(Buttons.RightShoulder); game.Step(30);
+                game.PointAt(h => OptionsTests.Handle(h, "CHandleSpritesetTransition", "Left", "False"));
+                game.Tap(Buttons.A);
+                ScenePuzzle puzzle = game.WaitFor<ScenePuzzle>();
+
+                // read the act's messages (A), aim round (left stick) and fire at whatever the marker rests on
+                object bear = ((Array)Get(Get(puzzle, "Stage"), "PlayerBodies")).GetValue(0);
+                double angle = 0;
+                int frame = 0;
+                game.StepUntil(() =>
                 {
-                    Assert.True(n < 400, "the stage never ended");
-                    if (n % 8 == 0 && n < 32)
-                        game.Tap(Buttons.A); // the act's messages
-                    VirtualPads.SetStick(0, Buttons.LeftStick, new Vector2((float)Math.Cos(n * 0.7), (float)Math.Sin(n * 0.7))); // aim round and fire
-                    VirtualPads.SetTrigger(0, Buttons.RightTrigger, 1f);
-                    game.Step(3);
-                    VirtualPads.SetTrigger(0, Buttons.RightTrigger, 0f);
-                    game.Step(4);
-                }
+                    if (puzzle.InteractiveMessage)
+                        game.Tap(Buttons.A);
+                    bool onTarget = Get(bear, "MarkerAiming") != null;
+                    angle += onTarget ? 0 : 0.05;
+                    VirtualPads.SetStick(0, Buttons.LeftStick, new Vector2((float)Math.Cos(angle), (float)Math.Sin(angle)));
+                    VirtualPads.SetTrigger(0, Buttons.RightTrigger, onTarget && frame++ % 2 == 0 ? 1 : 0);
+                    return Get(puzzle, "State").ToString() == "Results";
+                }, 120);
                 object records = Get(puzzle, "RecordsKeeper");
                 Assert.True((bool)Get(records, "IsWin"));
                 int score = (int)(float)Get(((Array)Get(records, "Players")).GetValue(0), "Score");
 
+                // results, Next, any unlock screens, then the new entry in its table
                 game.Step(120);
-                game.PointAt(h => h.GetType().Name == "CHandleResultsButton" && (int)Get(h, "Button") == 1); // next
+                game.PointAt(h => OptionsTests.Handle(h, "CHandleResultsButton", "Button", "1"));
                 game.Tap(Buttons.A);
                 game.StepUntil(() => game.Scene != puzzle);
                 while (game.Scene.GetType().Name == "SceneUnlocked")
+                {
+                    game.Step(40);
                     game.Tap(Buttons.A);
+                    game.Step(2);
+                }
                 OptionsTests.WaitForScene(game, "SceneScoresNew");
-
                 SettingsPlayerScoreItem entry = game.Global.Settings.Scores[0].Items.Single();
                 Assert.Equal("Player1", entry.Gamertag);
                 Assert.Equal(score, entry.Score);
                 Assert.True((bool)Get(((Array)Get(Get(game.Scene, "scoreList"), "sprtItems")).GetValue(0), "PlayerVisible")); // marked
-                game.StepUntil(() => File.Exists(Path.Combine(game.SaveDirectory, "BefuddledBears", "BefuddledBearsGlobal.bbsave")));
-                Assert.Contains("<Gamertag>Player1</Gamertag>", File.ReadAllText(Path.Combine(game.SaveDirectory, "BefuddledBears", "BefuddledBearsGlobal.bbsave")));
+                Assert.Contains("<Gamertag>Player1</Gamertag>", File.ReadAllText(Path.Combine(folder, "BefuddledBears", "BefuddledBearsGlobal.bbsave")));
 
                 game.Tap(Buttons.A);
                 OptionsTests.WaitForScene(game, "SceneStorySelect");

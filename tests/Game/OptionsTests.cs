@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Xml.Serialization;
 using BefuddledBears.Common;
 using BefuddledBears.HighScores;
@@ -21,10 +22,23 @@ namespace BefuddledBears.Tests
             game.Step(40);
         }
 
-        // A handle of an internal type, by its type name and (optionally) the value of one of its fields.
-        internal static bool Handle(ICursorInteractive h, string type, string field = null, string value = null)
+        // A field or property of an object of an internal type, by name.
+        internal static object Get(object o, string name)
         {
-            return h.GetType().Name == type && (field == null || h.GetType().GetField(field).GetValue(h).ToString() == value);
+            const BindingFlags any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            FieldInfo f = o.GetType().GetField(name, any);
+            return f != null ? f.GetValue(o) : o.GetType().GetProperty(name, any).GetValue(o);
+        }
+
+        // A handle of an internal type, by its type name and the values of its members, written as text.
+        internal static bool Handle(ICursorInteractive h, string type, params string[] values)
+        {
+            if (h.GetType().Name != type)
+                return false;
+            for (int i = 0; i < values.Length; i += 2)
+                if (Get(h, values[i]).ToString() != values[i + 1])
+                    return false;
+            return true;
         }
 
         static GCBBAudio Audio(GameHarness game) { return game.Field<GCBBAudio>(game.Game, "audioManager"); }
