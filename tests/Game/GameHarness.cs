@@ -25,6 +25,7 @@ namespace BefuddledBears.Tests
         public readonly BefuddledBearsGame Game;
         public readonly string SaveDirectory;
         TimeSpan total;
+        int drawn;
 
         public GameHarness(int pads = 1, string saveDirectory = null)
         {
@@ -45,7 +46,8 @@ namespace BefuddledBears.Tests
         public GCGlobalSettings Global { get { return Field<GCGlobalSettings>(Game, "globalSettings"); } }
         public SceneBase Scene { get { return Scenes.Scene; } }
 
-        /// <summary>Runs one frame: the game's Update, then its Draw.</summary>
+        /// <summary>Runs frames: the game's Update each frame, then its Draw (every sixth frame and the last:
+        /// software drawing under Xvfb takes most of a test's time).</summary>
         public void Step(int frames = 1)
         {
             for (int i = 0; i < frames; i++)
@@ -53,7 +55,7 @@ namespace BefuddledBears.Tests
                 total += Frame;
                 GameTime time = new GameTime(total, Frame);
                 Invoke("Update", time);
-                if ((bool)Invoke("BeginDraw"))
+                if ((++drawn % 6 == 0 || i == frames - 1) && (bool)Invoke("BeginDraw"))
                 {
                     Invoke("Draw", time);
                     Invoke("EndDraw");
