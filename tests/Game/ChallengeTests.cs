@@ -106,6 +106,9 @@ namespace BefuddledBears.Tests
             {
                 JoinChallenge(game, 1);
                 Click(game, Button(true, 0));                                   // Score Race
+                game.Tap(Buttons.Y);                                            // Y: the rule's info popup
+                Assert.Equal("Info", Get(Get(game.Scene, "popupManager"), "PopupState").ToString());
+                game.Tap(Buttons.Y);
                 Click(game, Button(false, 1));                                  // its score goal
                 Click(game, Handle("CHandleSpriteSlider", "Type", "NudgeRight")); // 1000 -> 2000 points
                 Click(game, Button(false, 7));                                  // its spawning
