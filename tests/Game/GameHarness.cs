@@ -142,6 +142,8 @@ namespace BefuddledBears.Tests
 
         public void Dispose()
         {
+            if (Scene != null && Scene.IsInitialized)
+                Scenes.Scene = null; // as leaving a scene does: a stage empties the puzzle's static pools, which the next game would reuse
             Game.Dispose();
             LocalProfiles.Reset();
         }
