@@ -48,6 +48,7 @@ public static unsafe class VirtualPads
         Buttons.RightThumbstickUp, Buttons.RightThumbstickLeft, Buttons.RightThumbstickDown, Buttons.RightThumbstickRight,
         Buttons.DPadUp, Buttons.DPadDown, Buttons.DPadLeft, Buttons.DPadRight };
     private const int KeyF1 = 58;
+    private const int KeyUnplug = 24;  // U
 
     [StructLayout(LayoutKind.Sequential)]
     private struct VirtualJoystickDesc
@@ -104,19 +105,6 @@ public static unsafe class VirtualPads
         }
     }
 
-    /// <summary>The pad (0-3) the keyboard drives; F1-F4 choose it.</summary>
-    public static int KeyboardPad
-    {
-        get { return keyboardPad; }
-        set { keyboardPad = Math.Clamp(value, 0, MaxPads - 1); }
-    }
-
-    /// <summary>Whether the pad is plugged in.</summary>
-    public static bool IsAttached(int pad)
-    {
-        return instanceIds[pad] >= 0;
-    }
-
     /// <summary>Plugs in pads 0..count-1 (count 0: the setting) that aren't in yet. Call on the game's
     /// thread after the Game is created; runs MonoGame's SDL event loop so the game sees them at once.</summary>
     public static void Attach(int count = 0)
@@ -129,19 +117,49 @@ public static unsafe class VirtualPads
     public static void Unplug(int pad)
     {
         lock (gate)
+            Detach(pad);
+        Pump();
+    }
+
+    private static void Detach(int pad)
+    {
+        if (FindSdl() && instanceIds[pad] >= 0)
         {
-            if (FindSdl() && instanceIds[pad] >= 0)
+            lockJoysticks();
+            int index = DeviceIndex(instanceIds[pad]);
+            if (index >= 0)
+                detachVirtual(index);
+            unlockJoysticks();
+        }
+        instanceIds[pad] = -1;
+        Clear(pad);
+    }
+
+    // The unplug key: the keyboard's pad is pulled out, or plugged in again.
+    private static void UnplugOrPlugKeyboardPad()
+    {
+        lock (gate)
+        {
+            int pad = keyboardPad;
+            if (instanceIds[pad] >= 0)
             {
-                lockJoysticks();
-                int index = DeviceIndex(instanceIds[pad]);
-                if (index >= 0)
-                    detachVirtual(index);
+                Detach(pad);
+                return;
+            }
+            lockJoysticks();
+            try
+            {
+                AttachPad(pad);
+            }
+            catch (Exception e)
+            {
+                Console.Error.WriteLine("GamePad stand-in: " + e.Message);
+            }
+            finally
+            {
                 unlockJoysticks();
             }
-            instanceIds[pad] = -1;
-            Clear(pad);
         }
-        Pump();
     }
 
     /// <summary>Holds buttons down (any Buttons: face, shoulders, Back/Start/BigButton, stick clicks,
@@ -180,14 +198,6 @@ public static unsafe class VirtualPads
             rightTriggers[pad] = value;
         else
             leftTriggers[pad] = value;
-        Pump();
-    }
-
-    /// <summary>Lets every button, stick and trigger of the pad go.</summary>
-    public static void ReleaseAll(int pad)
-    {
-        Plug(pad + 1);
-        Clear(pad);
         Pump();
     }
 
@@ -318,34 +328,37 @@ public static unsafe class VirtualPads
                 addEventWatch((IntPtr)watch, IntPtr.Zero);
             }
             for (int pad = 0; pad < count; pad++)
-            {
-                if (instanceIds[pad] >= 0)
-                    continue;
-                if (names[pad] == IntPtr.Zero)
-                    names[pad] = Marshal.StringToHGlobalAnsi("Xbox 360 Controller (virtual pad " + (pad + 1) + ")");
-                delegate* unmanaged[Cdecl]<IntPtr, void> update = &OnUpdate;
-                VirtualJoystickDesc desc = new VirtualJoystickDesc();
-                desc.Version = 1;
-                desc.Type = TypeGameController;
-                desc.Axes = (ushort)axisNames.Length;
-                desc.ButtonCount = (ushort)sdlButtons.Length;
-                desc.Hats = 1;
-                desc.ButtonMask = (1u << sdlButtons.Length) - 1;
-                desc.AxisMask = (1u << axisNames.Length) - 1;
-                desc.Name = names[pad];
-                desc.UserData = (IntPtr)pad;
-                desc.Update = (IntPtr)update;
-                int index = attachVirtualEx(&desc);
-                if (index < 0)
-                    throw new InvalidOperationException("GamePad stand-in: SDL_JoystickAttachVirtualEx failed: " + Marshal.PtrToStringUTF8((IntPtr)getError()));
-                ReadMapping(pad, index);
-                instanceIds[pad] = deviceInstanceId(index);
-            }
+                if (instanceIds[pad] < 0)
+                    AttachPad(pad);
         }
         finally
         {
             unlockJoysticks();
         }
+    }
+
+    // Plugs in one pad; SDL's joysticks are locked.
+    private static void AttachPad(int pad)
+    {
+        if (names[pad] == IntPtr.Zero)
+            names[pad] = Marshal.StringToHGlobalAnsi("Xbox 360 Controller (virtual pad " + (pad + 1) + ")");
+        delegate* unmanaged[Cdecl]<IntPtr, void> update = &OnUpdate;
+        VirtualJoystickDesc desc = new VirtualJoystickDesc();
+        desc.Version = 1;
+        desc.Type = TypeGameController;
+        desc.Axes = (ushort)axisNames.Length;
+        desc.ButtonCount = (ushort)sdlButtons.Length;
+        desc.Hats = 1;
+        desc.ButtonMask = (1u << sdlButtons.Length) - 1;
+        desc.AxisMask = (1u << axisNames.Length) - 1;
+        desc.Name = names[pad];
+        desc.UserData = (IntPtr)pad;
+        desc.Update = (IntPtr)update;
+        int index = attachVirtualEx(&desc);
+        if (index < 0)
+            throw new InvalidOperationException("GamePad stand-in: SDL_JoystickAttachVirtualEx failed: " + Marshal.PtrToStringUTF8((IntPtr)getError()));
+        ReadMapping(pad, index);
+        instanceIds[pad] = deviceInstanceId(index);
     }
 
     // Reads "a:b0,dpup:h0.1,lefttrigger:a2,..." into the pad's targets.
@@ -396,8 +409,8 @@ public static unsafe class VirtualPads
             loop.Invoke(platform, null);
     }
 
-    // SDL event watch (game thread, as events arrive): F1-F4 choose the pad, and a key pressed and let
-    // go between two frames still counts as pressed for one.
+    // SDL event watch (game thread, as events arrive): F1-F4 choose the pad, U unplugs it or plugs it in
+    // again, and a key pressed and let go between two frames still counts as pressed for one.
     [UnmanagedCallersOnly(CallConvs = new[] { typeof(CallConvCdecl) })]
     private static int OnEvent(IntPtr userData, IntPtr sdlEvent)
     {
@@ -406,6 +419,8 @@ public static unsafe class VirtualPads
             int scancode = *(int*)((byte*)sdlEvent + 16);
             if (scancode >= KeyF1 && scancode < KeyF1 + MaxPads && instanceIds[scancode - KeyF1] >= 0)
                 keyboardPad = scancode - KeyF1;
+            else if (scancode == KeyUnplug && *((byte*)sdlEvent + 13) == 0)
+                UnplugOrPlugKeyboardPad();
             else if (scancode >= 0 && scancode < tapped.Length)
                 tapped[scancode] = true;
         }

@@ -8,15 +8,12 @@ namespace Microsoft.Xna.Framework.Storage
     public sealed class StorageContainer : IDisposable
     {
         private readonly string directory;
+        private bool disposed;
 
-        internal StorageContainer(StorageDevice device, string directory)
+        internal StorageContainer(string directory)
         {
-            StorageDevice = device;
             this.directory = directory;
         }
-
-        public StorageDevice StorageDevice { get; private set; }
-        public bool IsDisposed { get; private set; }
 
         public bool FileExists(string file)
         {
@@ -40,12 +37,12 @@ namespace Microsoft.Xna.Framework.Storage
 
         public void Dispose()
         {
-            IsDisposed = true;
+            disposed = true;
         }
 
         private string PathOf(string file)
         {
-            if (IsDisposed) throw new IOException("The storage container is closed.");
+            if (disposed) throw new IOException("The storage container is closed.");
             if (string.IsNullOrEmpty(file) || Path.IsPathRooted(file) || file.Contains(".."))
                 throw new IOException("Not a file name inside the container: " + file);
             return Path.Combine(directory, file);

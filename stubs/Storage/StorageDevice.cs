@@ -26,23 +26,18 @@ namespace Microsoft.Xna.Framework.Storage
         /// <summary>Test hook: while true every device reports itself disconnected.</summary>
         public static bool SimulateDisconnected { get; set; }
 
-        public PlayerIndex? PlayerIndex { get; private set; }
-
         public bool IsConnected { get { return !SimulateDisconnected; } }
 
-        private StorageDevice(PlayerIndex? player)
-        {
-            PlayerIndex = player;
-        }
+        private StorageDevice() { }
 
         public static IAsyncResult BeginShowSelector(AsyncCallback callback, object state)
         {
-            return CompletedResult.Complete(new StorageDevice(null), callback, state);
+            return CompletedResult.Complete(new StorageDevice(), callback, state);
         }
 
         public static IAsyncResult BeginShowSelector(PlayerIndex player, AsyncCallback callback, object state)
         {
-            return CompletedResult.Complete(new StorageDevice(player), callback, state);
+            return CompletedResult.Complete(new StorageDevice(), callback, state);
         }
 
         public static StorageDevice EndShowSelector(IAsyncResult result)
@@ -52,7 +47,7 @@ namespace Microsoft.Xna.Framework.Storage
 
         public IAsyncResult BeginOpenContainer(string displayName, AsyncCallback callback, object state)
         {
-            return CompletedResult.Complete(new StorageContainer(this, Path.Combine(RootDirectory, displayName)), callback, state);
+            return CompletedResult.Complete(new StorageContainer(Path.Combine(RootDirectory, displayName)), callback, state);
         }
 
         public StorageContainer EndOpenContainer(IAsyncResult result)

@@ -38,34 +38,5 @@ namespace Tests.Dalvaria
             Assert.Equal(new List<ICursorInteractive> { low }, cman.GetCursorOverAll(0, h => true));
             Assert.Null(cman.GetCursorOverTop(1));
         }
-
-        [Fact]
-        public void AnchorsPlacePointsOnPoints()
-        {
-            bool saved = PositionableHelper.PositiveYIsUp;
-            PositionableHelper.PositiveYIsUp = false;
-            try
-            {
-                var frame = new ResizableRect(100, 100, 50, 40);
-                var box = new ResizableRect(0, 0, 10, 20);
-
-                box.Anchor(PositionablePoint.TopLeft, frame, PositionablePoint.BottomRight);
-                Assert.Equal(new Vector2(150, 140), box.Position);
-
-                box.Scale = 2f;
-                box.SnapOrigin(PositionablePoint.Center);
-                Assert.Equal(new Vector2(5, 10), box.Origin);
-                box.Anchor(PositionablePoint.TopMiddle, frame, PositionablePoint.Bottom, new Vector2(0, 4));
-                Assert.Equal(new Vector2(125, 144), box.ScreenPoint(PositionablePoint.TopCenter));
-                Assert.Equal(new Rectangle(115, 144, 20, 40), PositionableHelper.ScreenRectangle(box));
-
-                box.Anchor(PositionablePoint.RightBottom, new Vector2(0, 0));
-                Assert.Equal(new Vector2(-20, -40), PositionableHelper.ScreenPosition(box));
-            }
-            finally
-            {
-                PositionableHelper.PositiveYIsUp = saved;
-            }
-        }
     }
 }

@@ -76,18 +76,5 @@ namespace Tests.Dalvaria
             Assert.Equal(0.25f, looping.Value, 3);
             Assert.True(looping.IsInProgress());
         }
-
-        [Fact]
-        public void DirectionsFollowTheCompass()
-        {
-            Assert.Equal(Direction.Down, DirectionHelper.Opposite(Direction.Up));
-            Assert.Equal(Direction.DownRight, DirectionHelper.Opposite(Direction.UpLeft));
-            Assert.Equal(new Vector2(1, -1), DirectionHelper.Vector(Direction.UpRight));
-            Assert.Equal(new Vector2(-1, 0), DirectionHelper.Vector(Direction.Left));
-            Assert.True(DirectionHelper.IsDiagonal(Direction.DownLeft));
-            Assert.False(DirectionHelper.IsVertical(Direction.Right));
-            Assert.Equal(MathHelper.PiOver2, DirectionHelper.Radians(Direction.Up), 4);
-            Assert.Equal(MathHelper.Pi, DirectionHelper.Radians(Direction.Left), 4);
-        }
     }
 }

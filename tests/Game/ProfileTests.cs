@@ -7,7 +7,6 @@ using BefuddledBears.Selection;
 using BefuddledBears.StorySelect;
 using BefuddledBears.Title;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -86,7 +85,7 @@ namespace BefuddledBears.Tests
             using (GameHarness game = new GameHarness())
             {
                 Open<SceneCharSelect>(game, "Challenge");
-                LocalProfiles.SignIn(PlayerIndex.One, "Guest", true);
+                game.Tap(Buttons.BigButton); // the Guide's sign-in pane, on a pad with no profile: a guest
                 game.Tap(Buttons.A);
                 List<string> toasts = Toasts(game);
                 Assert.Contains("player1: Saving disabled", toasts);
@@ -95,12 +94,12 @@ namespace BefuddledBears.Tests
 
                 game.Players.SaveSettings(PlayerIndex.One);
                 Assert.DoesNotContain("player1: Settings saved", Toasts(game, 90));
-                Assert.False(File.Exists(SaveOf(game.SaveDirectory, "Guest")));
+                Assert.False(File.Exists(SaveOf(game.SaveDirectory, "Guest1")));
             }
         }
 
         [Fact]
-        public void LosingThePadDropsThePlayerAndSigningOutOnTheStageReturnsToTitle()
+        public void LosingThePadDropsThePlayerOrPausesTheStageAndSigningOutThereReturnsToTitle()
         {
             using (GameHarness game = new GameHarness())
             {
@@ -126,9 +125,16 @@ namespace BefuddledBears.Tests
                 game.Step(30);
                 game.PointAt(h => h.ToString() == "CH-TransFalse");
                 game.Tap(Buttons.A);
-                game.WaitFor<ScenePuzzle>();
+                ScenePuzzle puzzle = game.WaitFor<ScenePuzzle>();
+                game.StepUntil(() => puzzle.State == ScenePuzzleState.Play, 30);
 
-                LocalProfiles.SignOut(PlayerIndex.One);
+                VirtualPads.Unplug(0);
+                game.Step(10);
+                Assert.Equal(ScenePuzzleState.Pause, puzzle.State);
+                VirtualPads.Attach(1);
+                game.Tap(Buttons.A); // Continue
+                Assert.Equal(ScenePuzzleState.Play, puzzle.State);
+                game.Tap(Buttons.BigButton); // the Guide's sign-in pane: signed out
                 game.WaitFor<SceneTitle>();
                 Assert.False(game.Players.IsPlayerActive(PlayerIndex.One));
             }

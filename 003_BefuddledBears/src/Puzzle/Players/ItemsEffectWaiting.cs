@@ -4,6 +4,7 @@ using FarseerPhysics.Factories;
 using FarseerPhysics.Collision.Shapes;
 using Microsoft.Xna.Framework;
 using FarseerPhysics.Common;
+using FarseerPhysics.Common.PhysicsLogic;
 using BefuddledBears.Puzzle.PhysicsObjects;
 using BefuddledBears.Puzzle.Stage;
 

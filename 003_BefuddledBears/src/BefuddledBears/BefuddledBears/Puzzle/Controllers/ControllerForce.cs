@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using FarseerPhysics;
+using FarseerPhysics.DebugViews;
 using FarseerPhysics.Dynamics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
