@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Dalvaria.Cursor;
-using Dalvaria.Sprites;
 using Microsoft.Xna.Framework;
 using Xunit;
 
