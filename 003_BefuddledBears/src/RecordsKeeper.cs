@@ -166,7 +166,7 @@ namespace BefuddledBears.Puzzle.Players
 
         internal void RecordChain(int pindex, int chain)
         {
-            if (pindex >= 0)
+            if (Collect && pindex >= 0)
             {
                 if (Players[pindex].LargestChain < chain)
                     Players[pindex].LargestChain = chain;

@@ -535,6 +535,9 @@ namespace BefuddledBears.StorySelect
 					{
 						//Go back to the title menu
 						ExitToTitle();
+
+						//im done
+						break;
 					}
 
 				}

@@ -37,6 +37,7 @@ namespace Tests.Dalvaria
             Assert.Equal(5, ints.Count());
             Assert.True(ints.Contains(6));
             Assert.Equal(6, ints.Smooth(0.9f));
+            Assert.Equal(new[] { 2, 6 }, new[] { ints.WrapNear(7), ints.WrapNear(1) });
 
             var angles = new RangeFloat(0f, 10f);
             Assert.False(angles.Contains(10f));

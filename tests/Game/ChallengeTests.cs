@@ -59,6 +59,8 @@ namespace BefuddledBears.Tests
         static ScenePuzzle Loadout(GameHarness game, int pads)
         {
             game.Tap(Buttons.RightShoulder);
+            IEnumerable arrows = (IEnumerable)Get(Get(game.Scene, "transButtons"), "sprites");
+            Assert.DoesNotContain(true, arrows.Cast<object>().Select(s => (bool)Get(Get(s, "Chandle"), "Active"))); // none mid-scroll
             game.Step(40);
             for (int p = 0; p < pads; p++)
                 Click(game, Handle("CursorHandlePortrait", "CharID", p), p);

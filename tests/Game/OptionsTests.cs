@@ -63,6 +63,8 @@ namespace BefuddledBears.Tests
             game.PointAt(h => Handle(h, "CHandleOptionButton", "Type", button));
             game.Tap(Buttons.A);
             game.PointAt(h => h is CursorHandleDialog d && d.Affirmative);
+            var edges = (Dalvaria.Sprites.TextureTiler[])Get(Get(Get(game.Scene, "dialog"), "background"), "borderTilers");
+            Assert.Equal(edges[4].Dimensions, edges[0].Dimensions); // the window's top edge spans it as its bottom edge does
             game.Tap(Buttons.A);
         }
 

@@ -3,6 +3,7 @@ using System.Linq;
 using BefuddledBears.Common;
 using BefuddledBears.Puzzle;
 using BefuddledBears.Puzzle.Driver;
+using BefuddledBears.Puzzle.HUD;
 using BefuddledBears.Puzzle.Pause;
 using BefuddledBears.Puzzle.PhysicsObjects;
 using BefuddledBears.Puzzle.Players;
@@ -317,6 +318,35 @@ namespace BefuddledBears.Tests
             Player.Resources[1].Current = 0.2f;
             Player.Auras.CheckForRemoves(Seconds(1));
             Assert.False(Player.Auras.HasAura(0));
+        }
+
+        [Fact]
+        public void AurasKeepTheirOrderByTimeLeftAndTheCornerHidesEachEndedOne()
+        {
+            Aura(9); Aura(2); Aura(8); // 6, 10 and 20 seconds
+            Func<int[]> order = () => Enumerable.Range(0, Player.Auras.Count).Select(i => Player.Auras[i].AuraID).Where(id => id == 9 || id == 2 || id == 8).ToArray();
+            Assert.Equal(new[] { 9, 2, 8 }, order());
+            game.Step();
+            Aura(2, false); Aura(8, false); // two slots end in one frame
+            game.Step();
+            SpritesetCorner corner = game.Field<SpritesetCorner[]>(puzzle.HUD, "corners")[P];
+            Assert.Equal(Player.Auras.Count, corner.AuraIcons.Count(icon => icon.Visible));
+            Aura(9, false);
+        }
+
+        [Fact]
+        public void TouchDestroyStrikesFromTheSlotThatHoldsTheClaw()
+        {
+            int[] items = Player.ItemIDs;
+            var waiting = game.Field<System.Collections.Generic.List<ItemEffectWaiting>>(puzzle.ItemManager, "waitingEffects");
+            foreach (int slot in new[] { 2, 3 })
+            {
+                Player.ItemIDs = (int[])items.Clone();
+                Player.ItemIDs[slot] = PlayerManager.ClawItemID;
+                puzzle.Players.DoTouchDestroy(P);
+            }
+            Player.ItemIDs = items;
+            Assert.Equal(new[] { 2, 3 }, waiting.Skip(waiting.Count - 2).Select(w => w.FromSlot));
         }
 
         [Fact]

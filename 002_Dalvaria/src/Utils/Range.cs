@@ -69,9 +69,9 @@ namespace Dalvaria.Utils {
 
 		public int WrapNear(int value) {
 			if (value > Last) {
-				return value - Last;
+				return value - Count();
 			} else if (value < First) {
-				return value + First;
+				return value + Count();
 			} else
 				return value;
 		}

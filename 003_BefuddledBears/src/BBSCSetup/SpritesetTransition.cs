@@ -86,7 +86,7 @@ namespace BefuddledBears.Selection
         {
             for (int i = 0; i < sprites.Length; i++)
             {
-                sprites[i].Chandle.Active = CursorInteractive && i == ActiveMode * 2 || i == ActiveMode * 2 + 1;
+                sprites[i].Chandle.Active = CursorInteractive && (i == ActiveMode * 2 || i == ActiveMode * 2 + 1);
             }
         }
 

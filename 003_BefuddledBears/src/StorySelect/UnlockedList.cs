@@ -63,9 +63,9 @@ namespace BefuddledBears.StorySelect {
 				//unlock all of the acts for the first active player that has settings
 				for (int i = 0; i < playerManager.MaxPlayers; i++) {
 					if (playerManager.IsPlayerActive((PlayerIndex)i)) {
-						if (!playerManager.HasSettings((PlayerIndex)i)) break;
+						if (!playerManager.HasSettings((PlayerIndex)i)) continue;
 						BefuddledBearsSettings.SettingsProfile settings = playerManager.GetSettings((PlayerIndex)i);
-						if (settings == null) break;
+						if (settings == null) continue;
 						for (int j = 0; j < UnlockedActs.Length; j++) {
 							UnlockedActs[j] = UnlockedActs[j] | settings.UnlockedActs[j];
 						}

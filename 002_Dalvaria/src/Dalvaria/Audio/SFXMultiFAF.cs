@@ -42,6 +42,7 @@ namespace Dalvaria.Audio
             instances[i].Volume = ActualVolume * volume;
             instances[i].Pan = pan;
             instances[i].Pitch = pitch;
+            instances[i].Stop();
             instances[i].Play();
             lastPlayed = i;
         }

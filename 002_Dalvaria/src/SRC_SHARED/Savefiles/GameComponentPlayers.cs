@@ -80,6 +80,9 @@ namespace Dalvaria.Savefiles
 		public void HandlePlayerSignIn( object source, SignedInEventArgs args )
 		{
 			PlayerIndex pindex = args.Gamer.PlayerIndex;
+			if( (int) pindex >= players.Length )
+				return;
+
 			players[ (int) pindex ].SignedIn = true;
 			players[ (int) pindex ].SaveFile.FileName = MakeFileName( pindex );
 
@@ -90,6 +93,9 @@ namespace Dalvaria.Savefiles
 		public void HandlePlayerSignOut( object source, SignedOutEventArgs args )
 		{
 			PlayerIndex pindex = args.Gamer.PlayerIndex;
+			if( (int) pindex >= players.Length )
+				return;
+
 			players[ (int) pindex ].SignedIn = false;
 
 			Fire( PlayerEvent.PlayerSignIn, pindex );

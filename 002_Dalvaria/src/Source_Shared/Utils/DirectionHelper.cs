@@ -33,7 +33,7 @@ namespace Dalvaria.Utils
 
 		public static bool IsHorizontal( Direction dir )
 		{
-			return dir != Direction.None && dir != Direction.Down;
+			return dir != Direction.Up && dir != Direction.Down;
 		}
 
 		public static bool IsStraight( Direction dir )

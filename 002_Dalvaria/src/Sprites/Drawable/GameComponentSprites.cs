@@ -69,7 +69,7 @@ namespace Dalvaria.Sprites {
 		}
 
 		public override void Draw(GameTime gameTime) {
-			base.Update(gameTime);
+			base.Draw(gameTime);
 
 			isDrawing = true;
 

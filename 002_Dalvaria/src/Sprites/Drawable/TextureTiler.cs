@@ -70,7 +70,7 @@ namespace Dalvaria.Sprites {
 		}
 
 		public void DrawTiles(GameComponentSprites drawer) {
-			Color color = Color.White;
+			Color color = this.color;
 			Vector2 origin = Vector2.Zero;
 			if (Tiled) {
 				Vector2 position = pos;

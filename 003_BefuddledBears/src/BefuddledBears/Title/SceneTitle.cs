@@ -222,7 +222,7 @@ namespace BefuddledBears.Title
 									new StorySelect.SceneComicSplash(
 										"Textures\\Stories\\Comics\\how2play6", 85,
 										new StorySelect.SceneComicSplash(
-											"Textures\\Stories\\Comics\\how2play1", 86,
+											"Textures\\Stories\\Comics\\how2play7", 86,
 											new SceneTitle(TitleButton.HowToPlay)))))))));
 		}
 

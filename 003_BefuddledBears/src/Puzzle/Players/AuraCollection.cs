@@ -262,7 +262,7 @@ namespace BefuddledBears.Puzzle.Players
             }
             else
             {
-                for (int j = 0; j < order.Count; j++)
+                for (int j = order.Count - 1; j >= 0; j--)
                 {
                     if (aura.TimeLeft >= byID[order[j]].TimeLeft)
                     {

@@ -49,9 +49,9 @@ namespace BefuddledBears.Puzzle.Players
             ActivePlayers.Add(i);
         }
 
-        int clawSlot = -1;
         public void DoTouchDestroy(int pindex)
         {
+            int clawSlot = -1;
             if (clawSlot < 0)
             {
                 for (int i = 0; i < infos[pindex].ItemIDs.Length; i++)

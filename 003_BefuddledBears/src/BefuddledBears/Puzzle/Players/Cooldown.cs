@@ -23,7 +23,7 @@ namespace BefuddledBears.Puzzle.Players {
         public void Modify(float value) {
             Current += value;
             Max += value;
-            Active = value > 0;
+            Active = Current > 0;
         }
         public void End() {
             Active = false;

@@ -239,7 +239,7 @@ namespace BefuddledBears.Puzzle.Driver
 				}
 				return 1;
 			}
-			else if ( ForceWaveOnDestroyed && !inWave && scene.Stage.State.BallCount == 0 )
+			else if ( ForceWaveOnDestroyed && !inWave && scene.Stage.State.BallCount + scene.Stage.State.IncomingSpawnCount == 0 )
 			{
 				StartWave();
 				return 1;

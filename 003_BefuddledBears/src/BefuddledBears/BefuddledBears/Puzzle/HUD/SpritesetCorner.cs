@@ -258,10 +258,11 @@ namespace BefuddledBears.Puzzle.HUD
 					if (snapshot.AuraIDs[i] >= 0)
 					{
 						snapshot.AuraIDs[i] = -1;
+						snapshot.AuraCooldowns[i] = 0f;
 						UpdateCooldown(AuraIcons[i], 0f);
 						AuraIcons[i].Visible = false;
 					}
-					break;
+					continue;
 				}
 			}
 			if (snapshot.ActiveItem != info.ActiveItemSlot)

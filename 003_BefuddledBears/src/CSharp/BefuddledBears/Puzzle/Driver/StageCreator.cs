@@ -270,7 +270,7 @@ namespace BefuddledBears.Puzzle.Driver
 
 			singleAttr = new BallAttractor(scene)
 			{
-				AttractsColor = Stage.BallColor.Wild,
+				AttractsColor = color,
 				WorldPosition = PuzzleStage.WorldCenter,
 				Rotation = 0,
 				AttractivePower = power,
