@@ -324,8 +324,8 @@ namespace BefuddledBears.Tests
         public void AurasKeepTheirOrderByTimeLeftAndTheCornerHidesEachEndedOne()
         {
             Aura(9); Aura(2); Aura(8); // 6, 10 and 20 seconds
-            Func<int[]> order = () => Enumerable.Range(0, Player.Auras.Count).Select(i => Player.Auras[i].AuraID).Where(id => id == 9 || id == 2 || id == 8).ToArray();
-            Assert.Equal(new[] { 9, 2, 8 }, order());
+            int[] order = Enumerable.Range(0, Player.Auras.Count).Select(i => Player.Auras[i].AuraID).Where(id => id == 9 || id == 2 || id == 8).ToArray();
+            Assert.Equal(new[] { 9, 2, 8 }, order);
             game.Step();
             Aura(2, false); Aura(8, false); // two slots end in one frame
             game.Step();
