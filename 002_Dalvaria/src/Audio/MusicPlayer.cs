@@ -120,7 +120,7 @@ namespace Dalvaria.Audio {
 			bool justEnded = gradient.Update( gameTime );
 			
 			if( justEnded || gradient.IsInProgress() ) {
-				Volume = 1f - (float)gradient.Value;
+				Volume = 1f - gradient.Value;
 				
 				if( justEnded ) PlayNow( CurrentSong );
 			}

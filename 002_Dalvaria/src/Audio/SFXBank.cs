@@ -88,9 +88,9 @@ namespace Dalvaria.Audio
         private void CreateSFXInstance(SFXBankEffect effect)
         {
             SFXBankInstance inst;
-            bool maxed = numInstances < maxInstances;
+            bool hasRoom = numInstances < maxInstances;
 
-            if (maxed)
+            if (hasRoom)
             {
                 inst = new SFXBankInstance();
                 numInstances++;

@@ -62,15 +62,15 @@ namespace Dalvaria.Cursor
         }
 
         #region Notifiers
-        public void Add(ICursorInteractive parent)
+        public void Add(ICursorInteractive interactive)
         {
-            checkOrder.Add(parent);
+            checkOrder.Add(interactive);
             dirty = true;
         }
 
-        public void Remove(ICursorInteractive parent)
+        public void Remove(ICursorInteractive interactive)
         {
-            checkOrder.Remove(parent);
+            checkOrder.Remove(interactive);
             dirty = true;
         }
 
@@ -79,17 +79,17 @@ namespace Dalvaria.Cursor
         /// for selecting via the cursor will change.
         /// The CursorManager will become dirty.
         /// </summary>
-        public void NotifyInteractiveRectChange(ICursorInteractive parent)
+        public void NotifyInteractiveRectChange(ICursorInteractive interactive)
         {
             dirty = true;
         }
 
-        public void NotifyInteractiveOrderChange(ICursorInteractive parent)
+        public void NotifyInteractiveOrderChange(ICursorInteractive interactive)
         {
             dirty = true;
         }
 
-        public void NotifyInteractiveForCursorChange(ICursorInteractive parent)
+        public void NotifyInteractiveForCursorChange(ICursorInteractive interactive)
         {
             dirty = true;
         }

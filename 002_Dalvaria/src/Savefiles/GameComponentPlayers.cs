@@ -341,10 +341,10 @@ namespace Dalvaria.Savefiles
 
 			//handle player save file notifications, fire events and then call internal class event handlers for bookkeeping
 			for( int i = 0; i < MaxPlayers; i++ )
-				if( players[ i ].SaveFile.Notes > 0 )
+				if( players[ i ].SaveFile.Notes != SaveFileNotes.Blank )
 				{
 					SaveFileNotes notes = players[ i ].SaveFile.Notes;
-					players[ i ].SaveFile.Notes = 0;
+					players[ i ].SaveFile.Notes = SaveFileNotes.Blank;
 
 					PlayerIndex pindex = (PlayerIndex) i;
 

@@ -63,7 +63,7 @@ namespace Dalvaria.Savefiles
 
 			Reinitialize();
 
-			Notes = 0;
+			Notes = SaveFileNotes.Blank;
 		}
 
 		private void AddNote( SaveFileNotes n )

@@ -32,12 +32,12 @@ namespace Dalvaria.Sprites
             get { return off; }
         }
 
-        public void Set(PositionablePoint a, IPositionable f, PositionablePoint ra, Vector2 off)
+        public void Set(PositionablePoint anchor, IPositionable focus, PositionablePoint focusAnchor, Vector2 offset)
         {
-            Focus = f;
-            Anchor = a;
-            FocusAnchor = ra;
-            Offset = off;
+            Focus = focus;
+            Anchor = anchor;
+            FocusAnchor = focusAnchor;
+            Offset = offset;
         }
 
         public void Position(IPositionable spr)

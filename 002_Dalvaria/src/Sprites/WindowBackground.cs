@@ -75,27 +75,27 @@ namespace Dalvaria.Sprites {
 				borderTilers[ i ] = new TextureTiler();
 		}
 		
-		public void Skin( SpriteSheetRuntime.SpriteSheet sheet, int inset, bool ctiled, bool etiled, bool corntiled ) {
+		public void Skin( SpriteSheetRuntime.SpriteSheet sheet, int inset, bool centerTiled, bool edgeTiled, bool cornerTiled ) {
 			this.inset = inset;
 			this.sheet = sheet;
 			
-			CenterTiled = ctiled;
-			EdgeTiled = etiled;
-			CornerTiled = corntiled;
+			CenterTiled = centerTiled;
+			EdgeTiled = edgeTiled;
+			CornerTiled = cornerTiled;
 			
 			if( sheet != null ) {
 				int diagsize = sheet.SourceRectangle( 7 ).Width;
-				for( int i = 0; i < 8; ++i ) {
+				for( int i = 0; i < borderTilers.Length; ++i ) {
 					Vector2 unit = DirectionHelper.Vector( (Direction)i );
 					
 					var r = sheet.SourceRectangle( i );
 					if( unit.X > 0f && r.Width != diagsize || unit.Y > 0f && r.Height != diagsize ) 
 						throw new ArgumentException( "Sprite dimensions are not appropriate for a window: rect " + i );
 					
-					borderTilers[ i ].Skin( sheet.Texture, r, DirectionHelper.IsDiagonal( (Direction)i ) ? corntiled : etiled );
+					borderTilers[ i ].Skin( sheet.Texture, r, DirectionHelper.IsDiagonal( (Direction)i ) ? cornerTiled : edgeTiled );
 				}
 				
-				bgTiler.Skin( sheet.Texture, sheet.SourceRectangle( 8 ), ctiled );
+				bgTiler.Skin( sheet.Texture, sheet.SourceRectangle( 8 ), centerTiled );
 				
 				updateDests = true;
 			}
@@ -113,7 +113,7 @@ namespace Dalvaria.Sprites {
 			
 			Vector2 pos = PositionableHelper.ScreenPosition( this );
 			
-			for( int i = 0; i < 8; ++i ) {
+			for( int i = 0; i < borderTilers.Length; ++i ) {
 				Direction dir = (Direction)i;
 				
 				borderTilers[ i ].Position = new Vector2( 

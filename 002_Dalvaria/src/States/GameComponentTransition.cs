@@ -89,7 +89,7 @@ namespace Dalvaria.States {
 		
 		public override void Update( GameTime gameTime ) {
 			if( timer.Update( gameTime ) || timer.IsInProgress() ) {
-				color.A = (byte)Math.Floor( (float)255 * ( 1 - (float)timer.Value ) );
+				color.A = (byte)Math.Floor( 255 * ( 1 - timer.Value ) );
 				if( !timer.IsInProgress() ) End();
 			}
 		}

@@ -76,7 +76,7 @@ namespace Dalvaria.Utils
 		{
 			int mod = -( ( (int) dir + 2 ) % 8 - 4 );
 
-			return (float) Math.PI / 4 * mod;
+			return MathHelper.PiOver4 * mod;
 		}
 	}
 }

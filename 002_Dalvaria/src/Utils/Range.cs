@@ -64,7 +64,7 @@ namespace Dalvaria.Utils {
 			return rand.Next(Count()) + First;
 		}
 		public int Smooth(float value) {
-			return (int) ((float) Count() * value) + First;
+			return (int) (Count() * value) + First;
 		}
 
 		public int WrapNear(int value) {

@@ -6,7 +6,7 @@ namespace Dalvaria.Utils {
 	/// </summary>
 	public class TimeGradient {
 		private float value = 0;
-		private float elasped = 0f;
+		private float elapsed = 0f;
 		private float interval = 1f;
 		private bool loop = false;
 		
@@ -37,7 +37,7 @@ namespace Dalvaria.Utils {
 		/// </summary>
 		/// <param name="interval">How long the transition is expected to take, in seconds</param>
 		public void Start( float interval ) {
-			elasped = 0f;
+			elapsed = 0f;
 			this.interval = interval;
 			
 			value = 0f;
@@ -55,7 +55,7 @@ namespace Dalvaria.Utils {
 					return;
 				}
 				
-				elasped = elasped * newinterval / interval;
+				elapsed = elapsed * newinterval / interval;
 				interval = newinterval;
 			}
 			else Start( newinterval );
@@ -82,11 +82,11 @@ namespace Dalvaria.Utils {
 		/// <returns>True if the Gradient just completed its cycle. If Looping is set to true, this value will cause wrappping. Otherwise, the value will be clamped to a maximum of 1.</returns>
 		public bool Update( GameTime time ) {
 			if( IsInProgress() ) {
-				elasped += (float)time.ElapsedGameTime.TotalSeconds;
-				if( elasped >= interval ) {
+				elapsed += (float)time.ElapsedGameTime.TotalSeconds;
+				if( elapsed >= interval ) {
 					if( loop ) {
-						elasped -= interval;
-						value = elasped / interval;
+						elapsed -= interval;
+						value = elapsed / interval;
 						return false;
 					}
 					else {
@@ -94,7 +94,7 @@ namespace Dalvaria.Utils {
 						return true;
 					}
 				}
-				else value = elasped / interval;
+				else value = elapsed / interval;
 			}
 			
 			return false;
