@@ -47,7 +47,7 @@ namespace BefuddledBears.Common {
         public void Update(GameTime time) {
             bool end = timer.Update(time);
             if (end || timer.IsInProgress()) {
-                float apply = (float)timer.Value;
+                float apply = timer.Value;
                 pos = new Vector2(start.X + ((target.X - start.X) * apply),
                     start.Y + ((target.Y - start.Y) * apply));
                 UpdateMatrix();

@@ -396,13 +396,13 @@ namespace BefuddledBears.Common
 		public void DrawFont(GameComponentSprites SpriteManager, int font)
 		{
 			//Dummy tracker
-			Vector2 noColor = Vector2.Zero;
+			Vector2 origin = Vector2.Zero;
 
 			//Loop through all of the displays of with the font
 			foreach (int i in ActiveParse.FontSets[font])
 			{
 				//Draw the string
-				SpriteManager.DrawString(Fonts[font], ActiveParse.Displays[i].String, ref ActiveParse.Displays[i].DrawPosition, ref ActiveParse.Displays[i].Color, 0, ref noColor, 1);
+				SpriteManager.DrawString(Fonts[font], ActiveParse.Displays[i].String, ref ActiveParse.Displays[i].DrawPosition, ref ActiveParse.Displays[i].Color, 0, ref origin, 1);
 			}
 		}
 		public void DrawSpriteSheet(GameComponentSprites SpriteManager, int sheet)
@@ -410,12 +410,12 @@ namespace BefuddledBears.Common
 			//Check if there are any displays
 			if (ActiveParse.SheetSets[sheet].Count > 0)
 			{
-				Vector2 noColor = Vector2.Zero;
+				Vector2 origin = Vector2.Zero;
 
 				//Loop through all of the displays of with the sheet
 				foreach (int i in ActiveParse.SheetSets[sheet])
 				{
-					SpriteManager.DrawVectorTexture(Sheets[sheet].Texture, ref ActiveParse.Displays[i].DrawPosition, ref ActiveParse.Displays[i].SrcRect, ref ActiveParse.Displays[i].Color, 0.0f, ref noColor, 1);
+					SpriteManager.DrawVectorTexture(Sheets[sheet].Texture, ref ActiveParse.Displays[i].DrawPosition, ref ActiveParse.Displays[i].SrcRect, ref ActiveParse.Displays[i].Color, 0.0f, ref origin, 1);
 				}
 			}
 		}

@@ -83,7 +83,6 @@ namespace BefuddledBears.Common
         {
             if (this.globalSettings.HasSettings)
             {
-                BefuddledBearsSettings.SettingsGlobal settings = this.globalSettings.Settings;
                 this.ValidateSettings();
                 this.SynchSettings();
             }

@@ -32,11 +32,11 @@ namespace BefuddledBears.Common
             SaveFile.FileName = "BefuddledBearsGlobal";
         }
 
-        private void Fire(GlobalSettingsEvent gcpn)
+        private void Fire(GlobalSettingsEvent type)
         {
             foreach (IGlobalSettingsWatcher watcher in EventWatchers)
             {
-                watcher.HandleGlobalSettingsEvent(gcpn);
+                watcher.HandleGlobalSettingsEvent(type);
             }
         }
 

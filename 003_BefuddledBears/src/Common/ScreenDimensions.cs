@@ -136,9 +136,9 @@ namespace BefuddledBears.Common
 			};
 
 			this.physicalDim = new Vector2(pwidth, pheight);
-			float def = height / wideLogDim.Y;
+			float scale = height / wideLogDim.Y;
 			{ // Sprite rendering changes
-				spriteComp = Matrix.CreateScale(def, def, 1f);
+				spriteComp = Matrix.CreateScale(scale, scale, 1f);
 				double widthWithinLimits = (double)width / height;
 				float nw = (float)Math.Round(wideLogDim.Y * widthWithinLimits);
 				logicalDim = new Vector2(nw, wideLogDim.Y);

@@ -9,7 +9,7 @@ namespace BefuddledBears.HighScores
 
         #region Constants and Members
         public const int MaxRanks = 10;
-        static readonly Set<BefuddledBearsSettings.SettingsHighScoreType> AscendingTypes = new Set<BefuddledBearsSettings.SettingsHighScoreType>(
+        static readonly Set<BefuddledBearsSettings.SettingsHighScoreType> HigherIsBetterTypes = new Set<BefuddledBearsSettings.SettingsHighScoreType>(
             new BefuddledBearsSettings.SettingsHighScoreType[] {
                 BefuddledBearsSettings.SettingsHighScoreType.Score,
                 BefuddledBearsSettings.SettingsHighScoreType.Survival
@@ -22,7 +22,7 @@ namespace BefuddledBears.HighScores
 
         public int NumRanks { get; private set; }
 
-        private bool ascending = true;
+        private bool higherIsBetter = true;
         #endregion
 
         #region Constructors and Methods
@@ -33,7 +33,7 @@ namespace BefuddledBears.HighScores
             this.NumRanks = 0;
             this.HighScoreID = scoreID;
             
-            this.ascending = AscendingTypes.Contains(dm.HighScoreSettings[scoreID].Type);
+            this.higherIsBetter = HigherIsBetterTypes.Contains(dm.HighScoreSettings[scoreID].Type);
         }
 
         public void GetRank(int rank, out string tag, out int score, out int cID, out int iID1, out int iID2, out int iID3, out DateTime date)
@@ -95,7 +95,7 @@ namespace BefuddledBears.HighScores
         #region Organizing and Ranking
         private int CompareSavedItems(BefuddledBearsSettings.SettingsPlayerScoreItem s1, BefuddledBearsSettings.SettingsPlayerScoreItem s2)
         {
-            int diff = this.ascending ? (s2.Score - s1.Score) : (s1.Score - s2.Score);
+            int diff = this.higherIsBetter ? (s2.Score - s1.Score) : (s1.Score - s2.Score);
             if (diff != 0) { return diff; }
             diff = s1.Date.CompareTo(s2.Date);
             if (diff != 0) { return diff; }

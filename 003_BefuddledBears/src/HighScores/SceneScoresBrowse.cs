@@ -190,10 +190,10 @@ namespace BefuddledBears.HighScores
             this.centerID = this.CycleID(this.centerID, left);
             this.centerSprite = this.CycleSprite(this.centerSprite, left);
 
-            int centerLeftID = this.CycleID(this.centerID, left);
-            int centerDir = this.CycleSprite(this.centerSprite, left);
+            int incomingID = this.CycleID(this.centerID, left);
+            int incomingSprite = this.CycleSprite(this.centerSprite, left);
 
-            this.ShowRankings(spriteLists[centerDir], rankers[centerLeftID]);
+            this.ShowRankings(spriteLists[incomingSprite], rankers[incomingID]);
 
             this.PositionLists(!left);
 

@@ -14,7 +14,7 @@ namespace BefuddledBears.HighScores
         ComponentString compTitle = new ComponentString() { Color = Color.Black };
         ComponentString compNone = new ComponentString() { Color = Color.Black, String = "No rankings yet!" };
 
-        SpritesetScoreListItem[] sprtItems = new SpritesetScoreListItem[10];
+        SpritesetScoreListItem[] sprtItems = new SpritesetScoreListItem[HighScoreReader.MaxRanks];
 
         private ComponentTexture compBGB = new ComponentTexture();
         private ComponentTexture compBGT = new ComponentTexture();
@@ -95,7 +95,7 @@ namespace BefuddledBears.HighScores
                 PositionableHelper.Anchor(ssli.CompSignedOn, PositionablePoint.TopLeft, bounds43i, PositionablePoint.TopLeft, vCur + new Vector2(GamerX, 0));
 
                 PositionableHelper.Anchor(ssli.CompBear, PositionablePoint.TopLeft, bounds43i, PositionablePoint.TopLeft, vCur + new Vector2(210, 0));
-                for (int k = 0; k < 3; k++)
+                for (int k = 0; k < ssli.CompItems.Length; k++)
                 {
                     PositionableHelper.Anchor(ssli.CompItems[k], PositionablePoint.TopLeft, bounds43i, PositionablePoint.TopLeft, vCur + new Vector2(178 + (32 * (k + 2)), 0));
                 }

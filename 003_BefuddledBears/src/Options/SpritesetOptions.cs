@@ -55,7 +55,7 @@ namespace BefuddledBears.Options {
       numPlayersVisible = 0;
       dataButton = new SpriteOptionButton(corder, cman, OptionButtonType.GlobalData, 4, -1);
       creditsButton = new SpriteOptionButton(corder, cman, OptionButtonType.Credits, 5, -1);
-      sliders = new SpritesetOptionsSlider[2];
+      sliders = new SpritesetOptionsSlider[SliderTitles.Length];
       Random rand = new Random();
       for (int i = 0; i < sliders.Length; ++i)
         sliders[i] = new SpritesetOptionsSlider(corder, cman, SliderTitles[i], rand);
@@ -71,9 +71,9 @@ namespace BefuddledBears.Options {
     public void LoadContent(SceneBBBase scene) {
       SpriteSheet btnIcons = scene.Load<SpriteSheet>("Sheets\\Selection\\OptionButtons");
       Texture2D btnFrame = scene.Load<Texture2D>("Textures\\Selection\\optionsframe");
-      SpriteSheet spritezSlider = scene.Load<SpriteSheet>("Sheets\\Selection\\StageSlider");
-      SpriteSheet spritezScoreArrows = scene.Load<SpriteSheet>("Sheets\\Selection\\ScoreArrows");
-      SpriteFont fontz = scene.Load<SpriteFont>("Fonts\\Komika Display N", true);
+      SpriteSheet sliderSheet = scene.Load<SpriteSheet>("Sheets\\Selection\\StageSlider");
+      SpriteSheet arrowSheet = scene.Load<SpriteSheet>("Sheets\\Selection\\ScoreArrows");
+      SpriteFont font = scene.Load<SpriteFont>("Fonts\\Komika Display N", true);
 
       for (int i = 0; i < playerButtons.Length; ++i) {
         playerButtons[i].CompIcon.Sheet = btnIcons;
@@ -84,15 +84,15 @@ namespace BefuddledBears.Options {
       creditsButton.CompIcon.Sheet = btnIcons;
       creditsButton.CompFrame.Texture = btnFrame;
       for (int i = 0; i < sliders.Length; ++i) {
-        sliders[i].Slider.Sheet = spritezSlider;
-        sliders[i].CompText.Font = fontz;
+        sliders[i].Slider.Sheet = sliderSheet;
+        sliders[i].CompText.Font = font;
         sliders[i].Slider.Dimensions = SliderDimensions;
       }//for i
-      exit.CompArrow.Sheet = spritezScoreArrows;
-      compPData.Font = fontz;
-      compGData.Font = fontz;
-      compCredits.Font = fontz;
-      compNoneSignedIn.Font = fontz;
+      exit.CompArrow.Sheet = arrowSheet;
+      compPData.Font = font;
+      compGData.Font = font;
+      compCredits.Font = font;
+      compNoneSignedIn.Font = font;
     }//LoadContent
     
     //D* Position stuff.
@@ -191,7 +191,7 @@ namespace BefuddledBears.Options {
     //A* The slider.
     internal int FigureSlider(CHandleSpriteSlider chss) {
       for (int i = 0; i < sliders.Length; ++i) {
-        if ((object)sliders[i].Slider == (object)chss.Slider)
+        if (sliders[i].Slider == chss.Slider)
           return i;
       }//for i
       return -1;

@@ -187,7 +187,7 @@ namespace BefuddledBears.Puzzle
 			if (MapID < 0)
 				MapID = Random.Next(DataManager.MapSettings.Length);
 
-			SFXBank = new SFXBank(AudioManager, 1, 128);
+			SFXBank = new SFXBank(AudioManager, GCBBAudio.SFXGroup, 128);
 
 			SpritesetSaveFiles.Point = PositionablePoint.TopCenter;
 
@@ -231,7 +231,6 @@ namespace BefuddledBears.Puzzle
 			{
 				if (PlayerManager.IsPlayerActive(i))
 				{
-					ChoicesPlayer pchoices = Choices.PlayerChoices[(int)i];
 					Players.ActivatePlayer((int)i);
 					Stage.PlayerBodies[(int)i] = new PlayerBody(this, (int)i);
 					Stage.PlayerBodies[(int)i].Activate();
@@ -272,9 +271,9 @@ namespace BefuddledBears.Puzzle
 			base.Initialize();
 		}
 
-		internal void LoadSFX(string p)
+		internal void LoadSFX(string assetName)
 		{
-			SFXBank.AddSoundEffect(p, Load<SoundEffect>(p));
+			SFXBank.AddSoundEffect(assetName, Load<SoundEffect>(assetName));
 		}
 
 		public override void Dispose()

@@ -143,7 +143,7 @@ namespace BefuddledBears.StorySelect
 			RefreshSpritePositions();
 
 			//Active player index
-			PlayerIndex ActivePlayer;
+			PlayerIndex pindex;
 
 			//Pick an active player
 			int activeCursor = -1;
@@ -155,16 +155,16 @@ namespace BefuddledBears.StorySelect
 				Choices.PlayerChoices[i].Reset();
 
 				//Get the player index
-				ActivePlayer = (PlayerIndex)i;
+				pindex = (PlayerIndex)i;
 
 				//Check if this player is active after creating the world
-				if (PlayerManager.IsPlayerActive(ActivePlayer))
+				if (PlayerManager.IsPlayerActive(pindex))
 				{
 					//If there was an active cursor already
 					if (activeCursor >= 0)
 					{
 						//We need to fix this
-						PlayerManager.DeactivatePlayer(ActivePlayer);
+						PlayerManager.DeactivatePlayer(pindex);
 					}
 					else
 					{
@@ -172,16 +172,16 @@ namespace BefuddledBears.StorySelect
 						activeCursor = i;
 
 						//Validate the player and their controller
-						if (!PlayerManager.IsPlayerSignedIn(ActivePlayer) ||
-							!InputManager.Handlers[(int)ActivePlayer].Connected)
+						if (!PlayerManager.IsPlayerSignedIn(pindex) ||
+							!InputManager.Handlers[(int)pindex].Connected)
 						{
 							//Reset the player
-							PlayerManager.DeactivatePlayer(ActivePlayer);
+							PlayerManager.DeactivatePlayer(pindex);
 						}
 						else
 						{
 							//Emulate a player change to get the secondary control settings
-							HandlePlayerActivation(ActivePlayer);
+							HandlePlayerActivation(pindex);
 						}
 					}
 				}
@@ -665,7 +665,7 @@ namespace BefuddledBears.StorySelect
 
 				//How many items need to be supplied
 				int baseSkip = currentAct.LockedItems.Length;
-				int suppliedItems = 3 - baseSkip;
+				int suppliedItems = player.Items.Length - baseSkip;
 
 				//Verify the unlocked items are not too many
 				if (currentAct.PossibleItems.Length == suppliedItems)

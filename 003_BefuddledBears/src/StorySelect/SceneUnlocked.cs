@@ -90,10 +90,10 @@ namespace BefuddledBears.StorySelect
         }
         private void LoadItem(SettingsUnlock set)
         {
-            SettingsItem sc = DataManager.ItemSettings[set.OpenID[0]];
+            SettingsItem item = DataManager.ItemSettings[set.OpenID[0]];
             sprites.LoadIcon(this, @"Textures\Selection\itemframe",
                 @"Sheets\Selection\ItemIcons",
-                sc.IconFrame
+                item.IconFrame
                 );
             sprites.SetUnlockString("unlocked item"); //unlocked item
 
@@ -102,10 +102,10 @@ namespace BefuddledBears.StorySelect
 
         private void LoadChallengeKey(SettingsUnlock set)
         {
-            SettingsChallengeOption sc = DataManager.ChallengeOptionSettings[set.OpenID[1]];
+            SettingsChallengeOption option = DataManager.ChallengeOptionSettings[set.OpenID[1]];
             sprites.LoadIcon(this, @"Textures\Selection\StageFrame",
                 @"Sheets\Selection\StageOptions",
-                sc.IconFrame
+                option.IconFrame
                 );
             sprites.SetUnlockString("unlocked option"); //unlocked option
 

@@ -43,7 +43,7 @@ namespace BefuddledBears.Title
                 this.buttons[i] = new SpriteTitleButton(corder, cman, i);
             }
 
-            this.marketButton = new SpriteTitleButton(corder, cman, 6);
+            this.marketButton = new SpriteTitleButton(corder, cman, (int)TitleButton.Marketplace);
         }
 
         public void LoadContent(SceneTitle scene)

@@ -38,7 +38,7 @@ namespace BefuddledBears.Puzzle.Results
         {
             sprites = new SpritesetResults(scene.Players.ActivePlayers.Count, cursorOrder, scene.Cursors.CursorManager);
             sprites.LoadContent(scene);
-            sfxApplause = new SFXSimple(scene.AudioManager, 1)
+            sfxApplause = new SFXSimple(scene.AudioManager, Common.GCBBAudio.SFXGroup)
             {
                 SoundEffectInstance = scene.Load<SoundEffect>("Audio\\applause", true).CreateInstance(),
                 Volume = 1
