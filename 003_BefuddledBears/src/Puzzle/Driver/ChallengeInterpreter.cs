@@ -119,7 +119,7 @@ namespace BefuddledBears.Puzzle.Driver
                 // how many targets
                 var targCount = 0;
                 var targMaxStrength = 0;
-                var maintainanceSpawner = false;
+                var maintenanceSpawner = false;
                 var attractorType = 0;
 
                 EnumerateOptions(data, rset, choices, (oset, choice) =>
@@ -148,13 +148,13 @@ namespace BefuddledBears.Puzzle.Driver
                 creator.CreateSpawnManager();
 
                 // settings
-                var maxMin = new RangeInt(1, 1);
-                var startMin = new RangeInt(0, 0);
+                var maxDamage = new RangeInt(1, 1);
+                var startDamage = new RangeInt(0, 0);
 
-                var spawnMethodR = 1;
-                var spawnMethodY = 1;
-                var spawnMethodB = 1;
-                var spawnMethodW = 1;
+                var redWeight = 1;
+                var yellowWeight = 1;
+                var blueWeight = 1;
+                var wildWeight = 1;
 
                 EnumerateOptions(data, rset, choices, (oset, choice) =>
                 {
@@ -164,18 +164,18 @@ namespace BefuddledBears.Puzzle.Driver
                         if (DriverManager.DoubleToBool(choice.Data[0]))
                         {
                             // random spawner methods
-                            spawnMethodR = 1 + creator.Random(5);
-                            spawnMethodY = 1 + creator.Random(5);
-                            spawnMethodB = 1 + creator.Random(5);
-                            spawnMethodW = 1 + creator.Random(3);
+                            redWeight = 1 + creator.Random(5);
+                            yellowWeight = 1 + creator.Random(5);
+                            blueWeight = 1 + creator.Random(5);
+                            wildWeight = 1 + creator.Random(3);
                         }
                         else
                         {
                             // specific
-                            spawnMethodR = DriverManager.DoubleToInt(choice.Data[1]);
-                            spawnMethodY = DriverManager.DoubleToInt(choice.Data[2]);
-                            spawnMethodB = DriverManager.DoubleToInt(choice.Data[3]);
-                            spawnMethodW = DriverManager.DoubleToInt(choice.Data[4]);
+                            redWeight = DriverManager.DoubleToInt(choice.Data[1]);
+                            yellowWeight = DriverManager.DoubleToInt(choice.Data[2]);
+                            blueWeight = DriverManager.DoubleToInt(choice.Data[3]);
+                            wildWeight = DriverManager.DoubleToInt(choice.Data[4]);
                         }
                     }
 
@@ -186,26 +186,26 @@ namespace BefuddledBears.Puzzle.Driver
                         {
                             case 0:
                                 {
-                                    var use = DriverManager.DoubleToInt(choice.Data[1]);
-                                    targMaxStrength = use;
-                                    maxMin = new RangeInt(use, use);
-                                    startMin = new RangeInt(0, 0);
+                                    var strength = DriverManager.DoubleToInt(choice.Data[1]);
+                                    targMaxStrength = strength;
+                                    maxDamage = new RangeInt(strength, strength);
+                                    startDamage = new RangeInt(0, 0);
                                 }
                                 break;
                             case 1:
                                 {
-                                    var use = DriverManager.DoubleToInt(choice.Data[1]);
-                                    targMaxStrength = use;
-                                    maxMin = new RangeInt(use, use);
-                                    startMin = new RangeInt(0, use - 1);
+                                    var strength = DriverManager.DoubleToInt(choice.Data[1]);
+                                    targMaxStrength = strength;
+                                    maxDamage = new RangeInt(strength, strength);
+                                    startDamage = new RangeInt(0, strength - 1);
                                 }
                                 break;
                             case 2:
                                 {
-                                    var use = 1 + (creator.Random(4) * 2);
-                                    targMaxStrength = use;
-                                    maxMin = new RangeInt(use, use);
-                                    startMin = new RangeInt(0, 0);
+                                    var strength = 1 + (creator.Random(4) * 2);
+                                    targMaxStrength = strength;
+                                    maxDamage = new RangeInt(strength, strength);
+                                    startDamage = new RangeInt(0, 0);
                                 }
                                 break;
                         }
@@ -226,7 +226,7 @@ namespace BefuddledBears.Puzzle.Driver
                                 // waves
                                 {
                                     var count = (int)(targCount * choice.Data[2]);
-                                    var per = (double)choice.Data[1];
+                                    var per = choice.Data[1];
 
                                     creator.SetSpawnTypeWaves(per, true, Math.Min(0.33f, per / count), count,
                                       new[] { SpawnerWaves.WaveTypes.Radial });
@@ -234,7 +234,7 @@ namespace BefuddledBears.Puzzle.Driver
                             case 3:
                                 // maintenance spawner
                                 creator.SetSpawnTypeMaintain(targCount, 0.33f);
-                                maintainanceSpawner = true;
+                                maintenanceSpawner = true;
                                 break;
                             case 4:
                                 // increasing tension
@@ -244,7 +244,7 @@ namespace BefuddledBears.Puzzle.Driver
                     }
                 });
 
-                creator.SetSpawnTargets(spawnMethodR, spawnMethodY, spawnMethodB, spawnMethodW, maxMin, startMin);
+                creator.SetSpawnTargets(redWeight, yellowWeight, blueWeight, wildWeight, maxDamage, startDamage);
                 // attractor type
                 attractorType = 0;
                 EnumerateOptions(data, rset, choices, (oset, choice) =>
@@ -260,9 +260,9 @@ namespace BefuddledBears.Puzzle.Driver
                             case 1:
                                 attractorType = 0;
                                 {
-                                    var speed = (float)choice.Data[1];
-                                    creator.CreateAttractorSingle(BallColor.Wild, speed);
-                                    creator.CreateAttractorPowerAlternator(choice.Data[2], speed);
+                                    var power = (float)choice.Data[1];
+                                    creator.CreateAttractorSingle(BallColor.Wild, power);
+                                    creator.CreateAttractorPowerAlternator(choice.Data[2], power);
                                 }
                                 break;
                             case 2:
@@ -281,7 +281,7 @@ namespace BefuddledBears.Puzzle.Driver
                 creator.SetSpawnCharacteristics(0.5f, attractorType == 1 ? 0.5f : 8.5f, true);
 
                 // only do the duplicate seeding if this isn't a maintenance spawner
-                if (!maintainanceSpawner)
+                if (!maintenanceSpawner)
                 {
                     if (attractorType != 1)
                     {
@@ -355,7 +355,7 @@ namespace BefuddledBears.Puzzle.Driver
                             break;
                         case SettingsChallengeOptionType.ScoreReset:
                             {
-                                if ((double)choice.Data[0] > 0)
+                                if (choice.Data[0] > 0)
                                 {
                                     creator.CreateScoreResetter(DriverManager.DoubleToInt(choice.Data[0]));
                                 }
@@ -364,22 +364,22 @@ namespace BefuddledBears.Puzzle.Driver
                         case SettingsChallengeOptionType.Loot:
                             {
                                 // chances depend on the strongest target color
-                                int[] chanceOrder;
-                                int[] lowOrder;
+                                int[] highChances;
+                                int[] lowChances;
                                 if (targMaxStrength <= 2)
                                 {
-                                    chanceOrder = LootManager.SpawnAverage1High;
-                                    lowOrder = LootManager.SpawnAverage1Low;
+                                    highChances = LootManager.SpawnAverage1High;
+                                    lowChances = LootManager.SpawnAverage1Low;
                                 }
                                 else if (targMaxStrength <= 4)
                                 {
-                                    chanceOrder = LootManager.SpawnAverage3High;
-                                    lowOrder = LootManager.SpawnAverage3Low;
+                                    highChances = LootManager.SpawnAverage3High;
+                                    lowChances = LootManager.SpawnAverage3Low;
                                 }
                                 else
                                 {
-                                    chanceOrder = LootManager.SpawnAverage5High;
-                                    lowOrder = LootManager.SpawnAverage5Low;
+                                    highChances = LootManager.SpawnAverage5High;
+                                    lowChances = LootManager.SpawnAverage5Low;
                                 }
 
                                 // the actual loot table setup
@@ -408,38 +408,38 @@ namespace BefuddledBears.Puzzle.Driver
                                     // apply
                                     if (typ > 0)
                                     {
-                                        creator.SetLootDropPercentages(LootManager.LootOrdering[i], typ == 1 ? lowOrder : chanceOrder);
+                                        creator.SetLootDropPercentages(LootManager.LootOrdering[i], typ == 1 ? lowChances : highChances);
                                     }
                                 }
                             }
                             break;
                         case SettingsChallengeOptionType.Hazards:
                             {
-                                int entHex, entLine, rotchance, rotspeed;
+                                int laserCount, laserScore, dodgeBallCount, dodgeBallScore;
 
                                 // random?
                                 if (DriverManager.DoubleToBool(choice.Data[0]))
                                 {
-                                    entHex = creator.Random(7);
-                                    entLine = -(1 + creator.Random(10)) * 10;
-                                    rotchance = creator.Random(13);
-                                    rotspeed = -(1 + creator.Random(10)) * 10;
+                                    laserCount = creator.Random(7);
+                                    laserScore = -(1 + creator.Random(10)) * 10;
+                                    dodgeBallCount = creator.Random(13);
+                                    dodgeBallScore = -(1 + creator.Random(10)) * 10;
                                 }
                                 else
                                 {
-                                    entHex = DriverManager.DoubleToInt(choice.Data[1]);
-                                    entLine = DriverManager.DoubleToInt(choice.Data[2]);
-                                    rotchance = DriverManager.DoubleToInt(choice.Data[3]);
-                                    rotspeed = DriverManager.DoubleToInt(choice.Data[4]);
+                                    laserCount = DriverManager.DoubleToInt(choice.Data[1]);
+                                    laserScore = DriverManager.DoubleToInt(choice.Data[2]);
+                                    dodgeBallCount = DriverManager.DoubleToInt(choice.Data[3]);
+                                    dodgeBallScore = DriverManager.DoubleToInt(choice.Data[4]);
                                 }
 
-                                if (entHex > 0)
+                                if (laserCount > 0)
                                 {
-                                    creator.CreateLasers(entHex, entLine, (float)Math.PI / 16);
+                                    creator.CreateLasers(laserCount, laserScore, (float)Math.PI / 16);
                                 }
-                                if (rotchance > 0)
+                                if (dodgeBallCount > 0)
                                 {
-                                    creator.CreateDodgeBalls(rotchance, rotspeed, 3.33333f, true);
+                                    creator.CreateDodgeBalls(dodgeBallCount, dodgeBallScore, 3.33333f, true);
                                 }
                             }
                             break;

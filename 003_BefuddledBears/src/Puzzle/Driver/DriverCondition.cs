@@ -54,7 +54,7 @@ namespace BefuddledBears.Puzzle.Driver
         /// </summary>
         public bool IsMet()
         {
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < scene.RecordsKeeper.Teams.Length; i++)
             {
                 if (scene.RecordsKeeper.Teams[i].Score >= Limit)
                 {

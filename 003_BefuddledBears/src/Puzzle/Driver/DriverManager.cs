@@ -61,9 +61,9 @@ namespace BefuddledBears.Puzzle.Driver
                 if (scene.Choices.Mode == ChoicesMode.Story)
                 {
                     ChoicesStory story = scene.Choices.StoryChoices;
-                    int d = scene.DataManager.StorySettings[story.DataIndex].Acts[story.ActIndex].DriverID;
+                    int driverID = scene.DataManager.StorySettings[story.DataIndex].Acts[story.ActIndex].DriverID;
 
-                    DriverSettingsReader.Read(scene.DataManager.DriverSettings[d], creator);
+                    DriverSettingsReader.Read(scene.DataManager.DriverSettings[driverID], creator);
                 }
                 else
                 {

@@ -64,11 +64,11 @@ namespace BefuddledBears.Puzzle.Driver {
                 var type = settings.Spawn.Type;
                 creator.CreateSpawnManager();
                 // boundaries
-                var hh = DriverManager.DoubleToInt(arr[5]);
-                var hh2 = DriverManager.DoubleToInt(arr[4]);
+                var maxDamage = DriverManager.DoubleToInt(arr[5]);
+                var minStartHealth = DriverManager.DoubleToInt(arr[4]);
                 creator.SetSpawnTargets(DriverManager.DoubleToInt(arr[0]), DriverManager.DoubleToInt(arr[1]),
                     DriverManager.DoubleToInt(arr[2]), DriverManager.DoubleToInt(arr[3]),
-                    new RangeInt(hh, hh), new RangeInt(0, (hh - hh2)));
+                    new RangeInt(maxDamage, maxDamage), new RangeInt(0, (maxDamage - minStartHealth)));
                 // characteristics
                 creator.SetSpawnCharacteristics(DriverManager.DoubleToBool(arr[6]) ? 0.5f : -1,
                     DriverManager.DoubleToBool(arr[7]) ? 0.5f : 8.5f, type > 0);
@@ -133,12 +133,12 @@ namespace BefuddledBears.Puzzle.Driver {
                                 break;
                             case 1:
                                 creator.CreateAttractorSingle(BallColor.Wild, (float)arr[2]);
-                                creator.CreateAttractorPowerAlternator((double)arr[1], (float)arr[2]);
+                                creator.CreateAttractorPowerAlternator(arr[1], (float)arr[2]);
                                 break;
                         }
                         break;
                     case 1:
-                        creator.CreateTripleAttractors((float)arr[0], (float)arr[2], (float)arr[3], (double)arr[1]);
+                        creator.CreateTripleAttractors((float)arr[0], (float)arr[2], (float)arr[3], arr[1]);
                         break;
                 }
             }
@@ -188,7 +188,7 @@ namespace BefuddledBears.Puzzle.Driver {
                         case 6: { // Bonus Resources
                             var player = DriverManager.DoubleToInt(arr[0]);
                             var amtRes = (float)(arr[1]);
-                            var interval = (double)(arr[2]);
+                            var interval = arr[2];
                             if (interval <= 0) {
                                 creator.GiveStartingResource(player, amtRes);
                             } else {
@@ -197,28 +197,28 @@ namespace BefuddledBears.Puzzle.Driver {
                             break;
                         }
                         case 7: { // Cookie
-                            var typ = SpecialBallsHelper.BallType.Cookie;
-                            var arr2 = SpecialBallsHelper.ArrangementType.Center;
+                            var ballType = SpecialBallsHelper.BallType.Cookie;
+                            var arrangement = SpecialBallsHelper.ArrangementType.Center;
                             switch (DriverManager.DoubleToInt(arr[0])) {
                                 case 0:
-                                    typ = SpecialBallsHelper.BallType.Cookie;
+                                    ballType = SpecialBallsHelper.BallType.Cookie;
                                     break;
                                 case 1:
-                                    typ = SpecialBallsHelper.BallType.Hazard;
+                                    ballType = SpecialBallsHelper.BallType.Hazard;
                                     break;
                             }
                             switch (DriverManager.DoubleToInt(arr[1])) {
                                 case 0:
-                                    arr2 = SpecialBallsHelper.ArrangementType.Center;
+                                    arrangement = SpecialBallsHelper.ArrangementType.Center;
                                     break;
                                 case 1:
-                                    arr2 = SpecialBallsHelper.ArrangementType.Hex;
+                                    arrangement = SpecialBallsHelper.ArrangementType.Hex;
                                     break;
                                 case 2:
-                                    arr2 = SpecialBallsHelper.ArrangementType.Corners;
+                                    arrangement = SpecialBallsHelper.ArrangementType.Corners;
                                     break;
                             }
-                            creator.CreateSpecialBall(typ, arr2, DriverManager.DoubleToInt(arr[2]));
+                            creator.CreateSpecialBall(ballType, arrangement, DriverManager.DoubleToInt(arr[2]));
                             break;
                         }
                         case 8: { // Loot Lifetime

@@ -30,19 +30,19 @@ namespace BefuddledBears.Puzzle.Driver {
       display.CompStrings[0].NTStringBuilder.Append("Score in");
 
       scoreProportion = new float[scene.PlayerManager.MaxPlayers];
-      int[] teamCounts = new int[4];
+      int[] teamCounts = new int[Common.GCBBPlayers.NumTeams];
       for (int i = 0; i < teamCounts.Length; i++) {
         teamCounts[i] = 0;
       }
       for (int i = 0; i < scoreProportion.Length; i++) {
         if (scene.Players[i] != null) {
-          teamCounts[(int)scene.Players[i].TeamID]++;
+          teamCounts[scene.Players[i].TeamID]++;
         }
       }
       for (int i = 0; i < scoreProportion.Length; i++) {
         scoreProportion[i] = 0;
         if (scene.Players[i] != null) {
-          scoreProportion[i] = 1.0f / teamCounts[(int)scene.Players[i].TeamID];
+          scoreProportion[i] = 1.0f / teamCounts[scene.Players[i].TeamID];
         }
       }
 

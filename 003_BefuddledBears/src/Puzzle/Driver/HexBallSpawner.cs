@@ -15,7 +15,7 @@ namespace BefuddledBears.Puzzle.Driver
             float[] angles = new float[num];
 
             for (int i = 0; i < num; i++)
-                angles[i] = (float)Math.PI * 2f * i / num;
+                angles[i] = MathHelper.TwoPi * i / num;
 
             return angles;
         }
@@ -35,7 +35,7 @@ namespace BefuddledBears.Puzzle.Driver
 
         internal static void SpawnInHex(ScenePuzzle scene, Spawner spawnFunc, Vector2 center, int rings)
         {
-            float hexRadius = 0.7986111f;
+            float hexRadius = PhysicsObjects.BallAbstract.Radius;
             float sqrt3Over2 = (float)(Math.Sqrt(3) / 2.0);
 
             float dx = 3f / 2f * hexRadius;

@@ -22,11 +22,11 @@ namespace BefuddledBears.Puzzle.Driver
         {
             if (scene.State == ScenePuzzleState.Play)
             {
-                Vector2 pardim = scene.HUD.DescWindow.WindowFitDimensions(parseID);
+                Vector2 windowSize = scene.HUD.DescWindow.WindowFitDimensions(parseID);
                 Vector2 screenMid = scene.ScreenDimensions.SpriteScreenDimensions / 2;
-                Vector2 pos = new Vector2(screenMid.X - pardim.X / 2, scene.ScreenDimensions.ImageableRect.Position.Y);
+                Vector2 pos = new Vector2(screenMid.X - windowSize.X / 2, scene.ScreenDimensions.ImageableRect.Position.Y);
 
-                scene.HUD.DescWindow.Place(pos, pardim);
+                scene.HUD.DescWindow.Place(pos, windowSize);
                 scene.HUD.DescWindow.SetParse(parseID);
                 scene.HUD.DescWindow.Visible = true;
 

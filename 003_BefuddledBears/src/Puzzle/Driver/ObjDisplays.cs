@@ -147,11 +147,11 @@ namespace BefuddledBears.Puzzle.Driver
         private int displayed = -1;
         public void RefreshDisplay()
         {
-            int newScore = team < 0 ? scene.RecordsKeeper.ItemsUsed : scene.RecordsKeeper.Teams[team].ItemsUsed;
+            int itemsUsed = team < 0 ? scene.RecordsKeeper.ItemsUsed : scene.RecordsKeeper.Teams[team].ItemsUsed;
 
-            if (displayed != newScore)
+            if (displayed != itemsUsed)
             {
-                displayed = newScore;
+                displayed = itemsUsed;
                 display.CompStrings[0].NTStringBuilder.Clear();
                 display.CompStrings[0].NTStringBuilder.AppendNumber(limit - displayed);
                 display.CompStrings[0].NTStringBuilder.Append(" left");
@@ -194,10 +194,10 @@ namespace BefuddledBears.Puzzle.Driver
         private int displayed = -1;
         public void RefreshDisplay()
         {
-            int newScore = team < 0 ? scene.RecordsKeeper.ItemsUsed : scene.RecordsKeeper.Teams[team].ItemsUsed;
-            if (displayed != newScore)
+            int itemsUsed = team < 0 ? scene.RecordsKeeper.ItemsUsed : scene.RecordsKeeper.Teams[team].ItemsUsed;
+            if (displayed != itemsUsed)
             {
-                displayed = newScore;
+                displayed = itemsUsed;
                 display.CompStrings[0].NTStringBuilder.Clear();
                 display.CompStrings[0].NTStringBuilder.AppendNumber(displayed);
                 display.JustifyStrings();

@@ -86,8 +86,8 @@ namespace BefuddledBears.Puzzle.Driver
 			{
 				remaining -= gameTime.ElapsedGameTime.TotalSeconds;
 			}
-			int num = MaintainCount - ( scene.Stage.State.BallCount + scene.Stage.State.IncomingSpawnCount );
-			if ( remaining <= 0 && num > 0 )
+			int missing = MaintainCount - ( scene.Stage.State.BallCount + scene.Stage.State.IncomingSpawnCount );
+			if ( remaining <= 0 && missing > 0 )
 			{
 				if ( Spacing > 0 ) // One at a time
 				{
@@ -97,7 +97,7 @@ namespace BefuddledBears.Puzzle.Driver
 				else // Just them all
 				{
 
-					return num;
+					return missing;
 				}
 			}
 			return 0;

@@ -28,7 +28,7 @@ namespace BefuddledBears.Puzzle.Driver
 
 		private List<IObjDisplayManager>[] displayTypes;
 
-		private const float TankSeparation = (float)Math.PI / 16f;
+		private const float TankSeparation = MathHelper.Pi / 16f;
 
 		private const int NoTeamColor = 4;
 
@@ -49,15 +49,15 @@ namespace BefuddledBears.Puzzle.Driver
 				displayTypes[i] = new List<IObjDisplayManager>();
 			}
 			// create the players
-			int stpIndex = scene.Players.ActivePlayers.Count - 1;
-			float distance = (4.7123889803846897f - TankSeparation * stpIndex / 2);
+			int lastIndex = scene.Players.ActivePlayers.Count - 1;
+			float startAngle = (4.7123889803846897f - TankSeparation * lastIndex / 2);
 			for (int i = 0; i < scene.Players.ActivePlayers.Count; i++)
 			{
 				int player = scene.Players.ActivePlayers[i];
-				float thisDist = distance + TankSeparation * i;
-				scene.Players.RefreshPosition(player, thisDist);
-				scene.Stage.PlayerBodies[player].WarpTo(thisDist);
-				float rotation = ((thisDist) - MathHelper.Pi);
+				float angle = startAngle + TankSeparation * i;
+				scene.Players.RefreshPosition(player, angle);
+				scene.Stage.PlayerBodies[player].WarpTo(angle);
+				float rotation = ((angle) - MathHelper.Pi);
 				scene.Players.RefreshAiming(player, rotation);
 			}
 
@@ -136,8 +136,8 @@ namespace BefuddledBears.Puzzle.Driver
 			scene.Driver.Conditions.Add(condition);
 			scene.StartupManager.RegisterSplash(condition.StartSplash);
 			// displays
-			foreach (var dispay in displays)
-			{ AddDisplay(dispay, isWin ? 1 : 2, scene.Driver.Conditions.Count - 1); }
+			foreach (var display in displays)
+			{ AddDisplay(display, isWin ? 1 : 2, scene.Driver.Conditions.Count - 1); }
 		}
 
 		public void CreateHighScore(int id)
@@ -163,8 +163,8 @@ namespace BefuddledBears.Puzzle.Driver
 					displays = new IObjDisplayManager[] { new ObjDisplayPlayTime(scene, noTeamObjColor) };
 					break;
 			}
-			foreach (var dispay in displays)
-			{ AddDisplay(dispay, 0, scene.Driver.Conditions.Count); }
+			foreach (var display in displays)
+			{ AddDisplay(display, 0, scene.Driver.Conditions.Count); }
 		}
 
 		public void CreateScoreCounter()
@@ -608,14 +608,14 @@ namespace BefuddledBears.Puzzle.Driver
 
 		static BallUserMade MakeCookie(ScenePuzzle scene, int effectID)
 		{
-			var w = BallPulsar.Retrieve(scene);
+			var ball = BallPulsar.Retrieve(scene);
 			var effect = scene.DataManager.BallEffectSettings[31];
 			var args = (SettingsBallEffectArgsTransformPulsar)effect.EffectArgs;
-			w.EffectID = effectID;
-			w.PulseInterval = args.PulsePeriod;
-			w.FrameIndexStart = args.SpritesheetFrame;
-			w.FromSlot = -1;
-			return w;
+			ball.EffectID = effectID;
+			ball.PulseInterval = args.PulsePeriod;
+			ball.FrameIndexStart = args.SpritesheetFrame;
+			ball.FromSlot = -1;
+			return ball;
 		}
 
 		static BallUserMade MakeHazard(ScenePuzzle scene, int effectID)

@@ -246,7 +246,7 @@ namespace BefuddledBears.Puzzle.HUD
 						AuraIcons[i].Visible = true;
 						AuraIcons[i].CompIcon.FrameName = aura.Settings.IconFrame;
 					}
-					float comp = aura.Persistant ? 1f : aura.PercentageLeft;
+					float comp = aura.Persistent ? 1f : aura.PercentageLeft;
 					if (snapshot.AuraCooldowns[i] != comp)
 					{
 						snapshot.AuraCooldowns[i] = comp;

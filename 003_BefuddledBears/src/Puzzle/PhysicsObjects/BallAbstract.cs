@@ -37,7 +37,7 @@ namespace BefuddledBears.Puzzle.PhysicsObjects {
     
     private float rotation;
     //D* Ctor.
-    public BallAbstract(ScenePuzzle stage) : base(stage) {}
+    public BallAbstract(ScenePuzzle scene) : base(scene) {}
     
     //D* Activate.
     public override void Activate() {

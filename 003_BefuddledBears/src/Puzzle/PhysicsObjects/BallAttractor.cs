@@ -47,7 +47,7 @@ namespace BefuddledBears.Puzzle.PhysicsObjects
 			set { attrColor = value; RefreshFrameIndex(); }
 		}
 
-		public BallAttractor(ScenePuzzle world) : base(world)
+		public BallAttractor(ScenePuzzle scene) : base(scene)
 		{
 			this.pathMovement = false;
 			this.timer = new TimeGradient(true);

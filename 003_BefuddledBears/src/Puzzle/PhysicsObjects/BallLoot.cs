@@ -13,9 +13,9 @@ namespace BefuddledBears.Puzzle.PhysicsObjects {
 
     private static readonly Stack<BallLoot> ballCache = new Stack<BallLoot>();
 
-    public static BallLoot Retrieve(ScenePuzzle world) {
+    public static BallLoot Retrieve(ScenePuzzle scene) {
       if (ballCache.Count == 0) {
-        return new BallLoot(world);
+        return new BallLoot(scene);
       }
       else {
         return ballCache.Pop();
@@ -25,8 +25,8 @@ namespace BefuddledBears.Puzzle.PhysicsObjects {
       ballCache.Clear();
     }
 
-    private BallLoot(ScenePuzzle stage)
-      : base(stage) {
+    private BallLoot(ScenePuzzle scene)
+      : base(scene) {
 
       FrameIndex = 4;
     }
@@ -63,7 +63,7 @@ namespace BefuddledBears.Puzzle.PhysicsObjects {
           for (int i = 0; i < Scene.Players.Length; i++) {
             if (Scene.Players[i] != null
               && Scene.Players[i].TeamID == OnlyForTeam) {
-              playerMask |= PlayerBody.NumberCat[i];
+              playerMask |= PlayerBody.PlayerCategories[i];
             }
           }
         }

@@ -7,9 +7,9 @@ namespace BefuddledBears.Puzzle.PhysicsObjects {
   class BallMagnet : BallUserMade, IAttractor {
     private static readonly Stack<BallMagnet> ballCache = new Stack<BallMagnet>();
 
-    public static BallMagnet Retrieve(ScenePuzzle world) {
+    public static BallMagnet Retrieve(ScenePuzzle scene) {
       if (ballCache.Count == 0) {
-        return new BallMagnet(world);
+        return new BallMagnet(scene);
       }
       else {
         return ballCache.Pop();
@@ -24,8 +24,8 @@ namespace BefuddledBears.Puzzle.PhysicsObjects {
     public BallColor AttractsColor { get { return Color; } }
     #endregion
 
-    public BallMagnet(ScenePuzzle world)
-      : base(world) {
+    public BallMagnet(ScenePuzzle scene)
+      : base(scene) {
     }
 
     public override void Activate() {

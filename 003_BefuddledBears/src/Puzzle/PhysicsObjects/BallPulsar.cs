@@ -11,9 +11,9 @@ namespace BefuddledBears.Puzzle.PhysicsObjects
     {
         #region Static
         private static readonly Stack<BallPulsar> ballCache = new Stack<BallPulsar>();
-        public static BallPulsar Retrieve(ScenePuzzle world)
+        public static BallPulsar Retrieve(ScenePuzzle scene)
         {
-            return ballCache.Count == 0 ? new BallPulsar(world) : ballCache.Pop();
+            return ballCache.Count == 0 ? new BallPulsar(scene) : ballCache.Pop();
         }
         public static void ClearBallPulsarCache()
         {
@@ -33,8 +33,8 @@ namespace BefuddledBears.Puzzle.PhysicsObjects
         #endregion
 
         #region Constructor
-        public BallPulsar(ScenePuzzle world)
-            : base(world)
+        public BallPulsar(ScenePuzzle scene)
+            : base(scene)
         {
         }
         #endregion

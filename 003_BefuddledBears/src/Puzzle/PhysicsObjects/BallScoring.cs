@@ -15,9 +15,9 @@ namespace BefuddledBears.Puzzle.PhysicsObjects
         private const int PassThroughFrame = 22;
 
 		private static readonly Stack<BallScoring> ballCache = new Stack<BallScoring>();
-        public static BallScoring Retrieve(ScenePuzzle world)
+        public static BallScoring Retrieve(ScenePuzzle scene)
         {
-            return ballCache.Count == 0 ? new BallScoring(world) : ballCache.Pop();
+            return ballCache.Count == 0 ? new BallScoring(scene) : ballCache.Pop();
         }
         public static void ClearBallScoringCache()
         {
@@ -57,8 +57,8 @@ namespace BefuddledBears.Puzzle.PhysicsObjects
         private FarseerPhysics.Dynamics.Category PassThroughCollidesWith = FarseerPhysics.Dynamics.Category.All & ~(FarseerPhysics.Dynamics.Category.Cat5 | FarseerPhysics.Dynamics.Category.Cat6);
         private FarseerPhysics.Dynamics.Category NormalCollidesWith = FarseerPhysics.Dynamics.Category.All;
 
-		private BallScoring(ScenePuzzle world)
-			: base(world)
+		private BallScoring(ScenePuzzle scene)
+			: base(scene)
 		{
 		}
 

@@ -15,11 +15,11 @@ namespace BefuddledBears.Puzzle.PhysicsObjects
         #region STATIC_MEMBERS
         static readonly Stack<BallSpikey> ballCache = new Stack<BallSpikey>();
 
-        public static BallSpikey Retrieve(ScenePuzzle world)
+        public static BallSpikey Retrieve(ScenePuzzle scene)
         {
             if (ballCache.Count == 0)
             {
-                return new BallSpikey(world);
+                return new BallSpikey(scene);
             }
             else
             {
@@ -51,8 +51,8 @@ namespace BefuddledBears.Puzzle.PhysicsObjects
 
 
 
-        public BallSpikey(ScenePuzzle world)
-            : base(world)
+        public BallSpikey(ScenePuzzle scene)
+            : base(scene)
         {
             cachedHandleCollision = HandleCollision;
         }
@@ -80,18 +80,18 @@ namespace BefuddledBears.Puzzle.PhysicsObjects
         
         public bool HandleCollision(Fixture thisFixture, Fixture otherFixture, FarseerPhysics.Dynamics.Contacts.Contact contact)
         {
-            BallScoring attr = otherFixture.Body.UserData as BallScoring;
-            if (attr != null)
+            BallScoring target = otherFixture.Body.UserData as BallScoring;
+            if (target != null)
             {
                 if (MaxHits <= 0 || numHits < MaxHits)
                 {
-                    if (BallColorTools.IsMatching(attr.Color, Color))
+                    if (BallColorTools.IsMatching(target.Color, Color))
                     {
-                        Scene.Stage.ControllerForce.AddPushAway(this, attr, PushAwayPower);
+                        Scene.Stage.ControllerForce.AddPushAway(this, target, PushAwayPower);
 
-                        attr.StartPassThrough(1f);
+                        target.StartPassThrough(1f);
 
-                        Scene.ItemManager.AddItemEffect(new ItemEffectWaiting(EffectID, FromSlot, PlayerIndex, CriticalMode.NormalAddMeter, WorldPosition, 0, attr));
+                        Scene.ItemManager.AddItemEffect(new ItemEffectWaiting(EffectID, FromSlot, PlayerIndex, CriticalMode.NormalAddMeter, WorldPosition, 0, target));
 
 
                         numHits++;

@@ -14,7 +14,7 @@ namespace BefuddledBears.Puzzle.PhysicsObjects
         public bool Expiring;
 
         private FixedRevoluteJoint joint;
-        private float timeElasped;
+        private float timeElapsed;
 
         
         private BallColor color;
@@ -58,8 +58,8 @@ namespace BefuddledBears.Puzzle.PhysicsObjects
         public int PlayerIndex { get; set; }
 
 
-        public BallUserMade(ScenePuzzle world)
-            : base(world)
+        public BallUserMade(ScenePuzzle scene)
+            : base(scene)
         {
             Color = BallColor.Wild;
         }
@@ -84,7 +84,7 @@ namespace BefuddledBears.Puzzle.PhysicsObjects
             Stage.BallSpriteSets[1].Add(this);
 
 
-            timeElasped = 0f;
+            timeElapsed = 0f;
         }
 
         public override void Deactivate()
@@ -107,8 +107,8 @@ namespace BefuddledBears.Puzzle.PhysicsObjects
         {
             if (Expiring)
             {
-                timeElasped += (float)gameTime.ElapsedGameTime.TotalSeconds;
-                if (timeElasped >= ExpireTime)
+                timeElapsed += (float)gameTime.ElapsedGameTime.TotalSeconds;
+                if (timeElapsed >= ExpireTime)
                     DeactivateNextFrame();
             }
         }
@@ -117,7 +117,7 @@ namespace BefuddledBears.Puzzle.PhysicsObjects
         protected void DeactivateNextFrame()
         {
             Scene.ChangeManager.Deactivate.Add(this);
-            Scene.Stage.Animator.Play("TargetAnims", ItemManager.DestroyFrames[BallColorTools.ColorIndex[Color]], 1, 0.333f, WorldPosition, (float)Scene.Random.NextDouble() * (float)Math.PI * 2f);
+            Scene.Stage.Animator.Play("TargetAnims", ItemManager.DestroyFrames[BallColorTools.ColorIndex[Color]], 1, 0.333f, WorldPosition, (float)Scene.Random.NextDouble() * MathHelper.TwoPi);
         }
         #endregion
     }

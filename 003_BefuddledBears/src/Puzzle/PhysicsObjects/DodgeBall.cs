@@ -93,7 +93,7 @@ namespace BefuddledBears.Puzzle.PhysicsObjects
             // Create body and fixture.
             Body = new Body(Stage.Physics);
             Body.BodyType = BodyType.Dynamic;
-            Fixture figureFixture = new Fixture(Body, new CircleShape(1, 1));
+            Fixture fixture = new Fixture(Body, new CircleShape(1, 1));
 
             // Set attributes.
             Body.LinearDamping = 0;
@@ -101,13 +101,13 @@ namespace BefuddledBears.Puzzle.PhysicsObjects
             Body.Restitution = 1;
             Body.Friction = 0;
 
-            figureFixture.OnCollision = HandleCollision;
-            figureFixture.CollisionCategories = Category.Cat8;
-            figureFixture.CollidesWith = Category.Cat1 | Category.Cat2 | Category.Cat3 | Category.Cat4 | Category.Cat5 | Category.Cat6 | Category.Cat9 | Category.Cat10;
+            fixture.OnCollision = HandleCollision;
+            fixture.CollisionCategories = Category.Cat8;
+            fixture.CollidesWith = Category.Cat1 | Category.Cat2 | Category.Cat3 | Category.Cat4 | Category.Cat5 | Category.Cat6 | Category.Cat9 | Category.Cat10;
 
             // Set shapes and attributes.
-            CircleShape xball = (CircleShape)figureFixture.Shape;
-            xball.Radius = Radius;
+            CircleShape circle = (CircleShape)fixture.Shape;
+            circle.Radius = Radius;
 
             Body.Mass = 1;
             Body.Inertia = 1;
@@ -153,10 +153,10 @@ namespace BefuddledBears.Puzzle.PhysicsObjects
                 Scene.ItemManager.AddItemEffect(new ItemEffectWaiting(HitTargetBE, -1, -1, CriticalMode.NormalSkipMeter, WorldPosition, Rotation, otherFixture.Body));
 
                 // See if I hit a player.
-                PlayerBody xplayer = otherFixture.Body.UserData as PlayerBody;
-                if (xplayer != null)
+                PlayerBody player = otherFixture.Body.UserData as PlayerBody;
+                if (player != null)
                 {
-                    playerCollision = xplayer.PlayerIndex;
+                    playerCollision = player.PlayerIndex;
                 }
             }
 
@@ -171,9 +171,9 @@ namespace BefuddledBears.Puzzle.PhysicsObjects
             // See if I hit anything and need to resume motion.
             if (collided)
             {
-                float xAngle = DalvariaMath.VectorAngle(Body.LinearVelocity);
-                Body.Rotation = xAngle;
-                Body.LinearVelocity = DalvariaMath.RotationVector(xAngle, Speed);
+                float angle = DalvariaMath.VectorAngle(Body.LinearVelocity);
+                Body.Rotation = angle;
+                Body.LinearVelocity = DalvariaMath.RotationVector(angle, Speed);
 
                 collided = false;
             }

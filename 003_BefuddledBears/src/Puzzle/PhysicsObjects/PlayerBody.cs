@@ -27,7 +27,7 @@ namespace BefuddledBears.Puzzle.PhysicsObjects {
     //- degree / pixel
     private const float MoveRotMult = -8f;
 
-    public static readonly PhysicsObjectCollision[] NumberCat = new PhysicsObjectCollision[] { PhysicsObjectCollision.PlayerOne, PhysicsObjectCollision.PlayerTwo, PhysicsObjectCollision.PlayerThree, PhysicsObjectCollision.PlayerFour };
+    public static readonly PhysicsObjectCollision[] PlayerCategories = new PhysicsObjectCollision[] { PhysicsObjectCollision.PlayerOne, PhysicsObjectCollision.PlayerTwo, PhysicsObjectCollision.PlayerThree, PhysicsObjectCollision.PlayerFour };
     
     //D* The rotation of the arm.
     public float ArmRotation {
@@ -87,7 +87,7 @@ namespace BefuddledBears.Puzzle.PhysicsObjects {
         Body = new Body(Stage.Physics);
         Body.BodyType = BodyType.Dynamic;
         mainFixture = FixtureFactory.AttachCircle(BodyRadius, 1f, Body);
-        mainFixture.CollisionCategories = (Category)NumberCat[PlayerIndex];
+        mainFixture.CollisionCategories = (Category)PlayerCategories[PlayerIndex];
         mainFixture.CollidesWith = (Category)PhysicsObjectCollision.BallLoot;
         mainFixture.OnCollision = cachedHandleCollision;
       }//if Body == null
@@ -143,7 +143,7 @@ namespace BefuddledBears.Puzzle.PhysicsObjects {
     }//HandleCollision
 
     private void SynchronizePosition() {
-      WorldPosition = DalvariaMath.RotationVectorAround(mover.Position, 9.027777f, PuzzleStage.WorldCenter);
+      WorldPosition = DalvariaMath.RotationVectorAround(mover.Position, PuzzleStage.WorldBoundsRadius, PuzzleStage.WorldCenter);
     }//SynchronizePosition
     
     //D* Update stuffs. This call implements IUpdateEachFrame.
@@ -227,9 +227,9 @@ namespace BefuddledBears.Puzzle.PhysicsObjects {
     //A* The angle to move to.
     public void MoveTo(float posNew) {
       float posNewWr = MathHelper.WrapAngle(posNew);
-      float distaneNew = MathHelper.WrapAngle(posNewWr - position);
-      closing = (distaneNew >= 0 ? distaneNew : -distaneNew);
-      closingDir = Math.Sign(distaneNew);
+      float distanceNew = MathHelper.WrapAngle(posNewWr - position);
+      closing = (distanceNew >= 0 ? distanceNew : -distanceNew);
+      closingDir = Math.Sign(distanceNew);
     }//MoveTo
 
     //D* Will stop future movement orders from being followed. Does not change current speed.

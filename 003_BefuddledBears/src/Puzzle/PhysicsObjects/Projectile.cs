@@ -15,9 +15,9 @@ namespace BefuddledBears.Puzzle.PhysicsObjects
     {
         #region Static
         private static readonly Stack<Projectile> projCache = new Stack<Projectile>();
-        public static Projectile Retrieve(ScenePuzzle world)
+        public static Projectile Retrieve(ScenePuzzle scene)
         {
-            return projCache.Count == 0 ? new Projectile(world) : projCache.Pop();
+            return projCache.Count == 0 ? new Projectile(scene) : projCache.Pop();
         }
         public static void ClearProjectileSimpleCache()
         {
@@ -98,7 +98,7 @@ namespace BefuddledBears.Puzzle.PhysicsObjects
                     break;
             }
 
-            collidesWith = (PhysicsObjectCollision)(((int)collidesWith & ~(int)PlayerBody.NumberCat[PlayerIndex]) | (int)Category.Cat9);
+            collidesWith = (PhysicsObjectCollision)(((int)collidesWith & ~(int)PlayerBody.PlayerCategories[PlayerIndex]) | (int)Category.Cat9);
         }
 
         public void SetAnimation(int sheet, int start, int len, float period)

@@ -14,9 +14,9 @@ namespace BefuddledBears.Puzzle.Players
         private DataSettingsManager data;
 
         public int AuraID { get; private set; }
-        public bool Persistant { get; private set; }
-        public float TimeLeft { get { return (Persistant ? Single.MaxValue : cooldown.Current); } }
-        public float PercentageLeft { get { return (Persistant ? 1f : cooldown.PercentageLeft); } }
+        public bool Persistent { get; private set; }
+        public float TimeLeft { get { return (Persistent ? Single.MaxValue : cooldown.Current); } }
+        public float PercentageLeft { get { return (Persistent ? 1f : cooldown.PercentageLeft); } }
         public BefuddledBearsSettings.SettingsAura Settings { get { return data.AuraSettings[AuraID]; } }
 
         public static Aura Retrieve(DataSettingsManager data)
@@ -30,19 +30,19 @@ namespace BefuddledBears.Puzzle.Players
             this.data = data;
             this.cooldown = new Cooldown();
             this.AuraID = -1;
-            this.Persistant = false;
+            this.Persistent = false;
         }
 
         public void Set(int id)
         {
             this.AuraID = id;
-            this.Persistant = (data.AuraSettings[this.AuraID].Duration <= 0f);
+            this.Persistent = (data.AuraSettings[this.AuraID].Duration <= 0f);
             Restart();
         }
 
         public void Restart()
         {
-            if (!this.Persistant)
+            if (!this.Persistent)
             {
                 this.cooldown.Set(data.AuraSettings[this.AuraID].Duration);
             }
@@ -51,18 +51,18 @@ namespace BefuddledBears.Puzzle.Players
         public void Deactivate()
         {
             this.AuraID = -1;
-            this.Persistant = false;
+            this.Persistent = false;
             cache.Push(this);
         }
 
         public bool IsCooldownCompleted()
         {
-            return (!Persistant && !cooldown.Active);
+            return (!Persistent && !cooldown.Active);
         }
 
         public void Update(Microsoft.Xna.Framework.GameTime gameTime)
         {
-            if (!Persistant)
+            if (!Persistent)
             {
                 this.cooldown.Update(gameTime);
             }

@@ -93,8 +93,8 @@ namespace BefuddledBears.Puzzle.Players
                 //try and retrieve one of the same key (unique, not stackable)
                 if (byKey.ContainsKey(setting.UniqueKey))
                 {
-                    int addedid = byKey[setting.UniqueKey].AuraID;
-                    if (scene.DataManager.AuraSettings[addedid].OverwritePriority > setting.OverwritePriority)
+                    int existingID = byKey[setting.UniqueKey].AuraID;
+                    if (scene.DataManager.AuraSettings[existingID].OverwritePriority > setting.OverwritePriority)
                     {
                         //a higher overwrite priority already exists, 
                         //don't let the new aura added.
@@ -102,7 +102,7 @@ namespace BefuddledBears.Puzzle.Players
                     }
                     else
                     {
-                        RemoveAura(addedid);
+                        RemoveAura(existingID);
                         AddAura(id);
 
                         added = true;
@@ -252,7 +252,7 @@ namespace BefuddledBears.Puzzle.Players
             {
                 order.Add(aura.AuraID);
             }
-            else if (aura.Persistant)
+            else if (aura.Persistent)
             {
                 order.Add(aura.AuraID); //needs to go on the end.
             }

@@ -59,16 +59,16 @@ namespace BefuddledBears.Puzzle.Players
         /// A constructor that can pass any value in that not useful information, I.E. -1 for player index or slot when enemy
         /// item or item with no slot.
         /// </summary>
-        public ItemEffectWaiting(int id, int fromSlot, int pindex, CriticalMode crit, Vector2 hp, float ha, Body collision)
-            : this(id, fromSlot, pindex, crit, hp, ha, collision.UserData as IBallChainable)
+        public ItemEffectWaiting(int id, int fromSlot, int pindex, CriticalMode crit, Vector2 hitPosition, float hitAngle, Body collision)
+            : this(id, fromSlot, pindex, crit, hitPosition, hitAngle, collision.UserData as IBallChainable)
         { }
 
         /// <summary>
         /// A constructor for balls.
         /// </summary>
         /// <param name="ball"></param>
-        public ItemEffectWaiting(int id, int fromSlot, int pindex, CriticalMode crit, Vector2 hp, float ha, IBallChainable ball)
-            : this(id, fromSlot, pindex, crit, hp, ha, ball == null ? BallColor.Wild : ball.Color)
+        public ItemEffectWaiting(int id, int fromSlot, int pindex, CriticalMode crit, Vector2 hitPosition, float hitAngle, IBallChainable ball)
+            : this(id, fromSlot, pindex, crit, hitPosition, hitAngle, ball == null ? BallColor.Wild : ball.Color)
         {
             Source = ball;
         }
@@ -76,14 +76,14 @@ namespace BefuddledBears.Puzzle.Players
         /// <summary>
         /// A constructor for specifying the match color.
         /// </summary>
-        public ItemEffectWaiting(int id, int fromSlot, int pindex, CriticalMode crit, Vector2 hp, float ha, BallColor color)
+        public ItemEffectWaiting(int id, int fromSlot, int pindex, CriticalMode crit, Vector2 hitPosition, float hitAngle, BallColor color)
         {
             EffectId = id;
             FromSlot = fromSlot;
             PlayerIndex = pindex;
             Critical = crit;
-            HitPosition = hp;
-            HitAngle = ha;
+            HitPosition = hitPosition;
+            HitAngle = hitAngle;
 
             // Null source when in projectile slot. Ball will be set in
             // ball constructor.

@@ -317,16 +317,16 @@ namespace BefuddledBears.Puzzle.Players
         private void ExecuteFindMostDamaged(int pindex, int slot, CriticalMode crit, SettingsItem set)
         {
             BallScoring bestBall = null;
-            int bestBallMaxDamage = int.MaxValue;
+            int bestDamageLeft = int.MaxValue;
 
             foreach(var ball in scene.Stage.BallScoringCollection)
             {
-                int maxd = ball.MaxDamage - ball.CurrentDamage;
-                if (maxd < bestBallMaxDamage)
+                int damageLeft = ball.MaxDamage - ball.CurrentDamage;
+                if (damageLeft < bestDamageLeft)
                 {
                     bestBall = ball;
-                    bestBallMaxDamage = maxd;
-                    if (maxd == 1) break; // early out. Won't get better than this.
+                    bestDamageLeft = damageLeft;
+                    if (damageLeft == 1) break; // early out. Won't get better than this.
                 }
             }
             if (bestBall != null)
@@ -339,8 +339,7 @@ namespace BefuddledBears.Puzzle.Players
         {
             var body = scene.Stage.PlayerBodies[pindex];
             var center = DalvariaMath.RotationVectorAround(body.ArmRotation, 0.55559987f, body.WorldPosition);
-            var hit = RayCastTargeting.FindHit(scene, center, body.ArmRotation);
-            return hit;
+            return RayCastTargeting.FindHit(scene, center, body.ArmRotation);
         }
 
         private void ExecuteRayCast(int pindex, int slot, CriticalMode crit, SettingsItem set)
@@ -371,16 +370,16 @@ namespace BefuddledBears.Puzzle.Players
                     scene.Players[pindex].Auras.RemoveBySpecial(SettingsAuraSpecial.ReachAround | SettingsAuraSpecial.OneUse);
                 }
             }
-            int fiverCount = 0;
+            int sidePairs = 0;
             if ((pset.Flags & SettingsItemProjectileFlags.Shoot3) == SettingsItemProjectileFlags.Shoot3)
             {
-                fiverCount = 1;
+                sidePairs = 1;
             }
             else if ((pset.Flags & SettingsItemProjectileFlags.Shoot5) == SettingsItemProjectileFlags.Shoot5)
             {
-                fiverCount = 2;
+                sidePairs = 2;
             }
-            for (int i = 0; i <= fiverCount; i++)
+            for (int i = 0; i <= sidePairs; i++)
             {
                 if (i == 0)
                 {
@@ -389,7 +388,7 @@ namespace BefuddledBears.Puzzle.Players
                 }
                 else
                 {
-                    float inc = MathHelper.ToRadians(30) / fiverCount * i;
+                    float inc = MathHelper.ToRadians(30) / sidePairs * i;
                     for (int sign = -1; sign <= 1; sign += 2)
                     {
                         float fa = fireAngle + inc * sign;
@@ -660,8 +659,8 @@ namespace BefuddledBears.Puzzle.Players
                     }
                     break;
                 case SettingsItemBallGatheringType.All: list.AddRange(scene.Stage.BallScoringCollection); break;
-                case SettingsItemBallGatheringType.RadiusWild: CatchAreaLogic.FindInCircle(scene, hitPos, effect.GatheringArg * 0.7986111f, BallColor.Wild, list); break;
-                case SettingsItemBallGatheringType.Radius: CatchAreaLogic.FindInCircle(scene, hitPos, effect.GatheringArg * 0.7986111f, matchColor, list); break;
+                case SettingsItemBallGatheringType.RadiusWild: CatchAreaLogic.FindInCircle(scene, hitPos, effect.GatheringArg * BallAbstract.Radius, BallColor.Wild, list); break;
+                case SettingsItemBallGatheringType.Radius: CatchAreaLogic.FindInCircle(scene, hitPos, effect.GatheringArg * BallAbstract.Radius, matchColor, list); break;
                 case SettingsItemBallGatheringType.Spokes: CatchSpokeLogic.FindAlongSpokes(scene, hitPos, hitAngle, (int)effect.GatheringArg, matchColor, list); break;
             }
         }

@@ -136,24 +136,24 @@ namespace BefuddledBears.Puzzle.Players
                     GiveRankingAura(pindex, ColorBonusAuras);
                     break;
                 case LootType.Bizarre:
-                    var pa = scene.Players[pindex].Auras;
+                    var auras = scene.Players[pindex].Auras;
                     PossibleBizarre.AddRange(BizarreAuras);
                     while (PossibleBizarre.Count > 0)
                     {
                         int i = scene.Random.Next(PossibleBizarre.Count);
-                        if (pa.HasAura(PossibleBizarre[i]))
+                        if (auras.HasAura(PossibleBizarre[i]))
                         {
                             PossibleBizarre.RemoveAt(i);
                         }
                         else
                         {
-                            pa.TryAddAura(PossibleBizarre[i]);
+                            auras.TryAddAura(PossibleBizarre[i]);
                             break;
                         }
                     }
                     if (PossibleBizarre.Count == 0)
                     {
-                        pa.TryAddAura(BizarreAuras[scene.Random.Next(BizarreAuras.Length)]);
+                        auras.TryAddAura(BizarreAuras[scene.Random.Next(BizarreAuras.Length)]);
                     }
                     PossibleBizarre.Clear();
                     GainMunitions(pindex, power);
@@ -212,7 +212,7 @@ namespace BefuddledBears.Puzzle.Players
         {
             AuraCollection playerAuras = scene.Players[pindex].Auras;
             bool hasOne = false;
-            bool areWeDone = false;
+            bool added = false;
             for (int column = 0; column < auras.Length; column++)
             {
                 for (int i = 0; i < auras[column].Length; i++)
@@ -220,7 +220,7 @@ namespace BefuddledBears.Puzzle.Players
                     if (playerAuras.HasAura(auras[column][i]))
                     {
                         int next = i + 1 >= auras[column].Length ? i : i + 1;
-                        areWeDone = playerAuras.TryAddAura(auras[column][next]);
+                        added = playerAuras.TryAddAura(auras[column][next]);
                         hasOne = true;
                         break;
                     }
@@ -233,9 +233,9 @@ namespace BefuddledBears.Puzzle.Players
             if (!hasOne)
             {
                 int selected = auras[scene.Random.Next(auras.Length)][0];
-                areWeDone = playerAuras.TryAddAura(selected);
+                added = playerAuras.TryAddAura(selected);
             }
-            return areWeDone;
+            return added;
         }
 
     }

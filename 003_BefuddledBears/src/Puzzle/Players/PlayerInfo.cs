@@ -35,7 +35,7 @@ namespace BefuddledBears.Puzzle.Players
         public int TeamID;
         public bool Frozen;
 
-        public PlayerInfo(ScenePuzzle scene, int index, Common.ChoicesPlayer cpp)
+        public PlayerInfo(ScenePuzzle scene, int index, Common.ChoicesPlayer choices)
         {
             this.data = scene.DataManager;
 
@@ -47,8 +47,8 @@ namespace BefuddledBears.Puzzle.Players
             Resources[1] = new Power();
             Resources[2] = new Power();
 
-            this.BearID = cpp.CharacterID;
-            this.ItemIDs = new int[4] { 0, cpp.Items[0], cpp.Items[1], cpp.Items[2] };
+            this.BearID = choices.CharacterID;
+            this.ItemIDs = new int[4] { 0, choices.Items[0], choices.Items[1], choices.Items[2] };
             this.ItemCooldowns = new Cooldown[4] {
                 new Cooldown(),   // unarmed
                 new Cooldown(),   // slot 1
@@ -60,7 +60,7 @@ namespace BefuddledBears.Puzzle.Players
             this.AttemptUseItem = false;
 
             // multiplayer
-            this.TeamID = cpp.TeamID;
+            this.TeamID = choices.TeamID;
             this.Frozen = false;
             
             AttemptSetActiveItemSlot(0);

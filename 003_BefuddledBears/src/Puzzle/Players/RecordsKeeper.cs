@@ -20,7 +20,7 @@ namespace BefuddledBears.Puzzle.Players
             this.scene = scene;
 
             Players = new ScoreKeeperPlayer[scene.PlayerManager.MaxPlayers];
-            Teams = new ScoreKeeperTeam[4];
+            Teams = new ScoreKeeperTeam[Common.GCBBPlayers.NumTeams];
 
             for (int i = 0; i < Players.Length; i++)
             {

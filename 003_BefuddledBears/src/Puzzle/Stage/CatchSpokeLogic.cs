@@ -25,9 +25,9 @@ namespace BefuddledBears.Puzzle.Stage
             searchColor = color;
             FindAtPoint(scene);
 
-            for (int up = 0; up < spokes; up++)
+            for (int spoke = 0; spoke < spokes; spoke++)
             {
-                Vector2 dest = Dalvaria.Utils.DalvariaMath.RotationVectorAround(zeroAngle + angleWidth * up, length, ref start);
+                Vector2 dest = Dalvaria.Utils.DalvariaMath.RotationVectorAround(zeroAngle + angleWidth * spoke, length, ref start);
                 scene.Stage.Physics.RayCast(RayCastQuery, start, dest);
             }
 

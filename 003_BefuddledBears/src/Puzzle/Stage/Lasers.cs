@@ -16,7 +16,7 @@ namespace BefuddledBears.Puzzle.Stage {
 
 		float[] rotations;
 
-		private const float HitRadius = (float)Math.PI / 64.0f;
+		private const float HitRadius = MathHelper.Pi / 64f;
 
 		public float Rotation {
 			get { return rotations[0]; }
@@ -83,13 +83,13 @@ namespace BefuddledBears.Puzzle.Stage {
 						if (player != null && gracePeriods[i] <= 0 && !scene.Players[i].Frozen && !scene.Players[i].HasSpecial(SettingsAuraSpecial.ScoreGuard)) {
 							float angle = player.PositionAngle;
 							for (int j = 0; j < rotations.Length; j++) {
-								float rangle = angle - (rotations[j] - HitRadius);
-								if (rangle > MathHelper.Pi) {
-									rangle -= MathHelper.TwoPi;
-								} else if (rangle <= -MathHelper.Pi) {
-									rangle += MathHelper.TwoPi;
+								float relativeAngle = angle - (rotations[j] - HitRadius);
+								if (relativeAngle > MathHelper.Pi) {
+									relativeAngle -= MathHelper.TwoPi;
+								} else if (relativeAngle <= -MathHelper.Pi) {
+									relativeAngle += MathHelper.TwoPi;
 								}
-								if (rangle >= 0 && rangle <= HitRadius * 2) {
+								if (relativeAngle >= 0 && relativeAngle <= HitRadius * 2) {
 									if (HitScore <= 0 && scene.Players[i].HasSpecial(SettingsAuraSpecial.ScoreGuard)) break;
 									scene.Players.GainScoreAndDisplay(i, -1, HitScore);
 									scene.Stage.Animator.Play("ProjBlasts1", "laserhit", 1, 0.33f, player.WorldPosition, -rotations[j]);

@@ -170,18 +170,18 @@ namespace BefuddledBears.Puzzle.Stage {
             Vector2 screenPos = Vector2.Zero;
             Vector2 origin = Vector2.Zero;
             Color color = Color.White;
-            Vector2 scale = Vector2.Zero;
+            Vector2 offset = Vector2.Zero;
 
             for (int i = 0; i < BallSpriteSheets.Length; i++) {
                 var sheet = BallSpriteSheets[i];
                 foreach (var drawable in BallSpriteSets[i]) {
                     pos = drawable.WorldPosition;
                     Coordinates.WorldToScreen(ref pos, ref screenPos);
-                    Rectangle dest = sheet.SourceRectangle(drawable.FrameIndex);
-                    scale = drawable.SpriteOffset;
-                    origin.X = (dest.Width / 2) + scale.X;
-                    origin.Y = (dest.Height / 2) + scale.Y;
-                    SpriteManager.DrawVectorTexture(sheet.Texture, ref screenPos, ref dest, ref color, -drawable.Rotation, ref origin, 1);
+                    Rectangle source = sheet.SourceRectangle(drawable.FrameIndex);
+                    offset = drawable.SpriteOffset;
+                    origin.X = (source.Width / 2) + offset.X;
+                    origin.Y = (source.Height / 2) + offset.Y;
+                    SpriteManager.DrawVectorTexture(sheet.Texture, ref screenPos, ref source, ref color, -drawable.Rotation, ref origin, 1);
                 }
             }
 
@@ -190,26 +190,26 @@ namespace BefuddledBears.Puzzle.Stage {
                     pos = body.WorldPosition;
                     Coordinates.WorldToScreen(ref pos, ref screenPos);
                     if (body.AimVisible) {
-                        Rectangle dest;
-                        dest = PlayerSpriteSheet.SourceRectangle(body.PlayerIndex + 8);
-                        SpriteManager.DrawVectorTexture(PlayerSpriteSheet.Texture, ref screenPos, ref dest, ref color, -body.ArmRotation, ref PhysicsObjects.PlayerBody.AimOrigin, 1);
+                        Rectangle source;
+                        source = PlayerSpriteSheet.SourceRectangle(body.PlayerIndex + 8);
+                        SpriteManager.DrawVectorTexture(PlayerSpriteSheet.Texture, ref screenPos, ref source, ref color, -body.ArmRotation, ref PhysicsObjects.PlayerBody.AimOrigin, 1);
                     }
                     {
-                        Rectangle dest;
-                        dest = PlayerSpriteSheet.SourceRectangle(body.PlayerIndex); 
-                        SpriteManager.DrawVectorTexture(PlayerSpriteSheet.Texture, ref screenPos, ref dest, ref color, -body.BodyRotation, ref PhysicsObjects.PlayerBody.BodyOrigin, 1);
+                        Rectangle source;
+                        source = PlayerSpriteSheet.SourceRectangle(body.PlayerIndex); 
+                        SpriteManager.DrawVectorTexture(PlayerSpriteSheet.Texture, ref screenPos, ref source, ref color, -body.BodyRotation, ref PhysicsObjects.PlayerBody.BodyOrigin, 1);
                     }
                     {
-                        Rectangle dest;
-                        dest = PlayerSpriteSheet.SourceRectangle(body.PlayerIndex + 4);
-                        SpriteManager.DrawVectorTexture(PlayerSpriteSheet.Texture, ref screenPos, ref dest, ref color, -body.ArmRotation, ref PhysicsObjects.PlayerBody.ArmOrigin, 1); 
+                        Rectangle source;
+                        source = PlayerSpriteSheet.SourceRectangle(body.PlayerIndex + 4);
+                        SpriteManager.DrawVectorTexture(PlayerSpriteSheet.Texture, ref screenPos, ref source, ref color, -body.ArmRotation, ref PhysicsObjects.PlayerBody.ArmOrigin, 1); 
                     }
                     if (body.MarkerVisible) {
-                        Rectangle dest;
-                        dest = PlayerSpriteSheet.SourceRectangle(body.PlayerIndex + 12);
+                        Rectangle source;
+                        source = PlayerSpriteSheet.SourceRectangle(body.PlayerIndex + 12);
                         pos = body.MarkerAiming.WorldPosition;
                         Coordinates.WorldToScreen(ref pos, ref screenPos);
-                        SpriteManager.DrawVectorTexture(PlayerSpriteSheet.Texture, ref screenPos, ref dest, ref color, 0, ref PhysicsObjects.PlayerBody.MarkerOrigin, 1);
+                        SpriteManager.DrawVectorTexture(PlayerSpriteSheet.Texture, ref screenPos, ref source, ref color, 0, ref PhysicsObjects.PlayerBody.MarkerOrigin, 1);
                     }
                 }
             }

@@ -11,11 +11,11 @@ namespace BefuddledBears.Puzzle.Stage
 
         // Utility method that doesn't really go anywhere in particular.
 
-        public static SpawnIncoming Retrieve(ScenePuzzle world)
+        public static SpawnIncoming Retrieve(ScenePuzzle scene)
         {
             if (cache.Count == 0)
             {
-                return new SpawnIncoming(world);
+                return new SpawnIncoming(scene);
             }
             else
             {
