@@ -80,11 +80,11 @@ namespace BefuddledBears.Selection
             popupInfo.Draw(SpriteManager);
         }
 
-        internal void Reposition(ScreenDimensions ScreenDimensions)
+        internal void Reposition(ScreenDimensions screenDimensions)
         {
-            PopupCursorWall.Dimensions = ScreenDimensions.SpriteScreenDimensions;
+            PopupCursorWall.Dimensions = screenDimensions.SpriteScreenDimensions;
 
-            centeringBounds = ScreenDimensions.ImageableRect4_3;
+            centeringBounds = screenDimensions.ImageableRect4_3;
             popupInfo.Anchor(PositionablePoint.Middle, centeringBounds, PositionablePoint.Middle);
         }
 

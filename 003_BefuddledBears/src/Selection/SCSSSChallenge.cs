@@ -358,7 +358,6 @@ namespace BefuddledBears.Selection
         private void SynchOptionChoice()
         {
             int chosenSlot = sprites.GetSliderChosenSlot();
-            Rule r = rules[selectedRuleID];
             Option o = options[selectedOptionID];
 
             o.SelectedItemIndex = chosenSlot;
@@ -371,7 +370,6 @@ namespace BefuddledBears.Selection
 
         private void RefreshOptionChoice(int optionID)
         {
-            Rule ruleSprite = rules[selectedRuleID];
             Option option = options[optionID];
             int optionSpriteIndex = OptionSprIndexFromRuleOptionID(selectedRuleID, optionID);
             int optionRuleIndex = OptionRuleIndexFromRuleSprIndex(selectedRuleID, optionSpriteIndex);
@@ -417,10 +415,9 @@ namespace BefuddledBears.Selection
 
         private void RefreshSliderText()
         {
-            Rule unlockable = rules[selectedRuleID];
             Option option = options[selectedOptionID];
-            int castItemID = option.ItemOrdering[option.SelectedItemIndex];
-            sprites.SetSliderText(Scene.DataManager.ChallengeOptionSettings[selectedOptionID].Items[castItemID].Title);
+            int chosenItemID = option.ItemOrdering[option.SelectedItemIndex];
+            sprites.SetSliderText(Scene.DataManager.ChallengeOptionSettings[selectedOptionID].Items[chosenItemID].Title);
         }
 
         public override void UpdateSprites()

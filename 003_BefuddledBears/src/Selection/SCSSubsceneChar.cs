@@ -18,7 +18,7 @@ namespace BefuddledBears.Selection {
         private static Dictionary<int, int> MakeCharIDDictionary() {
             Dictionary<int, int> d = new Dictionary<int, int>();
             int[] arr = new int[] { 11, 0, 7, 6, 10, 1, 2, 3, 9, 8, 5, 4 };
-            for(int i = 0; i < 12; ++i) {
+            for(int i = 0; i < arr.Length; ++i) {
                 d[arr[i]] = i;
             }
             return d;
@@ -95,14 +95,14 @@ namespace BefuddledBears.Selection {
             foreach(KeyValuePair<int, int> entry in charMap) {
                 int key = entry.Key;
                 int pos = entry.Value;
-                bool ownIt = Scene.UnlockedLists.IsCharacterUnlocked(key);
-                if(ownIt != wasUnlocked[pos]) {
-                    wasUnlocked[pos] = ownIt;
-                    charPortraits.SetUnlocked(pos, ownIt);
+                bool nowUnlocked = Scene.UnlockedLists.IsCharacterUnlocked(key);
+                if(nowUnlocked != wasUnlocked[pos]) {
+                    wasUnlocked[pos] = nowUnlocked;
+                    charPortraits.SetUnlocked(pos, nowUnlocked);
 
                     for (int i = 0; i < Scene.PlayerManager.MaxPlayers; ++i) {
                         ChoicesPlayer pc = Scene.Choices.PlayerChoices[i];
-                        if (!ownIt) {
+                        if (!nowUnlocked) {
                             if (pc.CharacterID >= 0 && pc.CharacterID == key) {
                                 DeselectCharacter((PlayerIndex)i);
                             }
@@ -134,7 +134,7 @@ namespace BefuddledBears.Selection {
                 if (Scene.UnlockedLists.IsCharacterUnlocked(charId)) {
                     Scene.PlayerPanels.SetCharacterTexture(playerIndex, charTextures[charMap[charId]]);
                     Scene.Choices.PlayerChoices[i].CharacterID = charId;
-                    ((SCSSubsceneItem)Scene.Subscenes[2]).
+                    ((SCSSubsceneItem)Scene.Subscenes[(int)SceneCharSelectMode.Items]).
                         AttemptSelectDefaultItems(playerIndex, charId);
                     Scene.PlayerPanels.SetCharacterVisible(playerIndex, true);
                     retVal = true;
@@ -146,8 +146,7 @@ namespace BefuddledBears.Selection {
         
         public override void HandlePlayerActivationChange(PlayerIndex playerIndex, bool active) {
             if(active) {
-                int id = Scene.Choices.PlayerChoices[(int)playerIndex].CharacterID;
-                AttemptSelectCharacter(playerIndex, id);
+                AttemptSelectCharacter(playerIndex, Scene.Choices.PlayerChoices[(int)playerIndex].CharacterID);
             }
         }
         

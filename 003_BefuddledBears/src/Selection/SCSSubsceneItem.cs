@@ -290,7 +290,7 @@ namespace BefuddledBears.Selection
 
                     // check to see if it's already in inventory
 
-                    bool useSuccessful = false;
+                    bool lockedElsewhere = false;
 
                     for (int j = 0; j < player.Items.Length; j++)
                     {
@@ -298,13 +298,13 @@ namespace BefuddledBears.Selection
                         {
                             if (player.Items[j] == itemID)
                             {
-                                useSuccessful = !AttemptDeselectItem(playerIndex, j);
+                                lockedElsewhere = !AttemptDeselectItem(playerIndex, j);
                                 break;
                             }
                         }
                     }
 
-                    if (!useSuccessful)
+                    if (!lockedElsewhere)
                     {
 
                         Scene.PlayerPanels.SetEquipment(playerIndex, slot,

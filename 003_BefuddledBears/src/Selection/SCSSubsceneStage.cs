@@ -24,10 +24,10 @@ namespace BefuddledBears.Selection
 			ChoicesStory sc = scene.Choices.StoryChoices;
 			SettingsStoryAct sa = scene.DataManager.StorySettings[sc.DataIndex].Acts[sc.ActIndex];
 
-			SettingsDriver sm = scene.DataManager.DriverSettings[sa.DriverID];
+			SettingsDriver driver = scene.DataManager.DriverSettings[sa.DriverID];
 
-			int numObjEntries = sm.Conditions.Length;
-			int numHS = sm.HighScore < 0 ? 0 : 1;
+			int numObjEntries = driver.Conditions.Length;
+			int numHS = driver.HighScore < 0 ? 0 : 1;
 			int totalDisp = numObjEntries + numHS;
 
 			spriteset = new SpritesetStory(0, scene.SpriteManager, 10, scene.CursorManager, totalDisp);
@@ -35,68 +35,68 @@ namespace BefuddledBears.Selection
 			scene.CameraStrata.AddDrawGroup(spriteset);
 
 			spriteset.MatchSettings(scene.DataManager, sa);
-			int ndex = 0;
+			int objIndex = 0;
 
-			if (sm.HighScore >= 0)
+			if (driver.HighScore >= 0)
 			{
-				switch (scene.DataManager.HighScoreSettings[sm.HighScore].Type)
+				switch (scene.DataManager.HighScoreSettings[driver.HighScore].Type)
 				{
 					case SettingsHighScoreType.Score:
-						spriteset.MatchObjective(ndex, "score", "Gather as much score as you can");
+						spriteset.MatchObjective(objIndex, "score", "Gather as much score as you can");
 						break;
 					case SettingsHighScoreType.Time:
-						spriteset.MatchObjective(ndex, "time", "Meet the objectives as fast as possible");
+						spriteset.MatchObjective(objIndex, "time", "Meet the objectives as fast as possible");
 						break;
 					case SettingsHighScoreType.Survival:
-						spriteset.MatchObjective(ndex, "marathon", "Survive for as long as possible");
+						spriteset.MatchObjective(objIndex, "marathon", "Survive for as long as possible");
 						break;
 					case SettingsHighScoreType.ItemUse:
-						spriteset.MatchObjective(ndex, "itemuse", "Use as few items as possible");
+						spriteset.MatchObjective(objIndex, "itemuse", "Use as few items as possible");
 						break;
 					default:
 						break;
 				}
-				ndex++;
+				objIndex++;
 			}
 
-			for (int i = 0; i < sm.Conditions.Length; ndex++, i++)
+			for (int i = 0; i < driver.Conditions.Length; objIndex++, i++)
 			{
-				bool pa = DriverManager.DoubleToBool(sm.Conditions[i].Parameters[0]);
-				int par = 0;
-				if (sm.Conditions[i].Parameters.Length > 1)
-					par = DriverManager.DoubleToInt(sm.Conditions[i].Parameters[1]);
+				bool op = DriverManager.DoubleToBool(driver.Conditions[i].Parameters[0]);
+				int value = 0;
+				if (driver.Conditions[i].Parameters.Length > 1)
+					value = DriverManager.DoubleToInt(driver.Conditions[i].Parameters[1]);
 
-				switch (sm.Conditions[i].Type)
+				switch (driver.Conditions[i].Type)
 				{
 					case 0:
-						spriteset.MatchObjective(ndex, "score", "Gather " + par + " score");
+						spriteset.MatchObjective(objIndex, "score", "Gather " + value + " score");
 						break;
 					case 1:
-						spriteset.MatchObjective(ndex, "bcount", "Keep the number of targets below " + par);
+						spriteset.MatchObjective(objIndex, "bcount", "Keep the number of targets below " + value);
 						break;
 					case 2:
-						if (pa)
-							spriteset.MatchObjective(ndex, "marathon", FormatTime("Survive for {0}", par));
+						if (op)
+							spriteset.MatchObjective(objIndex, "marathon", FormatTime("Survive for {0}", value));
 						else
-							spriteset.MatchObjective(ndex, "marathon", FormatTime("Meet objectives in less than {0}", par));
+							spriteset.MatchObjective(objIndex, "marathon", FormatTime("Meet objectives in less than {0}", value));
 						break;
 					case 3:
-						if (pa)
-							spriteset.MatchObjective(ndex, "itemuse", "Only " + par + " item uses allowed");
+						if (op)
+							spriteset.MatchObjective(objIndex, "itemuse", "Only " + value + " item uses allowed");
 						else
-							spriteset.MatchObjective(ndex, "itemuse", "Use " + par + " or less items");
+							spriteset.MatchObjective(objIndex, "itemuse", "Use " + value + " or less items");
 						break;
 					case 4:
-						spriteset.MatchObjective(ndex, "damage", "Destroy all targets");
+						spriteset.MatchObjective(objIndex, "damage", "Destroy all targets");
 						break;
 					case 5:
-						if (pa)
-							spriteset.MatchObjective(ndex, "damage", "Destroy any target");
+						if (op)
+							spriteset.MatchObjective(objIndex, "damage", "Destroy any target");
 						else
-							spriteset.MatchObjective(ndex, "damage", "Do not destroy any targets");
+							spriteset.MatchObjective(objIndex, "damage", "Do not destroy any targets");
 						break;
 					case 6:
-						spriteset.MatchObjective(ndex, "damage", "Bring all targets to the brink of destruction");
+						spriteset.MatchObjective(objIndex, "damage", "Bring all targets to the brink of destruction");
 						break;
 				}
 			}

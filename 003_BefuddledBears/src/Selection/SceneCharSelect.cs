@@ -154,20 +154,20 @@ namespace BefuddledBears.Selection
 			BGStrata.CompScreen.Color = new Color(236, 237, 245);
 
 			Subscenes = new SCSSubsceneBase[3];
-			Subscenes[1] = new SCSSubsceneChar(this);
-			Subscenes[2] = new SCSSubsceneItem(this);
+			Subscenes[(int)SceneCharSelectMode.Character] = new SCSSubsceneChar(this);
+			Subscenes[(int)SceneCharSelectMode.Items] = new SCSSubsceneItem(this);
 			switch (Choices.Mode)
 			{
 				case ChoicesMode.Challenge:
-					Subscenes[0] = new SCSSSChallenge(this);
+					Subscenes[(int)SceneCharSelectMode.Stage] = new SCSSSChallenge(this);
 					break;
 				case ChoicesMode.Story:
 				default:
-					Subscenes[0] = new SCSSSStory(this);
+					Subscenes[(int)SceneCharSelectMode.Stage] = new SCSSSStory(this);
 					break;
 			}
 
-			LoadParse(6);
+			LoadParse(SpriteControls.ParseID);
 
 			RefreshSpritePositions();
 
@@ -476,9 +476,9 @@ namespace BefuddledBears.Selection
 		{
 			CameraStrata.Update(LastUpdateTime);
 
-			foreach (SCSSubsceneBase scene in Subscenes)
+			foreach (SCSSubsceneBase subscene in Subscenes)
 			{
-				scene.UpdateSprites();
+				subscene.UpdateSprites();
 			}
 		}
 
@@ -653,7 +653,7 @@ namespace BefuddledBears.Selection
 						}
 						else if (chandle == spriteControls.Chandle)
 						{
-							popupManager.ShowInfo(6);
+							popupManager.ShowInfo(SpriteControls.ParseID);
 							AudioManager.SFXChoose.Play();
 						}
 						else

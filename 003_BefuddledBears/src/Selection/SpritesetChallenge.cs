@@ -525,10 +525,10 @@ namespace BefuddledBears.Selection
             SelectedTeam = player;
             OverTeam = -1;
 
-            CompTeams = new ComponentSheetManual[4];
-            CompSelects = new ComponentSheetManual[4];
-            Chandles = new CHandleTeam[4];
-            for (int i = 0; i < 4; i++)
+            CompTeams = new ComponentSheetManual[GCBBPlayers.NumTeams];
+            CompSelects = new ComponentSheetManual[GCBBPlayers.NumTeams];
+            Chandles = new CHandleTeam[GCBBPlayers.NumTeams];
+            for (int i = 0; i < GCBBPlayers.NumTeams; i++)
             {
                 CompTeams[i] = new ComponentSheetManual() { FrameName = "team" + (i + 1) };
                 CompSelects[i] = new ComponentSheetManual() { FrameName = "selector" };

@@ -91,7 +91,7 @@ namespace BefuddledBears.Selection
             sprites = new Sprite[numChars];
             for (int i = 0; i < numChars; i++)
             {
-                var tmp = new Sprite
+                var newSprite = new Sprite
                 {
                     CompFrame = new ComponentSheetManual() { FrameName = "frame" },
                     CompPortrait = new ComponentHighlight(),
@@ -101,17 +101,17 @@ namespace BefuddledBears.Selection
                 };
                 for (int j = 0; j < NumStats; j++)
                 {
-                    tmp.CompStatIcons[j] = new ComponentSheetManual()
+                    newSprite.CompStatIcons[j] = new ComponentSheetManual()
                     {
                         FrameName = StatFrames[j]
                     };
-                    tmp.CompStatBars[j] = new ComponentSheetManual();
+                    newSprite.CompStatBars[j] = new ComponentSheetManual();
                 }
-                tmp.Chandle = new CursorHandlePortrait(
-                    tmp.CompPortrait, cman);
-                tmp.Chandle.CursorOrder = i;
-                tmp.Unlocked = false;
-                sprites[i] = tmp;
+                newSprite.Chandle = new CursorHandlePortrait(
+                    newSprite.CompPortrait, cman);
+                newSprite.Chandle.CursorOrder = i;
+                newSprite.Unlocked = false;
+                sprites[i] = newSprite;
                 UpdateLock(i);
             }
         }
@@ -155,8 +155,8 @@ namespace BefuddledBears.Selection
                     frame, PositionablePoint.TopLeft,
                     new Vector2(dim.X / -3, dim.Y * -3f / 5f));
 
-                var pnt = spr.CompPortrait;
-                PositionableHelper.Anchor(pnt,
+                var portrait = spr.CompPortrait;
+                PositionableHelper.Anchor(portrait,
                     PositionablePoint.TopLeft,
                     frame, PositionablePoint.TopLeft,
                     new Vector2(4, 4));
@@ -179,7 +179,7 @@ namespace BefuddledBears.Selection
                         new Vector2(8, statAreaStart + statStart * j +
                             spr.CompStatIcons[j].Dimensions.Y / 2f));
                 }
-                spr.Chandle.WrapToPositionable(pnt);
+                spr.Chandle.WrapToPositionable(portrait);
             }
         }
 
@@ -197,7 +197,7 @@ namespace BefuddledBears.Selection
             var spt = sprites[index];
             spt.PortraitName = settings.IconFrame;
             spt.CompName.FrameName = spt.PortraitName;
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < NumStats; i++)
             {
                 spt.CompStatBars[i].FrameName = "bar" +
                     (int)MathHelper.Clamp(settings.Stats[i], 0, 5);

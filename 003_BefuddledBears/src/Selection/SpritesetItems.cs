@@ -31,9 +31,9 @@ namespace BefuddledBears.Selection
 				bool rowWide = row % 2 == 1;
 				int numSpace = rowWide ? 7 : 8;
 				Vector2 start = startingOffsets[rowWide ? 1 : 0];
-				for (int storyIndex = 0; storyIndex < numSpace; storyIndex++)
+				for (int column = 0; column < numSpace; column++)
 				{
-					offsets[index++] = start + new Vector2(increment.X * storyIndex, increment.Y * row);
+					offsets[index++] = start + new Vector2(increment.X * column, increment.Y * row);
 				}
 			}
 

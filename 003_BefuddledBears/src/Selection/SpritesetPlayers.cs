@@ -50,7 +50,7 @@ namespace BefuddledBears.Selection
             SpriteSheet bgSheet = scene.Load<SpriteSheet>("Sheets\\Selection\\PlayerBG");
             SpriteSheet itemSheet = scene.Load<SpriteSheet>("Sheets\\Icons\\Misc", true);
             Texture2D frozenTex = scene.Load<Texture2D>("Textures\\Selection\\slotlock");
-            Texture2D doublecheckTex = scene.Load<Texture2D>("Textures\\HUD\\activeitem", true);
+            Texture2D glowTex = scene.Load<Texture2D>("Textures\\HUD\\activeitem", true);
             for (int p = 0; p < players.Length; p++)
             {
                 SpritesetPlayerFrame player = players[p];
@@ -60,7 +60,7 @@ namespace BefuddledBears.Selection
                 {
                     SpritesetPlayerEquipment equipment = player.Equipment[e];
                     equipment.CompFrozen.Texture = frozenTex;
-                    equipment.CompGlow.Texture = doublecheckTex;
+                    equipment.CompGlow.Texture = glowTex;
                     equipment.CompItem.Sheet = itemSheet;
                 }
             }
@@ -110,8 +110,7 @@ namespace BefuddledBears.Selection
 
         public void SetCharacterVisible(PlayerIndex pindex, bool visible)
         {
-            int p = (int)pindex;
-            players[p].ShowAvy = visible;
+            players[(int)pindex].ShowAvy = visible;
         }
 
         public void SetCharacterTexture(PlayerIndex pindex, Texture2D tex)

@@ -108,7 +108,7 @@ namespace BefuddledBears.Selection
             for (int i = 0; i < sprtObjs.Length; i++)
             {
                 sprtObjs[i].Position(bounds43i,
-                    start + (float)i * ObjIncr);
+                    start + i * ObjIncr);
             }
         }
 

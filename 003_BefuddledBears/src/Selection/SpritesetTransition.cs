@@ -123,7 +123,7 @@ namespace BefuddledBears.Selection
             if (Visible)
             {
                 SpriteManager.DrawComponent(sprites[activeMode * 2].Comp);
-                if (PuzzleVisible || activeMode != 2)
+                if (PuzzleVisible || activeMode != (int)SceneCharSelectMode.Items)
                 {
                     SpriteManager.DrawComponent(sprites[activeMode * 2 + 1].Comp);
                 }

@@ -17,7 +17,7 @@ namespace BefuddledBears.Selection
         private DataSettingsManager data;
         private Dalvaria.Utils.Set<int> unlockedChars;
         private Dalvaria.Utils.Set<int> unlockedItems;
-        private Dalvaria.Utils.Set<int> unlockedStageKeys;
+        private Dalvaria.Utils.Set<int> unlockedChallengeKeys;
 
 
         private bool needsUpdating;
@@ -45,7 +45,7 @@ namespace BefuddledBears.Selection
             data = dl;
             unlockedChars = new Dalvaria.Utils.Set<int>();
             unlockedItems = new Dalvaria.Utils.Set<int>();
-            unlockedStageKeys = new Dalvaria.Utils.Set<int>();
+            unlockedChallengeKeys = new Dalvaria.Utils.Set<int>();
             needsUpdating = true;
             playerManager.EventWatchers.Add( this);
         }
@@ -72,7 +72,7 @@ namespace BefuddledBears.Selection
 
         public bool IsChallengeKeyUnlocked(int index)
         {
-            return unlockedStageKeys.Contains(index);
+            return unlockedChallengeKeys.Contains(index);
         }
 
         public void HandlePlayerEvent(PlayerEvent type, PlayerIndex pindex)
@@ -88,7 +88,7 @@ namespace BefuddledBears.Selection
             needsUpdating = false;
             unlockedChars.Clear();
             unlockedItems.Clear();
-            unlockedStageKeys.Clear();
+            unlockedChallengeKeys.Clear();
             if (playerManager.IsAnyPlayerActive())
             {
                 profileList.Add(data.DefaultSettingsProfile);
@@ -98,10 +98,10 @@ namespace BefuddledBears.Selection
                     {
                         if (playerManager.IsPlayerActive((PlayerIndex)i) && playerManager.HasSettings((PlayerIndex)i))
                         {
-                            var tmp = playerManager.GetSettings((PlayerIndex)i);
-                            if (tmp != null)
+                            var profile = playerManager.GetSettings((PlayerIndex)i);
+                            if (profile != null)
                             {
-                                profileList.Add(tmp);
+                                profileList.Add(profile);
                             }
                         }
                     }
@@ -119,7 +119,7 @@ namespace BefuddledBears.Selection
 
                 for (int i = 0; i < profileList.Count; i++)
                 {
-                    unlockedStageKeys.AddAll(profileList[i].UnlockedChallengeKeys);
+                    unlockedChallengeKeys.AddAll(profileList[i].UnlockedChallengeKeys);
                 }
 
                 profileList.Clear();

@@ -85,9 +85,9 @@ namespace BefuddledBears.Puzzle.Controllers {
 
         private void ApplyForce(float power, ref Vector2 attrPos, IAttractable ball) {
             vector = attrPos - ball.WorldPosition;
-            float dL = vector.LengthSquared();
-            if (dL > 0) {
-                vector = (power / dL) * vector;
+            float distanceSq = vector.LengthSquared();
+            if (distanceSq > 0) {
+                vector = (power / distanceSq) * vector;
                 ball.ApplyForce(ref vector);
             }
         }

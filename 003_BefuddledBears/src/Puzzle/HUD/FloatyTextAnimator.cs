@@ -161,12 +161,12 @@ namespace BefuddledBears.Puzzle.HUD
             }
         }
 
-        public void Draw(GameComponentSprites SpriteManager)
+        public void Draw(GameComponentSprites spriteManager)
         {
             Color color = Color.White;
             for (int i = numActive - 1; i >= 0; i--)
             {
-                SpriteManager.DrawVectorTexture(sheet.Texture, ref animations[i].Position, ref animations[i].SourceRect,
+                spriteManager.DrawVectorTexture(sheet.Texture, ref animations[i].Position, ref animations[i].SourceRect,
                     ref color, 0f,
                     ref animations[i].IconOrigin,
                     1f);
@@ -174,7 +174,7 @@ namespace BefuddledBears.Puzzle.HUD
 
             for (int i = numActive - 1; i >= 0; i--)
             {
-                SpriteManager.DrawString(font, animations[i].StringBuilder.StringBuilder,
+                spriteManager.DrawString(font, animations[i].StringBuilder.StringBuilder,
                     ref animations[i].Position,
                     ref color, 0f, ref textOri, 1f
                     );

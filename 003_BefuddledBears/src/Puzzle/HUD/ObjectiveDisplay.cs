@@ -116,14 +116,14 @@ namespace BefuddledBears.Puzzle.HUD
                 PositionablePoint.TopLeft;
             Vector2 reflectedStringOffset = PositionableHelper.ReflectVector(StringOffset, !bgLeft, false);
 
-            float strWidth = StringSpace / CompStrings.Length;
-            reflectedStringOffset.Y += strWidth / 2; // first line starts lower
+            float lineSpacing = StringSpace / CompStrings.Length;
+            reflectedStringOffset.Y += lineSpacing / 2; // first line starts lower
 
             for (int i = 0; i < CompStrings.Length; i++)
             {
                 PositionableHelper.Anchor(CompStrings[i], strOriginAnchor,
                     CompBG, strCenterAnchor, new Vector2(reflectedStringOffset.X,
-                        reflectedStringOffset.Y + strWidth * i));
+                        reflectedStringOffset.Y + lineSpacing * i));
             }
 
             if (TeamID >= 0)

@@ -83,7 +83,7 @@ namespace BefuddledBears.Puzzle.HUD
 			this.Background = new ComponentSheetManual() { FrameIndex = pindex };
 			this.ResourceStrings = new ComponentNTSB[3];
 			this.ResourceIcons = new ComponentSheetManual[ResourceStrings.Length];
-			for (int j = 0; j < 3; ++j)
+			for (int j = 0; j < ResourceStrings.Length; ++j)
 			{
 				this.ResourceStrings[j] = new ComponentNTSB(2);
 				this.ResourceIcons[j] = new ComponentSheetManual() { FrameName = ResourceIconFrames[j] };
@@ -92,7 +92,7 @@ namespace BefuddledBears.Puzzle.HUD
 			this.ItemNoUseComps = new ComponentTexture[4];
 			this.ItemActiveComps = new ComponentTexture[4];
 			this.VisibleNoUse = new bool[4];
-			for (int i = 0; i < 4; ++i)
+			for (int i = 0; i < ItemIcons.Length; ++i)
 			{
 				ItemIcons[i] = new SpriteIconCooldown() { Visible = true };
 				ItemNoUseComps[i] = new ComponentTexture();
@@ -228,11 +228,11 @@ namespace BefuddledBears.Puzzle.HUD
 			}
 			for (int i = 0; i < snapshot.ItemCooldowns.Length; ++i)
 			{
-				float comp = info.ItemCooldowns[i].PercentageLeft;
-				if (snapshot.ItemCooldowns[i] != comp)
+				float cooldown = info.ItemCooldowns[i].PercentageLeft;
+				if (snapshot.ItemCooldowns[i] != cooldown)
 				{
-					snapshot.ItemCooldowns[i] = comp;
-					UpdateCooldown(ItemIcons[i], comp);
+					snapshot.ItemCooldowns[i] = cooldown;
+					UpdateCooldown(ItemIcons[i], cooldown);
 				}
 			}
 			for (int i = 0; i < snapshot.AuraIDs.Length; ++i)
@@ -246,11 +246,11 @@ namespace BefuddledBears.Puzzle.HUD
 						AuraIcons[i].Visible = true;
 						AuraIcons[i].CompIcon.FrameName = aura.Settings.IconFrame;
 					}
-					float comp = aura.Persistent ? 1f : aura.PercentageLeft;
-					if (snapshot.AuraCooldowns[i] != comp)
+					float cooldown = aura.Persistent ? 1f : aura.PercentageLeft;
+					if (snapshot.AuraCooldowns[i] != cooldown)
 					{
-						snapshot.AuraCooldowns[i] = comp;
-						UpdateCooldown(AuraIcons[i], comp);
+						snapshot.AuraCooldowns[i] = cooldown;
+						UpdateCooldown(AuraIcons[i], cooldown);
 					}
 				}
 				else
@@ -286,11 +286,11 @@ namespace BefuddledBears.Puzzle.HUD
 
 		private void UpdateCooldown(SpriteIconCooldown sicd, float cd)
 		{
-			bool iluminated = sicd.HasCooldown;
+			bool hadCooldown = sicd.HasCooldown;
 			sicd.CooldownPercentageLeft = cd;
-			if (iluminated != sicd.HasCooldown)
+			if (hadCooldown != sicd.HasCooldown)
 			{
-				scene.HUD.NumActiveSpirals += iluminated ? -1 : 1;
+				scene.HUD.NumActiveSpirals += hadCooldown ? -1 : 1;
 			}
 		}
 	}

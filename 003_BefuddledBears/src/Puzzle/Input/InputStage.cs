@@ -18,7 +18,6 @@ namespace BefuddledBears.Puzzle.Input {
                 if (Scene.PlayerManager.IsPlayerActive((PlayerIndex)i)) {
                     InputHandler hand = Handlers[i];
                     if (hand.Connected) {
-                        PlayerBody body = Scene.Stage.PlayerBodies[i];
                         PlayerInfo info = Scene.Players[i];
                         Scene.Players.RefreshAiming(i, hand.GetStageAimAngle());
                         if (InteractiveDescription && Scene.HUD.DescWindow.Visible) {

@@ -42,10 +42,10 @@ namespace BefuddledBears.Puzzle.Pause
         public void LoadContent(ScenePuzzle scene)
         {
             //load sheets
-            var cue = scene.Load<SpriteSheetRuntime.SpriteSheet>(@"Sheets\HUD\PauseCommands");
+            var sheet = scene.Load<SpriteSheetRuntime.SpriteSheet>(@"Sheets\HUD\PauseCommands");
             for (int i = 0; i < CompCommands.Length; i++)
             {
-                CompCommands[i].Sheet = cue;
+                CompCommands[i].Sheet = sheet;
             }
 
             ControlsWindow.Background.Skin(
@@ -75,13 +75,13 @@ namespace BefuddledBears.Puzzle.Pause
             
         }
 
-        public void Draw(GameComponentSprites SpriteManager)
+        public void Draw(GameComponentSprites spriteManager)
         {
             for (int i = CompCommands.Length - 1; i >= 0; i--)
             {
-                SpriteManager.DrawComponent(CompCommands[i]);
+                spriteManager.DrawComponent(CompCommands[i]);
             }
-            ControlsWindow.Draw(SpriteManager);
+            ControlsWindow.Draw(spriteManager);
         }
     }
 }

@@ -194,11 +194,11 @@ namespace BefuddledBears.Puzzle.Results
 					{
 						int ind = activePlayers[i];
 						int sgains = records.Players[ind].ScoreGains;
-						float top = records.Players[ind].TotalScore;
+						float totalScore = records.Players[ind].TotalScore;
 						lines[0].CompDatas[i].String = Convert.ToString( (int)( records.Players[ind].Score ) );
-						lines[1].CompDatas[i].String = string.Format( "{0:F2}", sgains == 0 ? 0f : top / (float)sgains);
+						lines[1].CompDatas[i].String = string.Format( "{0:F2}", sgains == 0 ? 0f : totalScore / sgains);
 						lines[2].CompDatas[i].String = Convert.ToString( (int)( records.Players[ind].LargestScore ) );
-						lines[3].CompDatas[i].String = string.Format( "{0:F2}", playTimeSeconds == 0 ? 0f : top / playTimeSeconds );
+						lines[3].CompDatas[i].String = string.Format( "{0:F2}", playTimeSeconds == 0 ? 0f : totalScore / playTimeSeconds );
 						lines[4].CompDatas[i].String = Convert.ToString( (int)(records.Players[ind].ScoreLost) );
 					}
 					break;
@@ -226,10 +226,10 @@ namespace BefuddledBears.Puzzle.Results
 					for ( int i = 0 ; i < activePlayers.Count ; i++ )
 					{
 						int j = activePlayers[i];
-						float dscore = (float)records.Players[j].TotalScore;
+						float totalScore = records.Players[j].TotalScore;
 						for ( int k = 0 ; k < 4 ; k++ )
 						{
-							lines[k].CompDatas[i].String = string.Format( "{0:P2}", dscore == 0 ? 0f : records.Players[j].SlotScore[k] / dscore );
+							lines[k].CompDatas[i].String = string.Format( "{0:P2}", totalScore == 0 ? 0f : records.Players[j].SlotScore[k] / totalScore );
 						}
 					}
 					break;

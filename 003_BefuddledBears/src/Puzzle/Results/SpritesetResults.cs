@@ -395,7 +395,7 @@ namespace BefuddledBears.Puzzle.Results
 
         private IResultsPage[] pages;
         private bool drawTeams;
-        private bool drawTanks;
+        private bool drawPlayerIcons;
 
         private int selectedPage;
         
@@ -435,7 +435,7 @@ namespace BefuddledBears.Puzzle.Results
             }
         }
 
-        public void SetWinningTeam(PlayerManager players, GCBBPlayers singedin, int winningTeam)
+        public void SetWinningTeam(PlayerManager players, GCBBPlayers signedIn, int winningTeam)
         {
             int winningPlayer = 0;
             for (int i = 0; i < players.ActivePlayers.Count; i++)
@@ -459,7 +459,7 @@ namespace BefuddledBears.Puzzle.Results
             else if (players.ActivePlayers.Count == players.ActiveTeams.Count)
             {
                 compWinner.String = string.Format("{0} wins!",
-                        singedin.GetSignedInGamer((PlayerIndex)winningPlayer).Gamertag);
+                        signedIn.GetSignedInGamer((PlayerIndex)winningPlayer).Gamertag);
             }
             else
             {
@@ -497,7 +497,7 @@ namespace BefuddledBears.Puzzle.Results
             }
 
             drawTeams = activePlayers.Count != scene.Players.ActiveTeams.Count;
-            drawTanks = activePlayers.Count > 1;
+            drawPlayerIcons = activePlayers.Count > 1;
 
             SpriteSheetRuntime.SpriteSheet windowSkin = scene.Load<SpriteSheetRuntime.SpriteSheet>
                     (@"Sheets\WindowSkin\Comic", true);
@@ -522,14 +522,14 @@ namespace BefuddledBears.Puzzle.Results
                 spritePlayers[i].CompPlayer.Sheet = icons;
                 spritePlayers[i].CompTeam.Sheet = icons;
             }
-            Texture2D highlightTanks = scene.Load<Texture2D>(@"Textures\HUD\activeitem");
+            Texture2D highlightTex = scene.Load<Texture2D>(@"Textures\HUD\activeitem");
 
             SpriteFont largeFont = scene.Load<SpriteFont>(@"Fonts\Komika Display N", true);
             for (int i = 0; i < pages.Length; i++)
             {
                 pages[i].SetResources(largeFont, icons);
                 spriteIcons[i].CompIcon.Sheet = icons;
-                spriteIcons[i].CompHighlight.Texture = highlightTanks;
+                spriteIcons[i].CompHighlight.Texture = highlightTex;
             }
             compWinner.Font = largeFont;
 
@@ -645,7 +645,7 @@ namespace BefuddledBears.Puzzle.Results
             for (int i = 0; i < spritePlayers.Length; i++)
             {
                 if (drawTeams) sm.DrawComponent(spritePlayers[i].CompTeam);
-                if (drawTanks) sm.DrawComponent(spritePlayers[i].CompPlayer);
+                if (drawPlayerIcons) sm.DrawComponent(spritePlayers[i].CompPlayer);
                 for (int j = 0; j < spritePlayers[0].CompItems.Length; j++)
                 {
                     sm.DrawComponent(spritePlayers[i].CompItems[j]);

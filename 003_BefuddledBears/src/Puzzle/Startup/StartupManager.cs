@@ -80,8 +80,7 @@ namespace BefuddledBears.Puzzle.Startup
             }
             else
             {
-                bool step = splashSequence.Update(gameTime);
-                if (step)
+                if (splashSequence.Update(gameTime))
                 {
                     if (splashSequence.Completed()) { scene.TransitionStartupToPlay(); }
                     // Show the current objective and play the sfx if we're still active.
@@ -110,10 +109,9 @@ namespace BefuddledBears.Puzzle.Startup
         private void ShowObjective()
         {
             int si = splashSequence.TextureIndex;
-            ObjectiveManager oM = scene.HUD.ObjectiveDisplays;
-            foreach (ObjectiveDisplay oD in oM.Displays)
+            foreach (ObjectiveDisplay display in scene.HUD.ObjectiveDisplays.Displays)
             {
-                oD.Visible = oD.Visible || oD.StartupVisibleSplash == si;
+                display.Visible = display.Visible || display.StartupVisibleSplash == si;
             }
         }
         #endregion
@@ -192,8 +190,7 @@ namespace BefuddledBears.Puzzle.Startup
         {
             if (Active)
             {
-                bool tDone = timer.Update(gameTime);
-                if (tDone) { 
+                if (timer.Update(gameTime)) { 
                     texIndex++;
                     if (Completed()) { Active = false; }
                     else { NextTexture(); }
