@@ -48,9 +48,9 @@ namespace BefuddledBears.Common
             background = new WindowBackground();
         }
 
-        public void Skin(SpriteSheet skin, int inset, bool ctiled, bool etiled, bool corntiled)
+        public void Skin(SpriteSheet skin, int inset, bool centerTiled, bool edgeTiled, bool cornerTiled)
         {
-            background.Skin(skin, inset, ctiled, etiled, corntiled);
+            background.Skin(skin, inset, centerTiled, edgeTiled, cornerTiled);
         }
 
         public void RefreshSizing()
